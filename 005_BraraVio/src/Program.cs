@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
+using System.Threading;
+using System.Diagnostics;
+
+namespace BraraVio
+{
+    class Program
+    {
+        static void Main(string[] args_in)
+        {
+
+            if (args_in.Length < 2 || args_in.Length > 3)
+            {
+                return;
+            }
+
+            string source_fld = args_in[0];
+            string destination_fld = args_in[1];
+
+
+            if (!Directory.Exists(source_fld) || !Directory.Exists(destination_fld))
+            {
+                return;
+            }
+            string backup_fld = Path.Combine(destination_fld, "Old");
+
+            if (args_in.Length == 3)
+            {
+                if (String.Compare(args_in[2], "clean", StringComparison.OrdinalIgnoreCase) == 0)
+                {
+                    Thread.Sleep(5000);
+
+                    try 
+                    {
+                        Directory.Delete(backup_fld, true);
+                    }
+                    catch (Exception )
+                    {
+                    }
+
+                    try
+                    {
+                         Directory.Delete(source_fld, true);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                return;                
+            }
+
+
+            List<string> src_file_list = new List<string>();
+            List<string> des_file_list = new List<string>();
+            List<string> bkp_file_list = new List<string>();
+            List<string> des_folder_list = new List<string>();
+            List<string> bkp_folder_list = new List<string>();
+
+            int file_count = 0;
+
+
+            try
+            {
+                string[] fileEntries = Directory.GetFiles(source_fld, "*", SearchOption.AllDirectories );
+
+                file_count = fileEntries.Length;
+
+                foreach (string fileName in fileEntries)
+                {
+                    src_file_list.Add(fileName);
+                    des_file_list.Add(fileName.Replace(source_fld, destination_fld));
+                    bkp_file_list.Add(fileName.Replace(source_fld, backup_fld));
+                }
+
+                string[] subdir_Entries = Directory.GetDirectories(source_fld, "*", SearchOption.AllDirectories);
+                foreach (string folderName in subdir_Entries)
+                {
+                    des_folder_list.Add(folderName.Replace(source_fld, destination_fld));
+                    bkp_folder_list.Add(folderName.Replace(source_fld, backup_fld));
+                }
+
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
+            NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", "eSelnoDexPipe", PipeDirection.InOut, PipeOptions.Asynchronous);
+            try
+            {
+                pipeClient.Connect(10000);
+            }
+            catch (System.TimeoutException )
+            {
+                return;
+            }
+
+            try
+            {
+
+                  if (Directory.Exists(backup_fld))
+                  {
+                     Directory.Delete(backup_fld, true);
+                  }
+                  Directory.CreateDirectory(backup_fld);
+
+                  foreach (string folderName in des_folder_list )
+                  {
+                      Directory.CreateDirectory(folderName);
+                  }
+                  foreach (string folderName in bkp_folder_list)
+                  {
+                      Directory.CreateDirectory(folderName);
+                  }
+
+                  for (int i = 0; i < file_count; i++)
+                  {
+
+                      if (File.Exists(des_file_list[i]))
+                      {
+                          File.Move(des_file_list[i], bkp_file_list[i]);
+                      }
+                  }
+
+                  for (int i = 0; i < file_count; i++)
+                  {
+                      File.Move(src_file_list[i], des_file_list[i]);
+                  }
+
+                  pipeClient.WriteByte((byte)11);
+
+                  pipeClient.ReadByte();
+
+                  Thread.Sleep(10000);
+
+                  ProcessStartInfo startInfo = new ProcessStartInfo();
+                  startInfo.WorkingDirectory = destination_fld;
+
+                  startInfo.FileName = Path.Combine(destination_fld, @"eBraraVio.exe");
+                  startInfo.Arguments = "\"" + source_fld + "\" \"" + destination_fld + "\" \"clean\"";
+                  Process.Start(startInfo);
+
+            }
+            catch (Exception)
+            {
+
+            }
+
+            pipeClient.Dispose();
+
+           
+        }
+    }
+}

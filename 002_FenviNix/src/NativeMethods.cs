@@ -8,6 +8,7 @@ namespace FenviNix
     {
       /* Styles of window */
       internal const Int32 WS_EX_TRANSPARENT = 0x20;
+      internal const Int32 WS_EX_NOACTIVATE = 0x08000000;
       
       /* Common indices */
       internal const Int32 GWL_EXSTYLE = -20;

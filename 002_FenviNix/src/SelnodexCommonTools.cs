@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls;
 
 namespace FenviNix

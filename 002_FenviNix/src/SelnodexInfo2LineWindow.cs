@@ -37,7 +37,7 @@ namespace FenviNix
         // ************
 
         ImageSource l_imagesource = null;
-        string l_stringarg = "pack://application:,,,/garriNo;Component/SelnodexInfoWindowsResources/SelnodexInfo2LineBackground.png";
+        string l_stringarg = "pack://application:,,,/eFenviNix;Component/SelnodexInfoWindowsResources/SelnodexInfo2LineBackground.png";
         Uri l_urylocal = new Uri(l_stringarg, UriKind.Absolute);
         PngBitmapDecoder l_decoderlocal = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
         l_imagesource = l_decoderlocal.Frames[0];
@@ -97,8 +97,8 @@ namespace FenviNix
         // WS_EX_NOACTIVATE is added on every open. Clicking the bubble then leaves focus where it
         // was.
         IntPtr l_handle = ((HwndSource)PresentationSource.FromVisual(Child)).Handle;
-        int l_currentstyle = NativeMethods.GetWindowLong(l_handle, (int)(GetWindowLongFields.GWL_EXSTYLE));
-        NativeMethods.SetWindowLong(l_handle, (int)(GetWindowLongFields.GWL_EXSTYLE), l_currentstyle | (int)(ExtendedWindowStyles.WS_EX_NOACTIVATE));
+        int l_currentstyle = NativeMethods.GetWindowLong(l_handle, NativeMethods.GWL_EXSTYLE);
+        NativeMethods.SetWindowLong(l_handle, NativeMethods.GWL_EXSTYLE, l_currentstyle | NativeMethods.WS_EX_NOACTIVATE);
     }
 
 

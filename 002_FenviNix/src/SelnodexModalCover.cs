@@ -8,7 +8,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Threading;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 
 namespace FenviNix
 { 

@@ -71,7 +71,7 @@ namespace FenviNix
             Image aMiddlePartImage = new Image();
             aMiddlePartImage.Height = 40;
             aMiddlePartImage.Stretch = Stretch.Fill;
-            Uri aMiddlePartUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxMiddle.png");
+            Uri aMiddlePartUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxMiddle.png");
             PngBitmapDecoder aMiddlePartDecoder = new PngBitmapDecoder(aMiddlePartUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             ImageSource aMiddlePartSource = aMiddlePartDecoder.Frames[0];
@@ -117,7 +117,7 @@ namespace FenviNix
             aLeftImage.Width = 63;
             aLeftImage.Height = 40;
             aLeftImage.ClipToBounds = false;
-            Uri aLeftUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxLeft.png");
+            Uri aLeftUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxLeft.png");
             PngBitmapDecoder aLeftDecoder = new PngBitmapDecoder(aLeftUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             ImageSource aLeftSource = aLeftDecoder.Frames[0];
@@ -132,7 +132,7 @@ namespace FenviNix
             aRightImage.Width = 67;
             aRightImage.Height = 40;
             aRightImage.HorizontalAlignment = HorizontalAlignment.Right;
-            Uri aRightUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxRight.png");
+            Uri aRightUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxRight.png");
             PngBitmapDecoder aRightDecoder = new PngBitmapDecoder(aRightUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             ImageSource aRightSource = aRightDecoder.Frames[0];
@@ -178,17 +178,17 @@ namespace FenviNix
             Grid.SetColumn(aAcceptButtonImage, 1);
             myResizedGrid.Children.Add(aAcceptButtonImage);
             ImageSource anAcceptButtonStandardSource = null;
-            Uri anAcceptButtonStandardUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxAcceptEnabled.png");
+            Uri anAcceptButtonStandardUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxAcceptEnabled.png");
             PngBitmapDecoder anAcceptButtonStandardDecoder = new PngBitmapDecoder(anAcceptButtonStandardUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             anAcceptButtonStandardSource = anAcceptButtonStandardDecoder.Frames[0];
             ImageSource anAcceptButtonMouseOverSource = null;
-            Uri anAcceptButtonMouseOverUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxAcceptOver.png");
+            Uri anAcceptButtonMouseOverUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxAcceptOver.png");
             PngBitmapDecoder anAcceptButtonMouseOverDecoder = new PngBitmapDecoder(anAcceptButtonMouseOverUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             anAcceptButtonMouseOverSource = anAcceptButtonMouseOverDecoder.Frames[0];
             ImageSource anAcceptButtonMouseDownSource = null;
-            Uri anAcceptButtonMouseDownUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxAcceptPressed.png");
+            Uri anAcceptButtonMouseDownUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxAcceptPressed.png");
             PngBitmapDecoder anAcceptButtonMouseDownDecoder = new PngBitmapDecoder(anAcceptButtonMouseDownUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             anAcceptButtonMouseDownSource = anAcceptButtonMouseDownDecoder.Frames[0];
@@ -222,17 +222,17 @@ namespace FenviNix
                 Grid.SetColumn(aCancelButtonImage, 1);
                 myResizedGrid.Children.Add(aCancelButtonImage);
                 ImageSource aCancelButtonStandardSource = null;
-                Uri aCancelButtonStandardUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxCancelEnabled.png");
+                Uri aCancelButtonStandardUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxCancelEnabled.png");
                 PngBitmapDecoder aCancelButtonStandardDecoder = new PngBitmapDecoder(aCancelButtonStandardUri, BitmapCreateOptions.PreservePixelFormat,
                     BitmapCacheOption.Default);
                 aCancelButtonStandardSource = aCancelButtonStandardDecoder.Frames[0];
                 ImageSource aCancelButtonMouseOverSource = null;
-                Uri aCancelButtonMouseOverUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxCancelOver.png");
+                Uri aCancelButtonMouseOverUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxCancelOver.png");
                 PngBitmapDecoder aCancelButtonMouseOverDecoder = new PngBitmapDecoder(aCancelButtonMouseOverUri, BitmapCreateOptions.PreservePixelFormat,
                     BitmapCacheOption.Default);
                 aCancelButtonMouseOverSource = aCancelButtonMouseOverDecoder.Frames[0];
                 ImageSource aCancelButtonMouseDownSource = null;
-                Uri aCancelButtonMouseDownUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxCancelPressed.png");
+                Uri aCancelButtonMouseDownUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexQuestionBoxResources/SelnodexQuestionBoxCancelPressed.png");
                 PngBitmapDecoder aCancelButtonMouseDownDecoder = new PngBitmapDecoder(aCancelButtonMouseDownUri, BitmapCreateOptions.PreservePixelFormat,
                     BitmapCacheOption.Default);
                 aCancelButtonMouseDownSource = aCancelButtonMouseDownDecoder.Frames[0];
@@ -510,7 +510,7 @@ namespace FenviNix
             myNoTimerCheck = true;
 
             ImageSource anImageSource = null;
-            Uri anUri = new Uri("pack://application:,,,/garriNo;Component/SelnodexDateFormatEditResources/SelnodexDateFormatEditBackground.png");
+            Uri anUri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexDateFormatEditResources/SelnodexDateFormatEditBackground.png");
             PngBitmapDecoder aDecoder = new PngBitmapDecoder(anUri, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
             anImageSource = aDecoder.Frames[0];

@@ -49,7 +49,7 @@ namespace FenviNix
             ImageSource     l_imagesource   = null;
             // The PNG is read from the resources of the garriNo assembly. A missing or renamed
             // resource makes the constructor throw rather than showing an empty picker.
-            string          l_stringarg     = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditBackground.png";
+            string          l_stringarg     = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditBackground.png";
             Uri             l_urylocal      = new Uri(l_stringarg, UriKind.Absolute);
             PngBitmapDecoder l_decoderlocal = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             l_imagesource                   = l_decoderlocal.Frames[0];
@@ -82,17 +82,17 @@ namespace FenviNix
            
             // Three states of the same icon: enabled (shown at start), pressed and over. All three
             // go to the handler in that order.
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRunningEnabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRunningEnabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img1= l_decoderlocal.Frames[0];
 
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRunningPressed.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRunningPressed.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img2= l_decoderlocal.Frames[0];
             
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRunningOver.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRunningOver.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img3= l_decoderlocal.Frames[0];
@@ -139,17 +139,17 @@ namespace FenviNix
            
             myMainCanvas.Children.Add(l_selnodexsporttypeeditroadcycling);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRoadCyclingEnabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRoadCyclingEnabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img4= l_decoderlocal.Frames[0];
 
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRoadCyclingPressed.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRoadCyclingPressed.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img5= l_decoderlocal.Frames[0];
           
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRoadCyclingOver.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRoadCyclingOver.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img6= l_decoderlocal.Frames[0];
@@ -193,17 +193,17 @@ namespace FenviNix
           
             myMainCanvas.Children.Add(l_selnodexsporttypeeditmountainbike);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditMountainBikeEnabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditMountainBikeEnabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img7= l_decoderlocal.Frames[0];
 
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditMountainBikePressed.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditMountainBikePressed.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img8= l_decoderlocal.Frames[0];
         
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditMountainBikeOver.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditMountainBikeOver.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img9= l_decoderlocal.Frames[0];
@@ -248,7 +248,7 @@ namespace FenviNix
             
             myMainCanvas.Children.Add(l_selnodexsporttypeeditrotopedisabled);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRotopedDisabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditRotopedDisabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img10= l_decoderlocal.Frames[0];
@@ -269,7 +269,7 @@ namespace FenviNix
             
             myMainCanvas.Children.Add(l_selnodexsporttypeeditswimmingdisabled);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditSwimmingDisabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditSwimmingDisabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img11= l_decoderlocal.Frames[0];
@@ -290,7 +290,7 @@ namespace FenviNix
             
             myMainCanvas.Children.Add(l_selnodexsporttypeeditskiingdisabled);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditSkiingDisabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditSkiingDisabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img12= l_decoderlocal.Frames[0];
@@ -312,7 +312,7 @@ namespace FenviNix
         
             myMainCanvas.Children.Add(l_selnodexsporttypeeditwalkingdisabled);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditWalkingDisabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditWalkingDisabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img13= l_decoderlocal.Frames[0];

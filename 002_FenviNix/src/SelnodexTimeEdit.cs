@@ -31,7 +31,7 @@ namespace FenviNix
       this.Height = 177;
 
       ImageSource backgroundImage = null;
-      Uri imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditBackground.png");
+      Uri imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditBackground.png");
       PngBitmapDecoder decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       backgroundImage = decoder.Frames[0];
       myBackgroundImage.Width = this.Width;
@@ -118,20 +118,20 @@ namespace FenviNix
       ImageSource acceptOverImage = null;
       ImageSource acceptPressedImage = null;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptDisabled.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptDisabled.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       acceptNormalImage = decoder.Frames[0];
       acceptImage.Source = acceptNormalImage;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptEnabled.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptEnabled.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       acceptEnabled = decoder.Frames[0];
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptOver.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptOver.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       acceptOverImage = decoder.Frames[0];
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptPressed.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptPressed.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       acceptPressedImage = decoder.Frames[0];
 
@@ -153,16 +153,16 @@ namespace FenviNix
       ImageSource cancelOverImage = null;
       ImageSource cancelPressedImage = null;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditCancelEnabled.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditCancelEnabled.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       cancelEnabled = decoder.Frames[0];
       cancelImage.Source = cancelEnabled;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditCancelOver.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditCancelOver.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       cancelOverImage = decoder.Frames[0];
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditCancelPressed.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditCancelPressed.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       cancelPressedImage = decoder.Frames[0];
 
@@ -177,25 +177,25 @@ namespace FenviNix
       myCancelHandler = new SelnodexButtonHandler(cancelImage, cancelEnabled, cancelPressedImage, cancelOverImage, null, cancelButtonPath, 0);
       myCancelHandler.Clicked += OnCancelClicked;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditLargeHighlight.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditLargeHighlight.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       myLargeHighlightImageSource = decoder.Frames[0];
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditSmallHighlight.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditSmallHighlight.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       mySmallHighlightImageSource = decoder.Frames[0];
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditHourHand.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditHourHand.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       myHourHandImageSource = decoder.Frames[0];
       // Each hand stays hidden until its value is picked.
       myClockHourHandImage.Source = null;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditMinuteHand.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditMinuteHand.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       myMinuteHandImageSource = decoder.Frames[0];
       myClockMinuteHandImage.Source = null;
 
-      imageuri = new Uri("pack://application:,,,/garriNo;Component/SelnodexTimeEditResources/SelnodexTimeEditSecondsHand.png");
+      imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditSecondsHand.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       mySecondsHandImageSource = decoder.Frames[0];
       myClockSecondsHandImage.Source = null;

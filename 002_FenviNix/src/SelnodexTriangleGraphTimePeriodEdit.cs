@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 
 using System.Windows.Media.Effects;
 
-using Telerik.Windows.Controls.Input;
 
 using System;
 

@@ -46,7 +46,7 @@ namespace FenviNix
             ImageSource     l_imagesource   = null;
             // Read from the resources of the garriNo assembly. A missing or renamed resource
             // makes the constructor throw.
-            string          l_stringarg     = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexTriangleBackground.png";
+            string          l_stringarg     = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexTriangleBackground.png";
             Uri             l_urylocal      = new Uri(l_stringarg, UriKind.Absolute);
             PngBitmapDecoder l_decoderlocal = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             l_imagesource                   = l_decoderlocal.Frames[0];
@@ -76,17 +76,17 @@ namespace FenviNix
            
             // Enabled (shown at start), pressed and over images, handed to the handler in that
             // order.
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphDistanceEnabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphDistanceEnabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img1= l_decoderlocal.Frames[0];
 
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphDistancePressed.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphDistancePressed.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img2= l_decoderlocal.Frames[0];
             
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphDistanceOver.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphDistanceOver.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img3= l_decoderlocal.Frames[0];
@@ -129,17 +129,17 @@ namespace FenviNix
             
             myMainCanvas.Children.Add(l_selnodexgraphtime);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphTimeEnabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphTimeEnabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img4= l_decoderlocal.Frames[0];
 
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphTimePressed.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphTimePressed.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img5= l_decoderlocal.Frames[0];
           
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphTimeOver.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphTimeOver.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img6= l_decoderlocal.Frames[0];
@@ -181,17 +181,17 @@ namespace FenviNix
            
             myMainCanvas.Children.Add(l_selnodexgraphspeed);
            
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphSpeedEnabled.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphSpeedEnabled.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img7= l_decoderlocal.Frames[0];
 
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphSpeedPressed.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphSpeedPressed.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img8= l_decoderlocal.Frames[0];
         
-            l_stringarg         = "pack://application:,,,/garriNo;Component/SelnodexGraphTypeResources/SelnodexGraphSpeedOver.png";
+            l_stringarg         = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexGraphSpeedOver.png";
             l_urylocal          = new Uri(l_stringarg, UriKind.Absolute);
             l_decoderlocal      = new PngBitmapDecoder(l_urylocal, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             ImageSource   l_img9= l_decoderlocal.Frames[0];

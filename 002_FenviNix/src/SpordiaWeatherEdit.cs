@@ -12,7 +12,7 @@ namespace FenviNix
     /// <summary>
     /// Edit simulating weather
     /// </summary>
-    public sealed class SpordiaWeatherEdit : SpordiaBaseWindowEdit
+    public sealed class SpordiaWeatherEdit : SelnodexBaseWindowEdit
     {
 
         #region Private members
@@ -27,14 +27,14 @@ namespace FenviNix
         /// There is one handler per button, and each is numbered as the weather value it reports.
         /// All of them share OnWeatherHandlerClicked.
         /// </summary>
-        private SpordiaButtonHandler myWeather1Handler;
-        private SpordiaButtonHandler myWeather2Handler;
-        private SpordiaButtonHandler myWeather3Handler;
-        private SpordiaButtonHandler myWeather4Handler;
-        private SpordiaButtonHandler myWeather5Handler;
-        private SpordiaButtonHandler myWeather6Handler;
-        private SpordiaButtonHandler myWeather7Handler;
-        private SpordiaButtonHandler myWeather8Handler;
+        private SelnodexButtonHandler myWeather1Handler;
+        private SelnodexButtonHandler myWeather2Handler;
+        private SelnodexButtonHandler myWeather3Handler;
+        private SelnodexButtonHandler myWeather4Handler;
+        private SelnodexButtonHandler myWeather5Handler;
+        private SelnodexButtonHandler myWeather6Handler;
+        private SelnodexButtonHandler myWeather7Handler;
+        private SelnodexButtonHandler myWeather8Handler;
 
         #endregion
 
@@ -95,7 +95,7 @@ namespace FenviNix
             // The last argument is the value reported back on click. It has to stay a whole number
             // matching this button's pictures, because the click handler truncates it to int. Two
             // buttons given the same value could not be told apart.
-            myWeather1Handler = new SpordiaButtonHandler(zWeather1Image,
+            myWeather1Handler = new SelnodexButtonHandler(zWeather1Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather1Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather1Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather1Over.png")),
@@ -128,7 +128,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather2Path);
 
-            myWeather2Handler = new SpordiaButtonHandler(zWeather2Image,
+            myWeather2Handler = new SelnodexButtonHandler(zWeather2Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather2Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather2Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather2Over.png")),
@@ -160,7 +160,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather3Path);
 
-            myWeather3Handler = new SpordiaButtonHandler(zWeather3Image,
+            myWeather3Handler = new SelnodexButtonHandler(zWeather3Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather3Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather3Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather3Over.png")),
@@ -192,7 +192,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather4Path);
 
-            myWeather4Handler = new SpordiaButtonHandler(zWeather4Image,
+            myWeather4Handler = new SelnodexButtonHandler(zWeather4Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather4Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather4Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather4Over.png")),
@@ -224,7 +224,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather5Path);
 
-            myWeather5Handler = new SpordiaButtonHandler(zWeather5Image,
+            myWeather5Handler = new SelnodexButtonHandler(zWeather5Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather5Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather5Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather5Over.png")),
@@ -256,7 +256,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather6Path);
 
-            myWeather6Handler = new SpordiaButtonHandler(zWeather6Image,
+            myWeather6Handler = new SelnodexButtonHandler(zWeather6Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather6Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather6Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather6Over.png")),
@@ -288,7 +288,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather7Path);
 
-            myWeather7Handler = new SpordiaButtonHandler(zWeather7Image,
+            myWeather7Handler = new SelnodexButtonHandler(zWeather7Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather7Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather7Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather7Over.png")),
@@ -319,7 +319,7 @@ namespace FenviNix
 
             myMainCanvas.Children.Add(zWeather8Path);
 
-            myWeather8Handler = new SpordiaButtonHandler(zWeather8Image,
+            myWeather8Handler = new SelnodexButtonHandler(zWeather8Image,
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather8Enabled.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather8Pressed.png")),
                                                                     PngUriToImageSource(new Uri("pack://application:,,,/" + "eFenviNix" + ";" + "Component/SpordiaWeatherEditResources/SpordiaWeatherEditWeather8Over.png")),
@@ -357,7 +357,7 @@ namespace FenviNix
         /// </summary>
         /// <param name="sender_in">sender</param>
         /// <param name="e_in">e</param>
-        private void OnWeatherHandlerClicked(object sender_in, SpordiaButtonEventArgs e_in)
+        private void OnWeatherHandlerClicked(object sender_in, SelnodexButtonEventArgs e_in)
         {
             // UserValue is the double passed as the last constructor argument of the clicked
             // handler. The cast truncates, which is exact only because those values are the whole

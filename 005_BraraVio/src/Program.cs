@@ -88,7 +88,7 @@ namespace BraraVio
                 return;
             }
 
-            NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", "eSelnoDexPipe", PipeDirection.InOut, PipeOptions.Asynchronous);
+            NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", "eSporDiaPipe", PipeDirection.InOut, PipeOptions.Asynchronous);
             try
             {
                 pipeClient.Connect(10000);

@@ -1,0 +1,56 @@
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using Xunit;
+
+namespace Spordia.Tests
+{
+    public class UpdaterTests
+    {
+        static Process RunUpdater(params string[] args_in)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("dotnet");
+            info.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "eBraraVio.dll"));
+            foreach (string arg in args_in)
+            {
+                info.ArgumentList.Add(arg);
+            }
+            return Process.Start(info);
+        }
+
+        [Fact]
+        public void MovesFilesKeepsReplacedOnesAndCleansUp()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            string source = Path.Combine(root, "Temp");
+            string destination = Path.Combine(root, "Install");
+            Directory.CreateDirectory(Path.Combine(source, "Resources"));
+            Directory.CreateDirectory(destination);
+            File.WriteAllText(Path.Combine(source, "app.dll"), "new app");
+            File.WriteAllText(Path.Combine(source, "Resources", "splash.png"), "new splash");
+            File.WriteAllText(Path.Combine(destination, "app.dll"), "old app");
+
+            byte received;
+            using (NamedPipeServerStream server = new NamedPipeServerStream("eSporDiaPipe", PipeDirection.InOut, 1))
+            {
+                Process updater = RunUpdater(source, destination);
+                server.WaitForConnection();
+                received = (byte)server.ReadByte();
+                server.WriteByte((byte)'B');
+                server.Flush();
+                Assert.True(updater.WaitForExit(60000));
+            }
+
+            Assert.Equal(11, received);
+            Assert.Equal("new app", File.ReadAllText(Path.Combine(destination, "app.dll")));
+            Assert.Equal("new splash", File.ReadAllText(Path.Combine(destination, "Resources", "splash.png")));
+            Assert.Equal("old app", File.ReadAllText(Path.Combine(destination, "Old", "app.dll")));
+
+            Process clean = RunUpdater(source, destination, "clean");
+            Assert.True(clean.WaitForExit(60000));
+            Assert.False(Directory.Exists(Path.Combine(destination, "Old")));
+            Assert.False(Directory.Exists(source));
+            Assert.True(File.Exists(Path.Combine(destination, "app.dll")));
+        }
+    }
+}

@@ -24,7 +24,7 @@ namespace Selnodex
             myConfigurationData = configuration_in;
 
             // load the localization manager
-            myLocalizationManager = SelnodexLocalizationManager.Instance;
+            myLocalizationManager = SpordiaLocalizationManager.Instance;
 
             // AllowsTransparency is only accepted together with WindowStyle.None, and WPF throws
             // InvalidOperationException for any other style. With a null Background, only the
@@ -118,9 +118,9 @@ namespace Selnodex
             Image dialogImage1 = new Image();
             dialogImage1.Width = 16;
             dialogImage1.Height = 15;
-            // Every pack URI names the ixteZo assembly and a file under Resources. Renaming
+            // Every pack URI names the eSporDia assembly and a file under Resources. Renaming
             // either makes the decode throw, and the exception leaves the constructor.
-            dialogImage1.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogTopLeft.png"));
+            dialogImage1.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogTopLeft.png"));
             Grid.SetRow(dialogImage1, 0);
             Grid.SetColumn(dialogImage1, 0);
             rootGrid.Children.Add(dialogImage1);
@@ -129,7 +129,7 @@ namespace Selnodex
             Image dialogImage2 = new Image();
             dialogImage2.Height = 15;
             dialogImage2.Stretch = Stretch.Fill;
-            dialogImage2.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogTopOne.png"));
+            dialogImage2.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogTopOne.png"));
             Grid.SetRow(dialogImage2, 0);
             Grid.SetColumn(dialogImage2, 1);
             rootGrid.Children.Add(dialogImage2);
@@ -138,7 +138,7 @@ namespace Selnodex
             Image dialogImage3 = new Image();
             dialogImage3.Width = 29;
             dialogImage3.Height = 15;
-            dialogImage3.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogTopWave.png"));
+            dialogImage3.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogTopWave.png"));
             Grid.SetRow(dialogImage3, 0);
             Grid.SetColumn(dialogImage3, 2);
             rootGrid.Children.Add(dialogImage3);
@@ -147,7 +147,7 @@ namespace Selnodex
             Image dialogImage4 = new Image();
             dialogImage4.Width = 29;
             dialogImage4.Stretch = Stretch.Fill;
-            dialogImage4.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogMiddleWave.png"));
+            dialogImage4.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogMiddleWave.png"));
             Grid.SetRow(dialogImage4, 1);
             Grid.SetColumn(dialogImage4, 2);
             rootGrid.Children.Add(dialogImage4);
@@ -156,7 +156,7 @@ namespace Selnodex
             Image dialogImage5 = new Image();
             dialogImage5.Width = 29;
             dialogImage5.Height = 16;
-            dialogImage5.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogBottomWave.png"));
+            dialogImage5.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogBottomWave.png"));
             Grid.SetRow(dialogImage5, 2);
             Grid.SetColumn(dialogImage5, 2);
             rootGrid.Children.Add(dialogImage5);
@@ -165,7 +165,7 @@ namespace Selnodex
             Image dialogImage6 = new Image();
             dialogImage6.Height = 16;
             dialogImage6.Stretch = Stretch.Fill;
-            dialogImage6.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogTopTwo.png"));
+            dialogImage6.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogTopTwo.png"));
             Grid.SetRow(dialogImage6, 2);
             Grid.SetColumn(dialogImage6, 3);
             // Spans columns 3 and 4, 68 + 86 = 154 pixels, stretched to fill them.
@@ -176,7 +176,7 @@ namespace Selnodex
             Image dialogImage7 = new Image();
             dialogImage7.Width = 14;
             dialogImage7.Height = 16;
-            dialogImage7.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogTopRight.png"));
+            dialogImage7.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogTopRight.png"));
             Grid.SetRow(dialogImage7, 2);
             Grid.SetColumn(dialogImage7, 5);
             rootGrid.Children.Add(dialogImage7);
@@ -185,7 +185,7 @@ namespace Selnodex
             Image dialogImage8 = new Image();
             dialogImage8.Width = 14;
             dialogImage8.Height = 10;
-            dialogImage8.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogTopRightTwo.png"));
+            dialogImage8.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogTopRightTwo.png"));
             Grid.SetRow(dialogImage8, 3);
             Grid.SetColumn(dialogImage8, 5);
             rootGrid.Children.Add(dialogImage8);
@@ -194,7 +194,7 @@ namespace Selnodex
             Image dialogImage9 = new Image();
             dialogImage9.Width = 14;
             dialogImage9.Stretch = Stretch.Fill;
-            dialogImage9.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRight.png"));
+            dialogImage9.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRight.png"));
             Grid.SetRow(dialogImage9, 4);
             Grid.SetColumn(dialogImage9, 5);
             rootGrid.Children.Add(dialogImage9);
@@ -203,7 +203,7 @@ namespace Selnodex
             Image dialogImage10 = new Image();
             dialogImage10.Width = 100;
             dialogImage10.Height = 50;
-            dialogImage10.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogBottomRight.png"));
+            dialogImage10.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogBottomRight.png"));
             Grid.SetRow(dialogImage10, 5);
             Grid.SetColumn(dialogImage10, 4);
             Grid.SetColumnSpan(dialogImage10, 2);
@@ -213,7 +213,7 @@ namespace Selnodex
             Image dialogImage11 = new Image();
             dialogImage11.Height = 50;
             dialogImage11.Stretch = Stretch.Fill;
-            dialogImage11.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogBottom.png"));
+            dialogImage11.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogBottom.png"));
             Grid.SetRow(dialogImage11, 5);
             Grid.SetColumn(dialogImage11, 1);
             // Spans columns 1 to 3, 227 + 29 + 68 = 324 pixels, stretched. With the 16 pixel
@@ -225,7 +225,7 @@ namespace Selnodex
             Image dialogImage12 = new Image();
             dialogImage12.Width = 16;
             dialogImage12.Height = 50;
-            dialogImage12.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogBottomLeft.png"));
+            dialogImage12.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogBottomLeft.png"));
             Grid.SetRow(dialogImage12, 5);
             Grid.SetColumn(dialogImage12, 0);
             rootGrid.Children.Add(dialogImage12);
@@ -234,7 +234,7 @@ namespace Selnodex
             Image dialogImage13 = new Image();
             dialogImage13.Width = 16;
             dialogImage13.Stretch = Stretch.Fill;
-            dialogImage13.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogLeft.png"));
+            dialogImage13.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogLeft.png"));
             Grid.SetRow(dialogImage13, 1);
             // Spans rows 1 to 4, 32 + 16 + 10 + 157 = 215 pixels, stretched along the left edge.
             Grid.SetRowSpan(dialogImage13, 4);
@@ -340,7 +340,7 @@ namespace Selnodex
             Image sportIconsBackground = new Image();
             sportIconsBackground.Width = 124.0d;
             sportIconsBackground.Height = 28.0d;
-            sportIconsBackground.Source = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogDisabledSportIcons.png"));
+            sportIconsBackground.Source = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogDisabledSportIcons.png"));
             // Left edge 0 + 6 + 31 + 31 + 31 = 99, just right of the three 31 pixel icons at 6, 37
             // and 68. The image ends at 99 + 124 = 223, inside the 227 pixel canvas.
             Canvas.SetLeft(sportIconsBackground, 0.0d + 6.0d + 31.0d + 31.0d + 31.0d);
@@ -384,10 +384,10 @@ namespace Selnodex
             // to tell the switches apart. The sport, accept and cancel handlers never read it, so
             // 0.0 serves all of them.
             myRunningHandler = new SelnodexButtonHandler(runningIcon,
-                                                        PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRunningEnabled.png")),
-                                                        PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRunningPressed.png")),
-                                                        PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRunningOver.png")),
-                                                        PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRunningDisabled.png")),
+                                                        PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRunningEnabled.png")),
+                                                        PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRunningPressed.png")),
+                                                        PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRunningOver.png")),
+                                                        PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRunningDisabled.png")),
                                                         runningPath,
                                                         0.0d);
             // OnRunningClicked takes plain EventArgs. The conversion to
@@ -418,10 +418,10 @@ namespace Selnodex
             selectedSportContainer.Children.Add(roadCyclingPath);
 
             myRoadCyclingHandler = new SelnodexButtonHandler(roadCyclingIcon,
-                                                            PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRoadCyclingEnabled.png")),
-                                                            PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRoadCyclingPressed.png")),
-                                                            PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRoadCyclingOver.png")),
-                                                            PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogRoadCyclingDisabled.png")),
+                                                            PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRoadCyclingEnabled.png")),
+                                                            PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRoadCyclingPressed.png")),
+                                                            PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRoadCyclingOver.png")),
+                                                            PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogRoadCyclingDisabled.png")),
                                                             roadCyclingPath,
                                                             0.0d);
             myRoadCyclingHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnRoadCyclingClicked);
@@ -446,10 +446,10 @@ namespace Selnodex
             selectedSportContainer.Children.Add(mountainBikeCyclingPath);
 
             myMountainBikeCyclingHandler = new SelnodexButtonHandler(mountainBikeCyclingIcon,
-                                                                    PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogMountainBikeCyclingEnabled.png")),
-                                                                    PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogMountainBikeCyclingPressed.png")),
-                                                                    PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogMountainBikeCyclingOver.png")),
-                                                                    PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogMountainBikeCyclingDisabled.png")),
+                                                                    PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogMountainBikeCyclingEnabled.png")),
+                                                                    PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogMountainBikeCyclingPressed.png")),
+                                                                    PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogMountainBikeCyclingOver.png")),
+                                                                    PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogMountainBikeCyclingDisabled.png")),
                                                                     mountainBikeCyclingPath,
                                                                     0.0d);
             myMountainBikeCyclingHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnMountainBikeCyclingClicked);
@@ -486,9 +486,9 @@ namespace Selnodex
             myAcceptHandler = new SelnodexButtonHandler
             (
                 acceptButton,
-                PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogAcceptEnabled.png")),
-                PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogAcceptPressed.png")),
-                PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogAcceptOver.png")),
+                PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogAcceptEnabled.png")),
+                PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogAcceptPressed.png")),
+                PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogAcceptOver.png")),
                 null,
                 acceptPath,
                 0.0d
@@ -525,9 +525,9 @@ namespace Selnodex
             myCancelHandler = new SelnodexButtonHandler
             (
                 cancelButton,
-                PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogCancelEnabled.png")),
-                PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogCancelPressed.png")),
-                PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexConfigDialogCancelOver.png")),
+                PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogCancelEnabled.png")),
+                PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogCancelPressed.png")),
+                PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexConfigDialogCancelOver.png")),
                 null,
                 cancelPath,
                 0.0d
@@ -773,14 +773,14 @@ namespace Selnodex
             mySwitchesTextDragPath.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(myDragPath_MouseLeftButtonDown);
 
             // images for switches
-            ImageSource switchEnabled = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOffEnabled.png"));
+            ImageSource switchEnabled = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffEnabled.png"));
             // Loaded once and shared by all twelve switches. The On pictures go to each handler's
             // main sources and the Off pictures to its *Source2 properties.
-            ImageSource switchPressed = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOffPressed.png"));
-            ImageSource switchOver = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOffOver.png"));
-            ImageSource switch2Enabled = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnEnabled.png"));
-            ImageSource switch2Pressed = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnPressed.png"));
-            ImageSource switch2Over = PngUriToImageSource(new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnOver.png"));
+            ImageSource switchPressed = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffPressed.png"));
+            ImageSource switchOver = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffOver.png"));
+            ImageSource switch2Enabled = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnEnabled.png"));
+            ImageSource switch2Pressed = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnPressed.png"));
+            ImageSource switch2Over = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnOver.png"));
             
             // SWITCH Weather
             Image weatherSwitch = new Image();
@@ -1697,7 +1697,7 @@ namespace Selnodex
         private Path myDragPath = new System.Windows.Shapes.Path();
         private Path mySportIconsDragPath = new System.Windows.Shapes.Path();
         private Path mySwitchesTextDragPath = new System.Windows.Shapes.Path();
-        private SelnodexLocalizationManager myLocalizationManager = null;
+        private SpordiaLocalizationManager myLocalizationManager = null;
 
         // protected members
 		protected override void OnClosed(EventArgs e)

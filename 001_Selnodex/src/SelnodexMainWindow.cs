@@ -22,9 +22,9 @@ using System.IO;
 using Microsoft.Win32;
 
 using FenviNix;
-using SelnodexConfiguration;
-using SelnodexDBManager;
-using SelnodexPlugin;
+using SpordiaConfiguration;
+using SpordiaDBManager;
+using SpordiaPlugin;
 
 namespace Selnodex {
   /// <summary>
@@ -33,7 +33,7 @@ namespace Selnodex {
   public sealed class SelnodexMainWindow : Window {
     #region private/protected member variables
     // managers
-    ISelnodexConfigurationManager myConfigManager                = null;
+    ISpordiaConfigurationManager myConfigManager                = null;
     // event handlers
     ISelnodexButtonHandler        myInfoHandler                  = null;
     ISelnodexButtonHandler        mySaveHandler                  = null;
@@ -58,9 +58,9 @@ namespace Selnodex {
     LinearGradientBrush          myMiddleBottomTextOverBrush    = null;
     LinearGradientBrush          myMiddleBottomTextBrush        = null;
     // maximize and restore
-    SelnodexModul                 myMaximizedModul               = null;
+    SpordiaModul                 myMaximizedModul               = null;
     // number of trainings and length
-    SelnodexGrid                  myTopSelnodexGrid               = null;
+    SpordiaGrid                  myTopSelnodexGrid               = null;
     // the close and position timer for the close button window
     DispatcherTimer              myCloseButtonWindowTimer       = new DispatcherTimer();
     // trick to get the close button to stay over everything
@@ -69,11 +69,11 @@ namespace Selnodex {
     bool                         myDragRunning                  = false;
     Point                        myDragMouseOffset              = new Point();
     UIElement                    myDragOriginalPartner          = null;
-    SelnodexPosition              myDragOriginalPosition         = SelnodexPosition.Unknown;
+    SpordiaPosition              myDragOriginalPosition         = SpordiaPosition.Unknown;
     double                       myDragOriginalDivision         = 0;
-    SelnodexModul                 myDragModul                    = null;
+    SpordiaModul                 myDragModul                    = null;
     UIElement                    myDropPartner                  = null;
-    SelnodexPosition              myDropPosition                 = SelnodexPosition.Unknown;
+    SpordiaPosition              myDropPosition                 = SpordiaPosition.Unknown;
     Window                       myDragWin                      = new Window();
     SolidColorBrush              myDroppedDragWinBrush          = new SolidColorBrush(Color.FromArgb(255, 100, 255, 100));
     SolidColorBrush              myFloatingDragWinBrush         = new SolidColorBrush(Color.FromArgb(255, 100, 100, 255));
@@ -112,7 +112,7 @@ namespace Selnodex {
     /// </summary>
     public void Init() {
       // get the configuration manager
-      myConfigManager = SelnodexConfigurationManager.Instance;
+      myConfigManager = SpordiaConfigurationManager.Instance;
       // set the title
       Title = "ixteZo";
       // Normal window or style none window
@@ -128,7 +128,7 @@ namespace Selnodex {
       // layout rounding
       UseLayoutRounding = true;
       // set the icon
-      Uri iconUri = new Uri("pack://application:,,,/ixteZo;Component/Resources/Selnodex.ico", UriKind.RelativeOrAbsolute);
+      Uri iconUri = new Uri("pack://application:,,,/eSporDia;Component/Resources/Selnodex.ico", UriKind.RelativeOrAbsolute);
       IconBitmapDecoder ibd =
           new IconBitmapDecoder(iconUri, BitmapCreateOptions.None, BitmapCacheOption.Default);
       Icon = ibd.Frames[0];
@@ -214,7 +214,7 @@ namespace Selnodex {
       // window events
       Loaded += OnLoaded;
       // database events
-      ISelnodexDataBaseManager myDBManager = SelnodexDataBaseManager.Instance;
+      ISpordiaDataBaseManager myDBManager = SpordiaDataBaseManager.Instance;
       myDBManager.DataChanged        += OnDataChanged;
       myDBManager.FilterChanged      += OnFilterChanged;
       myDBManager.RecordCountChanged += OnRecordCountChanged;
@@ -230,7 +230,7 @@ namespace Selnodex {
     /// <summary>
     /// Accessor for the top selnodex grid
     /// </summary>
-    public SelnodexGrid TopSelnodexGrid {
+    public SpordiaGrid TopSelnodexGrid {
       get { return myTopSelnodexGrid; }
       set { myTopSelnodexGrid = value; }
     }
@@ -240,7 +240,7 @@ namespace Selnodex {
     /// </summary>
     /// <param name="modul_in">The modul to drag</param>
     /// <param name="offsetToMouse_in">The offset to the mouse</param>
-    public void StartDragSelnodexModul(SelnodexModul modul_in, Point offsetToMouse_in) {
+    public void StartDragSelnodexModul(SpordiaModul modul_in, Point offsetToMouse_in) {
       if (modul_in == null) {
         return;
       }
@@ -270,7 +270,7 @@ namespace Selnodex {
       myDragWin.Left       = PointToScreen(Mouse.GetPosition(this)).X - offsetToMouse_in.X;
       myDragWin.Top        = PointToScreen(Mouse.GetPosition(this)).Y - offsetToMouse_in.Y;
       // remove modul
-      modul_in.RemovixteZoModul(true);
+      modul_in.RemoveSpordiaModul(true);
       // show
       myDragWin.Show();
       // do not forget to Release mouse capture
@@ -292,19 +292,19 @@ namespace Selnodex {
         // point is in win coords (which is == screen coords known as myDragWin.Left and myDragWin.Top
         Point pWin_mouseScreenPos = PointToScreen(e.GetPosition(this));
         // find out where we could drop the data and with which partner
-        SelnodexModul dropCandidateModul = myTopSelnodexGrid.FindSelnodexModulWithPoint(pWin_mouseScreenPos);
+        SpordiaModul dropCandidateModul = myTopSelnodexGrid.FindSpordiaModulWithPoint(pWin_mouseScreenPos);
         // Drop target state is rebuilt on every move. A point over no modul, or over a modul that
         // offers no drop data, leaves the drag floating.
         myDropPartner = null;
-        myDropPosition = SelnodexPosition.Unknown;
+        myDropPosition = SpordiaPosition.Unknown;
         if (dropCandidateModul != null) {
           myDropPosition = dropCandidateModul.GetDropData(pWin_mouseScreenPos, ref myDropPartner);
         }
         //----------------partner ok---------------
-        if (myDropPartner != null && myDropPosition != SelnodexPosition.Unknown) {
+        if (myDropPartner != null && myDropPosition != SpordiaPosition.Unknown) {
           // get the windows new position and size
           double newLeft = 0.0, newTop = 0.0, newWidth = 0.0, newHeight = 0.0;
-          ((ISelnodexContentElement) myDropPartner).GetDropWindowPosition(myDropPosition, ref newLeft, ref newTop, ref newWidth, ref newHeight);
+          ((ISpordiaContentElement) myDropPartner).GetDropWindowPosition(myDropPosition, ref newLeft, ref newTop, ref newWidth, ref newHeight);
           // check if the new size/position is different from the old, if yes resize the window
           if (myDragWin.Width != newWidth   ||
               myDragWin.Height != newHeight ||
@@ -402,10 +402,10 @@ namespace Selnodex {
         // hide the win
         myDragWin.Hide();
         // check if we have a partner
-        if (myDropPartner != null && myDropPosition != SelnodexPosition.Unknown) {
-          ((ISelnodexContentElement) myDropPartner).InsertSelnodexModul(myDragModul, myDropPosition, 0.5);
+        if (myDropPartner != null && myDropPosition != SpordiaPosition.Unknown) {
+          ((ISpordiaContentElement) myDropPartner).InsertSpordiaModul(myDragModul, myDropPosition, 0.5);
         } else {
-          ((ISelnodexContentElement) myDragOriginalPartner).InsertSelnodexModul(myDragModul, myDragOriginalPosition, myDragOriginalDivision);
+          ((ISpordiaContentElement) myDragOriginalPartner).InsertSpordiaModul(myDragModul, myDragOriginalPosition, myDragOriginalDivision);
         }
         // myDropPartner is cleared here, so a drag released without any mouse move falls back to
         // the original partner, position and division.
@@ -452,7 +452,7 @@ namespace Selnodex {
             myConfigManager.LastUpdateCheck = DateTime.Today;
             if (checker.IsThisNewer(mainVersion, subVersion)) {
               // we got a new update ask to update
-              SelnodexLocalizationManager localizationManager = SelnodexLocalizationManager.Instance;
+              SpordiaLocalizationManager localizationManager = SpordiaLocalizationManager.Instance;
               string question = localizationManager.GetLocalizedString("DO_UPDATE_QUESTION");
               // "%" in the localized question becomes "main.sub". Example: 2 and 5 give "2.5".
               question = question.Replace("%", mainVersion.ToString(CultureInfo.InvariantCulture) + "." + subVersion.ToString(CultureInfo.InvariantCulture));
@@ -465,7 +465,7 @@ namespace Selnodex {
               if (msgBox.SimulatedDialogResult == true) {
                 SelnodexModalCover cover = new SelnodexModalCover(this);
                 cover.Show();
-                using (SelnodexAboutBoxDialog about = new SelnodexAboutBoxDialog(false)) {
+                using (SpordiaAboutBoxDialog about = new SpordiaAboutBoxDialog(false)) {
                   about.UpdateFlag = true;
                   about.UpdateMainVersion = mainVersion;
                   about.UpdateSubVersion = subVersion;
@@ -510,11 +510,11 @@ namespace Selnodex {
         closeImage.Height = 24.0;
         myCloseButtonWindow.Content = closeImage;
         // images
-        Uri u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMiniWindowClosePressed.png", UriKind.RelativeOrAbsolute);
+        Uri u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMiniWindowClosePressed.png", UriKind.RelativeOrAbsolute);
         // Pressed is used for both the enabled and the pressed image, and Over is the image shown
         // at first.
         ImageSource closePressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-        u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMiniWindowCloseOver.png", UriKind.RelativeOrAbsolute);
+        u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMiniWindowCloseOver.png", UriKind.RelativeOrAbsolute);
         ImageSource closeOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
         closeImage.Source = closeOverSource;
         // the close handler
@@ -534,7 +534,7 @@ namespace Selnodex {
     /// <param name="sender">The selnodex modul</param>
     /// <param name="e">The event args</param>
     private void SelnodexModulRemoved(object sender, EventArgs e) {
-      SelnodexModul modul = sender as SelnodexModul;
+      SpordiaModul modul = sender as SpordiaModul;
       // Handlers are detached here. Each modul created later in CreatixteZoGrid or
       // OnPluginSwitchClicked is subscribed afresh.
       modul.Removed -= SelnodexModulRemoved;
@@ -552,7 +552,7 @@ namespace Selnodex {
     /// <param name="sender">The selnodex modul</param>
     /// <param name="e">The event args</param>
     private void SelnodexModulMaximized(object sender, EventArgs e) {
-      myMaximizedModul = sender as SelnodexModul;
+      myMaximizedModul = sender as SpordiaModul;
     }
 
     /// <summary>
@@ -571,7 +571,7 @@ namespace Selnodex {
     /// <param name="e">The event args</param>
     private void SelnodexModulCloseDisabled(object sender, EventArgs e) {
       // disable the plugin switch button
-      SelnodexModul modul = sender as SelnodexModul;
+      SpordiaModul modul = sender as SpordiaModul;
       // Only the first element with this id is changed. Ids are plugin names, one element per
       // plugin.
       foreach (BottomPluginElement element in myPluginElements) {
@@ -589,7 +589,7 @@ namespace Selnodex {
     /// <param name="e">The event args</param>
     private void SelnodexModulCloseEnabled(object sender, EventArgs e) {
       // enable the plugin switch button
-      SelnodexModul modul = sender as SelnodexModul;
+      SpordiaModul modul = sender as SpordiaModul;
       foreach (BottomPluginElement element in myPluginElements) {
         if (element.PluginId == modul.Identifier) {
           element.ButtonHandler.Enabled = true;
@@ -633,7 +633,7 @@ namespace Selnodex {
       System.Windows.Controls.Image topLeftImage = new System.Windows.Controls.Image();
       topLeftImage.Width = 6.0;
       topLeftImage.Height = 6.0;
-      Uri u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexTopLeft.png", UriKind.RelativeOrAbsolute);
+      Uri u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexTopLeft.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png1 = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource normalImageSource = png1.Frames[0];
       topLeftImage.Source = normalImageSource;
@@ -648,7 +648,7 @@ namespace Selnodex {
       System.Windows.Controls.Image topMiddleImage = new System.Windows.Controls.Image();
       topMiddleImage.Width = double.NaN;
       topMiddleImage.Height = 6.0;
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexTopMiddle.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexTopMiddle.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png2 = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource topMiddleImageSource = png2.Frames[0];
       topMiddleImage.Source = topMiddleImageSource;
@@ -664,7 +664,7 @@ namespace Selnodex {
       System.Windows.Controls.Image topRightImage = new System.Windows.Controls.Image();
       topRightImage.Width = 6.0;
       topRightImage.Height = 6.0;
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexTopRight.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexTopRight.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png3 = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource topRightImageSource = png3.Frames[0];
       topRightImage.Source = topRightImageSource;
@@ -687,7 +687,7 @@ namespace Selnodex {
       topLeftSideImage.Height = double.NaN;
       topRightSideImage.Width = 6.0;
       topRightSideImage.Height = double.NaN;
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexSideLine.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexSideLine.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png4 = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource sideLinesSource = png4.Frames[0];
       topLeftSideImage.Source = sideLinesSource;
@@ -707,10 +707,10 @@ namespace Selnodex {
       #endregion
       #region init top middle
       // create the top selnodex grid
-      SelnodexGrid topSG = CreatixteZoGrid(myConfigManager.TopXmlGrid);
+      SpordiaGrid topSG = CreatixteZoGrid(myConfigManager.TopXmlGrid);
       Grid.SetRow(topSG, 1);
       Grid.SetColumn(topSG, 1);
-      topSG.Position = SelnodexPosition.Unknown;
+      topSG.Position = SpordiaPosition.Unknown;
       topSG.ParentGrid = null;
       topGrid.Children.Add(topSG);
       this.myTopSelnodexGrid = topSG;
@@ -748,7 +748,7 @@ namespace Selnodex {
     /// <param name="xmlDoc_in">The XML document</param>
     /// <param name="selnodexGrid_in">The selnodex grid</param>
     /// <returns>The XML node of the grid</returns>
-    public XmlNode CreateXmlGrid(XmlDocument xmlDoc_in, SelnodexGrid selnodexGrid_in) {
+    public XmlNode CreateXmlGrid(XmlDocument xmlDoc_in, SpordiaGrid selnodexGrid_in) {
       // Writes the grid tree in the format read by CreatixteZoGrid. Orientation is written with
       // ToString, so Horizontal and Vertical come back unchanged, and Unknown marks a single-modul
       // grid.
@@ -763,9 +763,9 @@ namespace Selnodex {
       XmlChildTag.SetAttributeNode(orientation);
       XmlChildTag.SetAttributeNode(division);
       // create data
-      if (selnodexGrid_in.GetOrientation() == SelnodexOrientation.Unknown) {
+      if (selnodexGrid_in.GetOrientation() == SpordiaOrientation.Unknown) {
         // single frame only
-        string identifier = ((SelnodexModul) selnodexGrid_in.GetElement(SelnodexPosition.Unknown)).Identifier;
+        string identifier = ((SpordiaModul) selnodexGrid_in.GetElement(SpordiaPosition.Unknown)).Identifier;
         XmlElement modulElement = xmlDoc_in.CreateElement("Modul");
         XmlAttribute attrID = xmlDoc_in.CreateAttribute("Id");
         attrID.Value = identifier;
@@ -776,20 +776,20 @@ namespace Selnodex {
         UIElement uiFirst = null, uiSecond = null;
         // Child order matters. Horizontal stores Top then Bottom, and anything else stores Left
         // then Right.
-        if (selnodexGrid_in.GetOrientation() == SelnodexOrientation.Horizontal) {
-          uiFirst  = selnodexGrid_in.GetElement(SelnodexPosition.Top);
-          uiSecond = selnodexGrid_in.GetElement(SelnodexPosition.Bottom);
+        if (selnodexGrid_in.GetOrientation() == SpordiaOrientation.Horizontal) {
+          uiFirst  = selnodexGrid_in.GetElement(SpordiaPosition.Top);
+          uiSecond = selnodexGrid_in.GetElement(SpordiaPosition.Bottom);
         } else { 
-          uiFirst  = selnodexGrid_in.GetElement(SelnodexPosition.Left);
-          uiSecond = selnodexGrid_in.GetElement(SelnodexPosition.Right);
+          uiFirst  = selnodexGrid_in.GetElement(SpordiaPosition.Left);
+          uiSecond = selnodexGrid_in.GetElement(SpordiaPosition.Right);
         }
         XmlNode xmlFrst = null;
         XmlNode xmlSecnd = null;
-        SelnodexGrid tmpGrid = uiFirst as SelnodexGrid;
+        SpordiaGrid tmpGrid = uiFirst as SpordiaGrid;
         if (tmpGrid != null) {
           xmlFrst = CreateXmlGrid(xmlDoc_in, tmpGrid);
         } else {
-          SelnodexModul tmpModul = uiFirst as SelnodexModul;
+          SpordiaModul tmpModul = uiFirst as SpordiaModul;
           if (tmpModul != null) {
             string identifier = tmpModul.Identifier;
             XmlElement modulElement = xmlDoc_in.CreateElement("Modul");
@@ -799,11 +799,11 @@ namespace Selnodex {
             xmlFrst = modulElement;
           }
         }
-        tmpGrid = uiSecond as SelnodexGrid;
+        tmpGrid = uiSecond as SpordiaGrid;
         if (tmpGrid != null) {
           xmlSecnd = CreateXmlGrid(xmlDoc_in, tmpGrid);
         } else {
-          SelnodexModul tmpModul = uiSecond as SelnodexModul;
+          SpordiaModul tmpModul = uiSecond as SpordiaModul;
           if (tmpModul != null) {
             string identifier = tmpModul.Identifier;
             XmlElement modulElement = xmlDoc_in.CreateElement("Modul");
@@ -820,26 +820,26 @@ namespace Selnodex {
     }
 
     /// <summary>
-    /// Creates a SelnodexGrid by XML data
+    /// Creates a SpordiaGrid by XML data
     /// </summary>
     /// <param name="xmlGrid_in">The xml node containing data</param>
     /// <returns>The created selnodex grid</returns>
-    private SelnodexGrid CreatixteZoGrid(XmlNode xmlGrid_in) {
-      SelnodexOrientation orient = SelnodexOrientation.Unknown;
+    private SpordiaGrid CreatixteZoGrid(XmlNode xmlGrid_in) {
+      SpordiaOrientation orient = SpordiaOrientation.Unknown;
       // Layout XML: a Grid element has Orientation and Division attributes and holds either one
       // Modul child or exactly two children, each a Grid or a Modul. Any other orientation text
       // becomes Unknown.
       switch (xmlGrid_in.Attributes["Orientation"].Value) {
         case "Horizontal":
         case "HORIZONTAL":
-          orient = SelnodexOrientation.Horizontal;
+          orient = SpordiaOrientation.Horizontal;
           break;
         case "Vertical":
         case "VERTICAL":
-          orient = SelnodexOrientation.Vertical;
+          orient = SpordiaOrientation.Vertical;
           break;
         default:
-          orient = SelnodexOrientation.Unknown;
+          orient = SpordiaOrientation.Unknown;
           break;
       }
       // XmlConvert reads the number culture-independently, matching the invariant string written
@@ -859,8 +859,8 @@ namespace Selnodex {
         if (!myConfigManager.Plugins.ContainsKey(identifier)) {
           throw new ConfigurationErrorsException("Invalid configuration, plugin not found: " + identifier);
         }
-        ISelnodexPlugin tmpPlugin = myConfigManager.Plugins[identifier];
-        SelnodexModul tmpModul = new SelnodexModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
+        ISpordiaPlugin tmpPlugin = myConfigManager.Plugins[identifier];
+        SpordiaModul tmpModul = new SpordiaModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
         // SetPluginState can switch the button on only if myPluginElements is already filled. That
         // is why Init builds the bottom bar before the top grid.
         SetPluginState(tmpPlugin.PluginName, true);
@@ -869,7 +869,7 @@ namespace Selnodex {
         tmpModul.Restored += SelnodexModulRestored;
         tmpModul.CloseDisabled += SelnodexModulCloseDisabled;
         tmpModul.CloseEnabled += SelnodexModulCloseEnabled;
-        return new SelnodexGrid(tmpModul);
+        return new SpordiaGrid(tmpModul);
       } else if (childNodes.Count == 2) {
         UIElement uiFirst = null, uiSecond = null;
         if (childNodes[0].Name == "Grid") {
@@ -879,8 +879,8 @@ namespace Selnodex {
           if (!myConfigManager.Plugins.ContainsKey(identifier)) {
             throw new ConfigurationErrorsException("Invalid configuration, plugin not found: " + identifier);
           }
-          ISelnodexPlugin tmpPlugin = myConfigManager.Plugins[identifier];
-          SelnodexModul tmpModul = new SelnodexModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
+          ISpordiaPlugin tmpPlugin = myConfigManager.Plugins[identifier];
+          SpordiaModul tmpModul = new SpordiaModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
           SetPluginState(tmpPlugin.PluginName, true);
           tmpModul.Removed += SelnodexModulRemoved;
           tmpModul.Maximized += SelnodexModulMaximized;
@@ -898,8 +898,8 @@ namespace Selnodex {
           if (!myConfigManager.Plugins.ContainsKey(identifier)) {
             throw new ConfigurationErrorsException("Invalid configuration, plugin not found: " + identifier);
           }
-          ISelnodexPlugin tmpPlugin = myConfigManager.Plugins[identifier];
-          SelnodexModul tmpModul = new SelnodexModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
+          ISpordiaPlugin tmpPlugin = myConfigManager.Plugins[identifier];
+          SpordiaModul tmpModul = new SpordiaModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
           SetPluginState(tmpPlugin.PluginName, true);
           tmpModul.Removed += SelnodexModulRemoved;
           tmpModul.Maximized += SelnodexModulMaximized;
@@ -911,7 +911,7 @@ namespace Selnodex {
           throw new ConfigurationErrorsException("Invalid Layout configuration.");
         }
         if (uiFirst != null && uiSecond != null) {
-          return new SelnodexGrid(null, uiFirst, uiSecond, orient, division);
+          return new SpordiaGrid(null, uiFirst, uiSecond, orient, division);
         }
       }
       // Zero children, or more than two, also ends here.
@@ -959,7 +959,7 @@ namespace Selnodex {
     /// <param name="bottomGrid_in">The bottom grid which belongs to our window</param>
     private void InitBottomLeftPart(Grid bottomGrid_in) {
       // localization
-      SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+      SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
       // create this canvas and put it in the bottomGrid
       Canvas leftCanvas = new Canvas();
       Grid.SetColumn(leftCanvas, 0);
@@ -969,7 +969,7 @@ namespace Selnodex {
       System.Windows.Controls.Image leftImage = new System.Windows.Controls.Image();
       leftImage.Width = 128.0;
       leftImage.Height = 40.0;
-      Uri u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomLeft.png", UriKind.RelativeOrAbsolute);
+      Uri u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomLeft.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource imageSource = png.Frames[0];
       leftImage.Source = imageSource;
@@ -1024,11 +1024,11 @@ namespace Selnodex {
       Canvas.SetLeft(infoButtonActive, 49.0);
       leftCanvas.Children.Add(infoButtonActive);
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexInfoEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexInfoEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource infoEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexInfoPressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexInfoPressed.png", UriKind.RelativeOrAbsolute);
       ImageSource infoPressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexInfoOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexInfoOver.png", UriKind.RelativeOrAbsolute);
       ImageSource infoOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       infoButton.Source = infoEnabledSource;
       //--------------
@@ -1048,13 +1048,13 @@ namespace Selnodex {
       Canvas.SetLeft(saveButtonActive, 67.0);
       leftCanvas.Children.Add(saveButtonActive);
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexSaveEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexSaveEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource saveEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexSavePressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexSavePressed.png", UriKind.RelativeOrAbsolute);
       ImageSource savePressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexSaveOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexSaveOver.png", UriKind.RelativeOrAbsolute);
       ImageSource saveOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexSaveDisabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexSaveDisabled.png", UriKind.RelativeOrAbsolute);
       ImageSource saveDisabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       saveButton.Source = saveDisabledSource;
       //------------------
@@ -1074,11 +1074,11 @@ namespace Selnodex {
       Canvas.SetLeft(openButtonActive, 86.0);
       leftCanvas.Children.Add(openButtonActive);
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexOpenEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexOpenEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource openEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexOpenPressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexOpenPressed.png", UriKind.RelativeOrAbsolute);
       ImageSource openPressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexOpenOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexOpenOver.png", UriKind.RelativeOrAbsolute);
       ImageSource openOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       openButton.Source = openEnabledSource;
       //------------------
@@ -1097,13 +1097,13 @@ namespace Selnodex {
       Canvas.SetLeft(leftArrowButtonActive, 114.0);
       leftCanvas.Children.Add(leftArrowButtonActive);
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexLeftArrowEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexLeftArrowEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource leftArrowEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexLeftArrowPressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexLeftArrowPressed.png", UriKind.RelativeOrAbsolute);
       ImageSource leftArrowPressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexLeftArrowOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexLeftArrowOver.png", UriKind.RelativeOrAbsolute);
       ImageSource leftArrowOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexLeftArrowDisabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexLeftArrowDisabled.png", UriKind.RelativeOrAbsolute);
       ImageSource leftArrowDisabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       leftArrowButton.Source = leftArrowDisabledSource;
       //--------------------
@@ -1118,12 +1118,12 @@ namespace Selnodex {
     /// </summary>
     private void UpdateSummaryInfoTexts() {
       double totalDistance = 0.0;
-      ISelnodexDataBaseManager myDBManager = SelnodexDataBaseManager.Instance;
+      ISpordiaDataBaseManager myDBManager = SpordiaDataBaseManager.Instance;
       int totalNumberOfTrainings = myDBManager.Records.Count;
-      foreach (SelnodexRecord rec in myDBManager.Records) {
+      foreach (SpordiaRecord rec in myDBManager.Records) {
         totalDistance += rec.TrainingLength;
       }
-      SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+      SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
       // Picks the plural form by count: 1 uses TRAININGS_1, 2 to 4 use TRAININGS_2_4, and 0 or 5
       // and more use TRAININGS_5_MAX.
       if (totalNumberOfTrainings > 4 || totalNumberOfTrainings < 1) {
@@ -1160,7 +1160,7 @@ namespace Selnodex {
       Grid.SetRow(middleCanvas, 0);
       bottomGrid_in.Children.Add(middleCanvas);
       // create back image
-      Uri u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddle.png", UriKind.RelativeOrAbsolute);
+      Uri u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddle.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource backImage = png.Frames[0];
       middleCanvas.Background = new ImageBrush(backImage);
@@ -1300,23 +1300,23 @@ namespace Selnodex {
       // PLUGIN BUTTON IMAGES AND INIT -------------------
       //-------------
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOffEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOffEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOffOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffOver.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOffOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOffPressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffPressed.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOffPressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOnEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnDisabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnDisabled.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOnDisabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnOver.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOnOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomMiddleSwitchOnPressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnPressed.png", UriKind.RelativeOrAbsolute);
       ImageSource switchOnPressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       // now run trough the plugins
       double pluginCount = 0;
-      foreach (ISelnodexPlugin plugin in myConfigManager.Plugins.Values) {
+      foreach (ISpordiaPlugin plugin in myConfigManager.Plugins.Values) {
         // plugin
         System.Windows.Controls.Image pluginImage = new System.Windows.Controls.Image();
         pluginImage.SnapsToDevicePixels = true;       // this prevents falling in between the pixels once we set Left
@@ -1356,7 +1356,7 @@ namespace Selnodex {
         // ButtonState 1.0 shows the switch-on image set given to the constructor. 2.0 shows the
         // switch-off set assigned through the Source2 properties.
         buttonHandler.ButtonState = 2.0;   // default off as not open yet
-        SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+        SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         buttonHandler.ToolTipString = manager.GetLocalizedString("PLUGIN_TOOL_TIP") + plugin.PluginToolTip;
         BottomPluginElement element = new BottomPluginElement(plugin.PluginName, pluginImage, buttonHandler);
         // make sure the plugin switch to is the first in the list
@@ -1407,7 +1407,7 @@ namespace Selnodex {
       }
       myFileNameTextBlock.Text = displayText;
       // set the tool tip
-      SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+      SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
       ((TextBlock) ((Border) myFileNameToolTip.Content).Child).Inlines.Clear();
       ((TextBlock) ((Border) myFileNameToolTip.Content).Child).Inlines.Add("\n " +
                                                                            manager.GetLocalizedString("FILE") + " " +
@@ -1452,7 +1452,7 @@ namespace Selnodex {
       System.Windows.Controls.Image rightImage = new System.Windows.Controls.Image();
       rightImage.Width = 115.0;
       rightImage.Height = 40.0;
-      Uri u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexBottomRight.png", UriKind.RelativeOrAbsolute);
+      Uri u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomRight.png", UriKind.RelativeOrAbsolute);
       PngBitmapDecoder png = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
       ImageSource backImage = png.Frames[0];
       rightImage.Source = backImage;
@@ -1507,11 +1507,11 @@ namespace Selnodex {
       Canvas.SetLeft(closeButtonActive, 77.0);
       rightCanvas.Children.Add(closeButtonActive);
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexCloseEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexCloseEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource closeEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexClosePressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexClosePressed.png", UriKind.RelativeOrAbsolute);
       ImageSource closePressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexCloseOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexCloseOver.png", UriKind.RelativeOrAbsolute);
       ImageSource closeOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       closeImage.Source = closeEnabledSource;
       //------------
@@ -1527,21 +1527,21 @@ namespace Selnodex {
       Canvas.SetLeft(maximizeButtonActive, 52.0);
       rightCanvas.Children.Add(maximizeButtonActive);
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMaximizeEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMaximizeEnabled.png", UriKind.RelativeOrAbsolute);
       myMaximizeEnabledImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMaximizePressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMaximizePressed.png", UriKind.RelativeOrAbsolute);
       myMaximizePressedImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMaximizeOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMaximizeOver.png", UriKind.RelativeOrAbsolute);
       myMaximizeOverImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       ImageSource monochromeEnabledSource = myMaximizeEnabledImageSource;
       maximizeImage.Source = monochromeEnabledSource;
       //------------
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRestoreEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRestoreEnabled.png", UriKind.RelativeOrAbsolute);
       myRestoreEnabledImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRestorePressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRestorePressed.png", UriKind.RelativeOrAbsolute);
       myRestorePressedImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRestoreOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRestoreOver.png", UriKind.RelativeOrAbsolute);
       myRestoreOverImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       //------------
       myMaximizeHandler = new SelnodexButtonHandler(maximizeImage, myMaximizeEnabledImageSource, myMaximizePressedImageSource,
@@ -1549,11 +1549,11 @@ namespace Selnodex {
       myMaximizeHandler.Clicked += OnMaximizeRestoreClicked;
       //-------------
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMinimizeEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMinimizeEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource minimizeEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMinimizePressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMinimizePressed.png", UriKind.RelativeOrAbsolute);
       ImageSource minimizePressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexMinimizeOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMinimizeOver.png", UriKind.RelativeOrAbsolute);
       ImageSource minimizeOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       monochromeEnabledSource = minimizeEnabledSource;
       minimizeImage.Source = monochromeEnabledSource;
@@ -1572,13 +1572,13 @@ namespace Selnodex {
       myMinimizeHandler.Clicked += OnMinimizeClicked;
       //-------------
       // images
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRightArrowEnabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRightArrowEnabled.png", UriKind.RelativeOrAbsolute);
       ImageSource rightArrowEnabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRightArrowPressed.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRightArrowPressed.png", UriKind.RelativeOrAbsolute);
       ImageSource rightArrowPressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRightArrowOver.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRightArrowOver.png", UriKind.RelativeOrAbsolute);
       ImageSource rightArrowOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      u = new Uri("pack://application:,,,/ixteZo;Component/Resources/SelnodexRightArrowDisabled.png", UriKind.RelativeOrAbsolute);
+      u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRightArrowDisabled.png", UriKind.RelativeOrAbsolute);
       ImageSource rightArrowDisabledSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       rightArrowButton.Source = rightArrowDisabledSource;
       //--------------------
@@ -1715,7 +1715,7 @@ namespace Selnodex {
         Window modalCover = Application.Current.MainWindow;
         SelnodexModalCover cover = new SelnodexModalCover(modalCover);
         cover.Show();
-        SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+        SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = manager.GetLocalizedString("UNSAVED_CONTINUE_QUESTION");
         SelnodexQuestionBox msgBox = new SelnodexQuestionBox(question, false);
         msgBox.Left = this.PointToScreen(Mouse.GetPosition(this)).X - msgBox.Width / 2;
@@ -1782,7 +1782,7 @@ namespace Selnodex {
     private void OnInfoClicked(object sender_in, EventArgs e_in) {
       SelnodexModalCover cover = new SelnodexModalCover(this);
       cover.Show();
-      using (SelnodexAboutBoxDialog about = new SelnodexAboutBoxDialog(mySaveHandler.Enabled)) {
+      using (SpordiaAboutBoxDialog about = new SpordiaAboutBoxDialog(mySaveHandler.Enabled)) {
         // While maximized, Left and Top report the restore bounds. The dialog is therefore centred
         // on 0, 0 plus half the window, not on Left and Top.
         if (WindowState == WindowState.Maximized) {
@@ -1805,7 +1805,7 @@ namespace Selnodex {
     /// <returns>True if the data was saved</returns>
     private bool DoSave(string fileName_in) {
       // get the database manager
-      ISelnodexDataBaseManager myDBManager = SelnodexDataBaseManager.Instance;
+      ISpordiaDataBaseManager myDBManager = SpordiaDataBaseManager.Instance;
       // if the data given is demo data then save as right away
       if (fileName_in.EndsWith("demo_data.ixtezo", StringComparison.InvariantCultureIgnoreCase)) {
         // A name ending in demo_data.ixtezo is never written. The message depends on the trial
@@ -1813,7 +1813,7 @@ namespace Selnodex {
         Window modalCover = Application.Current.MainWindow;
         SelnodexModalCover cover = new SelnodexModalCover(modalCover);
         cover.Show();
-        SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+        SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = "";
         if (myDBManager.Trial) {
           question = manager.GetLocalizedString("DEMO_DATA_NO_SAVE");
@@ -1851,7 +1851,7 @@ namespace Selnodex {
     /// </summary>
     private void DoSaveAs() {
       // get the database manager
-      ISelnodexDataBaseManager myDBManager = SelnodexDataBaseManager.Instance;
+      ISpordiaDataBaseManager myDBManager = SpordiaDataBaseManager.Instance;
       // if the data given is demo data and we have more than 10 trainings then don't save right away
       if (myConfigManager.DBPath.EndsWith("demo_data.ixtezo", StringComparison.InvariantCultureIgnoreCase) &&
           myDBManager.Trial && myDBManager.Records.Count > 10) {
@@ -1860,7 +1860,7 @@ namespace Selnodex {
         Window modalCover = Application.Current.MainWindow;
         SelnodexModalCover cover = new SelnodexModalCover(modalCover);
         cover.Show();
-        SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+        SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = "";
         question = manager.GetLocalizedString("DEMO_DATA_NO_SAVE_TRIAL");
         SelnodexQuestionBox msgBox = new SelnodexQuestionBox(question, true);
@@ -1922,7 +1922,7 @@ namespace Selnodex {
         Window modalCover = Application.Current.MainWindow;
         SelnodexModalCover cover = new SelnodexModalCover(modalCover);
         cover.Show();
-        SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+        SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = manager.GetLocalizedString("UNSAVED_CONTINUE_QUESTION");
         SelnodexQuestionBox msgBox = new SelnodexQuestionBox(question, false);
         msgBox.Left = this.PointToScreen(Mouse.GetPosition(this)).X - msgBox.Width / 2;
@@ -1946,10 +1946,10 @@ namespace Selnodex {
       bool? dialogResult = dialog.ShowDialog(Application.Current.MainWindow);
       if ((bool)dialogResult) {  // show dialog returns 'bool?' and not 'bool' so that they can not show ... ouch!
         string statusStr = default(string);
-        ISelnodexDataBaseManager myDBManager = SelnodexDataBaseManager.Instance;
+        ISpordiaDataBaseManager myDBManager = SpordiaDataBaseManager.Instance;
         // On success a non-empty statusStr is a warning, and the data is loaded anyway. On failure
         // it holds the error.
-        bool loadOk = myDBManager.LoadData(dialog.FileName, true, ref statusStr);
+        bool loadOk = myDBManager.LoadData(dialog.FileName, true, out statusStr);
         if (loadOk) {
           // Freshly loaded data counts as saved.
           mySaveHandler.Enabled = false;
@@ -2028,10 +2028,10 @@ namespace Selnodex {
       // still just ONE of this kind
       if (myPluginElements[index].PluginState == true) {
         // search for a plugin with that name in the top selnodex grid (recursive)
-        SelnodexModul modul = myTopSelnodexGrid.FindSelnodexModulWithIdentifier(myPluginElements[index].PluginId);
+        SpordiaModul modul = myTopSelnodexGrid.FindSpordiaModulWithIdentifier(myPluginElements[index].PluginId);
         // found it -> remove
         if (modul != null) {
-          modul.RemovixteZoModul(false);
+          modul.RemoveSpordiaModul(false);
           modul.FreePluginPanel();
         }
       } else {
@@ -2042,21 +2042,21 @@ namespace Selnodex {
           Refresh(this);
         }
         // if not found create a new modul and add it
-        ISelnodexPlugin tmpPlugin = myConfigManager.Plugins[myPluginElements[index].PluginId];
-        SelnodexModul tmpModul = new SelnodexModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
+        ISpordiaPlugin tmpPlugin = myConfigManager.Plugins[myPluginElements[index].PluginId];
+        SpordiaModul tmpModul = new SpordiaModul(tmpPlugin.PluginName, (Panel) tmpPlugin);
         tmpModul.Removed += SelnodexModulRemoved;
         tmpModul.Maximized += SelnodexModulMaximized;
         tmpModul.Restored += SelnodexModulRestored;
         tmpModul.CloseDisabled += SelnodexModulCloseDisabled;
         tmpModul.CloseEnabled += SelnodexModulCloseEnabled;
         // find out if horizontal or vertical, find out which modul is the largest, search with the largest size
-        SelnodexModul largestModul = myTopSelnodexGrid.FindLargestSelnodexModul();
+        SpordiaModul largestModul = myTopSelnodexGrid.FindLargestSpordiaModul();
         // A taller-than-wide modul is split top/bottom, a wider or square one left/right. The new
         // modul goes into the top or left half.
         if (largestModul.ActualWidth < largestModul.ActualHeight) {
-          largestModul.InsertSelnodexModul(tmpModul, SelnodexPosition.Top, 1.0);
+          largestModul.InsertSpordiaModul(tmpModul, SpordiaPosition.Top, 1.0);
         } else {
-          largestModul.InsertSelnodexModul(tmpModul, SelnodexPosition.Left, 1.0);
+          largestModul.InsertSpordiaModul(tmpModul, SpordiaPosition.Left, 1.0);
         }
         // save the plugin state
         myPluginElements[index].PluginState = true;
@@ -2069,11 +2069,11 @@ namespace Selnodex {
     /// </summary>
     /// <param name="sender">The database manager</param>
     /// <param name="e_in">The datachanged event args</param>
-    private void OnDataChanged(object sender, SelnodexDataChangedEventArgs e_in) {
+    private void OnDataChanged(object sender, SpordiaDataChangedEventArgs e_in) {
       mySaveHandler.Enabled = true;
       // these affect the trainings number and lenght
-      if (e_in.DataEntry == SelnodexDataEntryEnum.CalcTrainingStartTime ||
-          e_in.DataEntry == SelnodexDataEntryEnum.TrainingLength) {
+      if (e_in.DataEntry == SpordiaDataEntryEnum.CalcTrainingStartTime ||
+          e_in.DataEntry == SpordiaDataEntryEnum.TrainingLength) {
         // Only start time and length change the count or the total distance. Other edits just mark
         // the data unsaved.
         UpdateSummaryInfoTexts();
@@ -2085,7 +2085,7 @@ namespace Selnodex {
     /// </summary>
     /// <param name="sender">The database manager</param>
     /// <param name="e_in">The datachanged event args</param>
-    private void OnFilterChanged(object sender, SelnodexDataChangedEventArgs e_in) {
+    private void OnFilterChanged(object sender, SpordiaDataChangedEventArgs e_in) {
       mySaveHandler.Enabled = true;
     }
 
@@ -2213,7 +2213,7 @@ namespace Selnodex {
 
     private void OnLanguageChanged(object sender, EventArgs e) {
       // localization
-      SelnodexLocalizationManager manager = SelnodexLocalizationManager.Instance;
+      SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
       myInfoHandler.ToolTipString = manager.GetLocalizedString("INFO_TOOL_TIP");
       mySaveHandler.ToolTipString = manager.GetLocalizedString("SAVE_TOOL_TIP");
       myOpenHandler.ToolTipString = manager.GetLocalizedString("OPEN_TOOL_TIP");
@@ -2224,7 +2224,7 @@ namespace Selnodex {
                                                                            " \n " +
                                                                            manager.GetLocalizedString("SAVE_AS_TOOL_TIP")
                                                                            + " \n");
-      foreach (ISelnodexPlugin plugin in myConfigManager.Plugins.Values) {
+      foreach (ISpordiaPlugin plugin in myConfigManager.Plugins.Values) {
         foreach (BottomPluginElement element in myPluginElements) {
           if (plugin.PluginName == element.PluginId) {
             element.ButtonHandler.ToolTipString = manager.GetLocalizedString("PLUGIN_TOOL_TIP") +

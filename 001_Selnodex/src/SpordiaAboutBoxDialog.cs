@@ -23,13 +23,13 @@ namespace Selnodex
 	/// </summary>
 	public sealed class SpordiaAboutBoxDialog : Window, IDisposable
 	{
-		private ISpordiaButtonHandler myCloseHandler;
-		private ISpordiaButtonHandler myUsaHandler;
-		private ISpordiaButtonHandler myUkHandler;
-		private ISpordiaButtonHandler mySkHandler;
-		private ISpordiaButtonHandler myCopyHandler;
-		private ISpordiaButtonHandler myKeyHandler;
-		private ISpordiaButtonHandler myVersionHandler;
+		private ISelnodexButtonHandler myCloseHandler;
+		private ISelnodexButtonHandler myUsaHandler;
+		private ISelnodexButtonHandler myUkHandler;
+		private ISelnodexButtonHandler mySkHandler;
+		private ISelnodexButtonHandler myCopyHandler;
+		private ISelnodexButtonHandler myKeyHandler;
+		private ISelnodexButtonHandler myVersionHandler;
 		private Path myDragPath = new Path();
 		private Image myLockImage;
 		private ImageSource myLockOpenedSource;
@@ -58,7 +58,7 @@ namespace Selnodex
 
 		private Canvas myDownloadCanvas;
 		private ImageBrush myDownloadBackgroundBrush;
-		private ISpordiaButtonHandler myCloseDownloadHandler;
+		private ISelnodexButtonHandler myCloseDownloadHandler;
 		private TextBlock myDownloadTextBlockTop;
 		private TextBlock myDownloadTextBlock1;
 		private TextBlock myDownloadTextBlock2;
@@ -211,7 +211,7 @@ namespace Selnodex
 			Canvas.SetTop(closeDownloadButtonImage, 323);
 			myDownloadCanvas.Children.Add(closeDownloadButtonImage);
 
-			myCloseDownloadHandler = new SpordiaButtonHandler(closeDownloadImage,
+			myCloseDownloadHandler = new SelnodexButtonHandler(closeDownloadImage,
 															  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCloseEnabled.png")),
 															  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxClosePressed.png")),
 															  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCloseOver.png")),
@@ -319,7 +319,7 @@ namespace Selnodex
 			Canvas.SetTop(closeButtonImage, 323);
 			myMainCanvas.Children.Add(closeButtonImage);
 
-			myCloseHandler = new SpordiaButtonHandler(closeImage,
+			myCloseHandler = new SelnodexButtonHandler(closeImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCloseEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxClosePressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCloseOver.png")),
@@ -345,7 +345,7 @@ namespace Selnodex
 			Canvas.SetTop(usaButtonImage, 142);
 			myMainCanvas.Children.Add(usaButtonImage);
 
-			myUsaHandler = new SpordiaButtonHandler(usaImage,
+			myUsaHandler = new SelnodexButtonHandler(usaImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxUsaEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxUsaPressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxUsaOver.png")),
@@ -370,7 +370,7 @@ namespace Selnodex
 			Canvas.SetTop(ukButtonImage, 142);
 			myMainCanvas.Children.Add(ukButtonImage);
 
-			myUkHandler = new SpordiaButtonHandler(ukImage,
+			myUkHandler = new SelnodexButtonHandler(ukImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxUkEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxUkPressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxUkOver.png")),
@@ -395,7 +395,7 @@ namespace Selnodex
 			Canvas.SetTop(skButtonImage, 142);
 			myMainCanvas.Children.Add(skButtonImage);
 
-			mySkHandler = new SpordiaButtonHandler(skImage,
+			mySkHandler = new SelnodexButtonHandler(skImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxSkEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxSkPressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxSkOver.png")),
@@ -437,7 +437,7 @@ namespace Selnodex
 			Canvas.SetTop(versionButtonImage, 105);
 			myMainCanvas.Children.Add(versionButtonImage);
 
-			myVersionHandler = new SpordiaButtonHandler(versionFlatImage,
+			myVersionHandler = new SelnodexButtonHandler(versionFlatImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxVersionEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxVersionPressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxVersionOver.png")),
@@ -463,7 +463,7 @@ namespace Selnodex
 			Canvas.SetTop(copyButtonImage, 214);
 			myMainCanvas.Children.Add(copyButtonImage);
 
-			myCopyHandler = new SpordiaButtonHandler(copyImage,
+			myCopyHandler = new SelnodexButtonHandler(copyImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCopyEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCopyPressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxCopyOver.png")),
@@ -489,7 +489,7 @@ namespace Selnodex
 			Canvas.SetTop(keyButtonImage, 258);
 			myMainCanvas.Children.Add(keyButtonImage);
 
-			myKeyHandler = new SpordiaButtonHandler(keyImage,
+			myKeyHandler = new SelnodexButtonHandler(keyImage,
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxKeyEnabled.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxKeyPressed.png")),
 																PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaAboutBoxKeyOver.png")),
@@ -600,7 +600,7 @@ namespace Selnodex
 
 			if (BraraVior.GetLatestVersion(out mainVersion, out subVersion) == false)
 			{
-				SpordiaQuestionBox noLatestVersionInfo = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("FIND_VERSION_FAILED"), true);
+				SelnodexQuestionBox noLatestVersionInfo = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("FIND_VERSION_FAILED"), true);
 				// Each message box is centred on the button that raised it: window Left, plus the
 				// button's canvas X, plus half its width, minus half the box width. For example,
 				// with a 200-wide box over the version button at 397 with width 62: Left + 397 +
@@ -613,7 +613,7 @@ namespace Selnodex
 			}
 			if (myUpdater.IsThisNewer(mainVersion, subVersion) == false)
 			{
-				SpordiaQuestionBox noNewVersionInfo = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("NO_NEW_VERSION"), true);
+				SelnodexQuestionBox noNewVersionInfo = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("NO_NEW_VERSION"), true);
 				noNewVersionInfo.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (noNewVersionInfo.Width / 2);
 				noNewVersionInfo.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (noNewVersionInfo.Height / 2);
 				noNewVersionInfo.Owner = this;
@@ -624,7 +624,7 @@ namespace Selnodex
 			// Application.Shutdown. The flag is taken once at construction and never refreshed.
 			if (mySaveNeeded == true)
 			{
-				SpordiaQuestionBox versionSaveInfo = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("NEW_VERSION_UNSAVED"), true);
+				SelnodexQuestionBox versionSaveInfo = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("NEW_VERSION_UNSAVED"), true);
 				versionSaveInfo.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (versionSaveInfo.Width / 2);
 				versionSaveInfo.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (versionSaveInfo.Height / 2);
 				versionSaveInfo.Owner = this;
@@ -635,7 +635,7 @@ namespace Selnodex
 			// Every "%" in the localized text becomes "main.sub". For example, 3 and 7 give "3.7".
 			// The numbers are formatted with the invariant culture.
 			questionString = questionString.Replace("%", mainVersion.ToString(CultureInfo.InvariantCulture) + "." + subVersion.ToString(CultureInfo.InvariantCulture));
-			SpordiaQuestionBox doUpdateQuestionBox = new SpordiaQuestionBox(questionString, false);
+			SelnodexQuestionBox doUpdateQuestionBox = new SelnodexQuestionBox(questionString, false);
 			doUpdateQuestionBox.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (doUpdateQuestionBox.Width / 2);
 			doUpdateQuestionBox.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (doUpdateQuestionBox.Height / 2);
 			doUpdateQuestionBox.Owner = this;
@@ -661,7 +661,7 @@ namespace Selnodex
 			if (myUpdater.StartAsynchronousDownload() == false)
 			{
 				myUpdater.DownloadFinished -= myUpdater_DownloadFinished;
-				SpordiaQuestionBox errorQuestionBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("DOWLOAD_UPDATE_ERROR"), true);
+				SelnodexQuestionBox errorQuestionBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("DOWLOAD_UPDATE_ERROR"), true);
 				errorQuestionBox.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (errorQuestionBox.Width / 2);
 				errorQuestionBox.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (errorQuestionBox.Height / 2);
 				errorQuestionBox.Owner = this;
@@ -692,7 +692,7 @@ namespace Selnodex
 			myUpdater.DownloadFinished -= myUpdater_DownloadFinished;
 			if (myUpdater.Error == true)
 			{
-				SpordiaQuestionBox errorQuestionBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("DOWLOAD_UPDATE_ERROR"), true);
+				SelnodexQuestionBox errorQuestionBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("DOWLOAD_UPDATE_ERROR"), true);
 				errorQuestionBox.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (errorQuestionBox.Width / 2);
 				errorQuestionBox.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (errorQuestionBox.Height / 2);
 				errorQuestionBox.Owner = this;
@@ -742,7 +742,7 @@ namespace Selnodex
 
 			if (startProcessError == true)
 			{
-				SpordiaQuestionBox errorQuestionBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("COPY_UPDATE_ERROR"), true);
+				SelnodexQuestionBox errorQuestionBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("COPY_UPDATE_ERROR"), true);
 				errorQuestionBox.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (errorQuestionBox.Width / 2);
 				errorQuestionBox.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (errorQuestionBox.Height / 2);
 				errorQuestionBox.Owner = this;
@@ -791,7 +791,7 @@ namespace Selnodex
 					myDownloadOkImage2.Source = myDownloadOkImageSource;
 					myDownloadOkImage3.Source = myDownloadOkImageSource;
 
-					SpordiaQuestionBox restartNeededBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("RESTART_NEEDED"), true);
+					SelnodexQuestionBox restartNeededBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("RESTART_NEEDED"), true);
 					restartNeededBox.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (restartNeededBox.Width / 2);
 					restartNeededBox.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (restartNeededBox.Height / 2);
 					restartNeededBox.Owner = this;
@@ -842,7 +842,7 @@ namespace Selnodex
 			myPipeServer.Dispose();
 			myPipeServer = null;
 
-			SpordiaQuestionBox errorQuestionBox2 = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("COPY_UPDATE_ERROR"), true);
+			SelnodexQuestionBox errorQuestionBox2 = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("COPY_UPDATE_ERROR"), true);
 			errorQuestionBox2.Left = Left + Canvas.GetLeft(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualWidth / 2) - (errorQuestionBox2.Width / 2);
 			errorQuestionBox2.Top = Top + Canvas.GetTop(myVersionHandler.ButtonImage) + (myVersionHandler.ButtonImage.ActualHeight / 2) - (errorQuestionBox2.Height / 2);
 			errorQuestionBox2.Owner = this;
@@ -889,7 +889,7 @@ namespace Selnodex
 				// When already in full mode, edits in the key box are thrown away and the stored
 				// key is shown again.
 				myKeyTextBox.Text = myDBManager.ActivationKey;
-				SpordiaQuestionBox fullQuestionBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("ALREADY_FULL"), true);
+				SelnodexQuestionBox fullQuestionBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("ALREADY_FULL"), true);
 				fullQuestionBox.Left = Left + Canvas.GetLeft(myKeyHandler.ButtonImage) + (myKeyHandler.ButtonImage.ActualWidth / 2) - (fullQuestionBox.Width / 2);
 				fullQuestionBox.Top = Top + Canvas.GetTop(myKeyHandler.ButtonImage) + (myKeyHandler.ButtonImage.ActualHeight / 2) - (fullQuestionBox.Height / 2);
 				fullQuestionBox.Owner = this;
@@ -912,7 +912,7 @@ namespace Selnodex
 					myInfoTextBlock1.FontSize = 12;
 					myInfoTextBlock1.Text = myLocalizationManager.GetLocalizedString("ABOUT_BOX_INFO1_TRIAL");
 					myInfoTextBlock2.Text = myLocalizationManager.GetLocalizedString("ABOUT_BOX_INFO2_TRIAL");
-					SpordiaQuestionBox invalidQuestionBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("INVALID_KEY"), true);
+					SelnodexQuestionBox invalidQuestionBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("INVALID_KEY"), true);
 					invalidQuestionBox.Left = Left + Canvas.GetLeft(myKeyHandler.ButtonImage) + (myKeyHandler.ButtonImage.ActualWidth / 2) - (invalidQuestionBox.Width / 2);
 					invalidQuestionBox.Top = Top + Canvas.GetTop(myKeyHandler.ButtonImage) + (myKeyHandler.ButtonImage.ActualHeight / 2) - (invalidQuestionBox.Height / 2);
 					invalidQuestionBox.Owner = this;
@@ -924,7 +924,7 @@ namespace Selnodex
 					myInfoTextBlock1.FontSize = 24;
 					myInfoTextBlock1.Text = myLocalizationManager.GetLocalizedString("ABOUT_BOX_INFO1_FULL");
 					myInfoTextBlock2.Text = myLocalizationManager.GetLocalizedString("ABOUT_BOX_INFO2_FULL");
-					SpordiaQuestionBox validQuestionBox = new SpordiaQuestionBox(myLocalizationManager.GetLocalizedString("VALID_KEY"), true);
+					SelnodexQuestionBox validQuestionBox = new SelnodexQuestionBox(myLocalizationManager.GetLocalizedString("VALID_KEY"), true);
 					validQuestionBox.Left = Left + Canvas.GetLeft(myKeyHandler.ButtonImage) + (myKeyHandler.ButtonImage.ActualWidth / 2) - (validQuestionBox.Width / 2);
 					validQuestionBox.Top = Top + Canvas.GetTop(myKeyHandler.ButtonImage) + (myKeyHandler.ButtonImage.ActualHeight / 2) - (validQuestionBox.Height / 2);
 					validQuestionBox.Owner = this;
@@ -933,7 +933,7 @@ namespace Selnodex
 			}
 		}
 
-		private void OnFlagClicked(object sender_in, SpordiaButtonEventArgs e_in)
+		private void OnFlagClicked(object sender_in, SelnodexButtonEventArgs e_in)
 		{
 			// Only the index is stored here. The flag, texts and tool tips are refreshed by
 			// OnLanguageChanged.

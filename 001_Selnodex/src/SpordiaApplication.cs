@@ -4,18 +4,16 @@ using System.Windows.Threading;
 using System.IO;
 
 using SpordiaConfiguration;
-using SpordiaLocalizationDataCache;
 using FenviNix;
 using SpordiaDBManager;
 using SpordiaPlugin;
-using SpordiaDataStructures;
 
 namespace Selnodex
 {
     public class SpordiaApplication :
         System.Windows.Application
     {
-        private SpordiaMainWindow mySpordiaMainWindow;
+        private SelnodexMainWindow mySpordiaMainWindow;
         private Boolean myStartupError;
         private SpordiaConfigurationManager mySpordiaConfigurationManager;
         private SpordiaDataBaseManager mySpordiaDataBaseManager;
@@ -60,7 +58,7 @@ namespace Selnodex
             myApp.Run();
         }
 
-        public SpordiaMainWindow SpordiaMainWindow
+        public SelnodexMainWindow SpordiaMainWindow
         {
             get { return mySpordiaMainWindow; }
         }
@@ -77,7 +75,7 @@ namespace Selnodex
                 // Spordia nema vytvorene Main okno, spordia neni inicializovana
                 // spordia nema udalosti z configu
                 // zatial iba vypiseme message a je to
-                SpordiaQuestionBox myErrorBox = new SpordiaQuestionBox(mySpordiaConfigurationManager.ErrorDescription, true);
+                SelnodexQuestionBox myErrorBox = new SelnodexQuestionBox(mySpordiaConfigurationManager.ErrorDescription, true);
                 // No main window exists yet, so the box is centred on the primary screen.
                 myErrorBox.Left = SystemParameters.PrimaryScreenWidth / 2 - myErrorBox.Width / 2;
                 myErrorBox.Top = SystemParameters.PrimaryScreenHeight / 2 - myErrorBox.Height / 2;
@@ -115,7 +113,7 @@ namespace Selnodex
                     string myExecutableDirectory = System.Reflection.Assembly.GetExecutingAssembly().Location;
                     // The demo file is looked up next to the executable, not in the working
                     // directory. Its path is stored in the configuration only if it loads.
-                    myExecutableDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(myExecutableDirectory), "demo_data.espordia");
+                    myExecutableDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(myExecutableDirectory), "demo_data.ixtezo");
 
                     // ak ho nenajde, vytvori predvoleny prazdny subor
                     // ak found, tak naparsuje DB
@@ -143,7 +141,7 @@ namespace Selnodex
                     // Spordia nema vytvorene Main okno, spordia je inicializovana
                     // spordia moze mat eventy z configu
 
-                    SpordiaQuestionBox myErrorBox = new SpordiaQuestionBox(mySpordiaConfigurationManager.ErrorDescription, true);
+                    SelnodexQuestionBox myErrorBox = new SelnodexQuestionBox(mySpordiaConfigurationManager.ErrorDescription, true);
                     myErrorBox.Left = SystemParameters.PrimaryScreenWidth / 2 - myErrorBox.Width / 2;
                     myErrorBox.Top = SystemParameters.PrimaryScreenHeight / 2 - myErrorBox.Height / 2;
                     myErrorBox.ShowDialog();
@@ -166,14 +164,14 @@ namespace Selnodex
                         // Add reference
                         mySpordiaConfigurationManager.Plugins.Add(myMainPlugin.PluginName, myMainPlugin);
 
-                        mySpordiaMainWindow = new SpordiaMainWindow();
+                        mySpordiaMainWindow = new SelnodexMainWindow();
                         mySpordiaMainWindow.Init();
                     }
                     catch (System.Configuration.ConfigurationErrorsException excp_in)
                     {
                         myErrorOccuredFlag = true;
                         
-                        SpordiaQuestionBox myErrorBox = new SpordiaQuestionBox(excp_in.Message, true);
+                        SelnodexQuestionBox myErrorBox = new SelnodexQuestionBox(excp_in.Message, true);
                         myErrorBox.Left = SystemParameters.PrimaryScreenWidth / 2 - myErrorBox.Width / 2;
                         myErrorBox.Top = SystemParameters.PrimaryScreenHeight / 2 - myErrorBox.Height / 2;
                         myErrorBox.ShowDialog();
@@ -185,7 +183,7 @@ namespace Selnodex
                         myErrorOccuredFlag = true;
 
                         // takto na urovni inicializacie by som mohol apku rovno zabit (internal error)
-                        SpordiaQuestionBox myErrorBox = new SpordiaQuestionBox("Severe error occured during initialization of main plugin.", true);
+                        SelnodexQuestionBox myErrorBox = new SelnodexQuestionBox("Severe error occured during initialization of main plugin.", true);
                         myErrorBox.Left = SystemParameters.PrimaryScreenWidth / 2 - myErrorBox.Width / 2;
                         myErrorBox.Top = SystemParameters.PrimaryScreenHeight / 2 - myErrorBox.Height / 2;
                         myErrorBox.ShowDialog();
@@ -212,10 +210,10 @@ namespace Selnodex
 
                             // The cover lies over the main window and owns the dialog, so the main
                             // window cannot be used until the message is closed.
-                            SpordiaModalCover myModalCover = new SpordiaModalCover(mySpordiaMainWindow);
+                            SelnodexModalCover myModalCover = new SelnodexModalCover(mySpordiaMainWindow);
                             myModalCover.Show();
 
-                            SpordiaQuestionBox myErrorBox = new SpordiaQuestionBox(mySpordiaLocalizacionManager.GetLocalizedString("INVALID_KEY"), true);
+                            SelnodexQuestionBox myErrorBox = new SelnodexQuestionBox(mySpordiaLocalizacionManager.GetLocalizedString("INVALID_KEY"), true);
                             // The window has already been shown, so ActualWidth and ActualHeight
                             // hold its laid-out size for centring.
                             myErrorBox.Left = mySpordiaMainWindow.Left + mySpordiaMainWindow.ActualWidth / 2 - myErrorBox.Width / 2;
@@ -229,10 +227,10 @@ namespace Selnodex
                         // ak nam to hlasil backend
                         if ((myMessageOutFlag) || (!myMessageOutFlag && myMessageOut.Length > 0))
                         {
-                            SpordiaModalCover myModalCover = new SpordiaModalCover(mySpordiaMainWindow);
+                            SelnodexModalCover myModalCover = new SelnodexModalCover(mySpordiaMainWindow);
                             myModalCover.Show();
 
-                            SpordiaQuestionBox myErrorBox = new SpordiaQuestionBox(myMessageOut, true);
+                            SelnodexQuestionBox myErrorBox = new SelnodexQuestionBox(myMessageOut, true);
                             myErrorBox.Left = mySpordiaMainWindow.Left + mySpordiaMainWindow.ActualWidth / 2 - myErrorBox.Width / 2;
                             myErrorBox.Top = mySpordiaMainWindow.Top + mySpordiaMainWindow.ActualHeight / 2 - myErrorBox.Height / 2;
                             myErrorBox.Owner = myModalCover;
@@ -274,7 +272,7 @@ namespace Selnodex
                     mySpordiaConfigurationManager.PrepareSaveLayout();
 
                     // save the window position
-                    mySpordiaConfigurationManager.TopXmlGrid = mySpordiaMainWindow.CreateXmlGrid(mySpordiaConfigurationManager.ConfigXml, mySpordiaMainWindow.TopSpordiaGrid);
+                    mySpordiaConfigurationManager.TopXmlGrid = mySpordiaMainWindow.CreateXmlGrid(mySpordiaConfigurationManager.ConfigXml, mySpordiaMainWindow.TopSelnodexGrid);
                     mySpordiaConfigurationManager.WindowPositionLeft = mySpordiaMainWindow.Left;
                     mySpordiaConfigurationManager.WindowPositionTop = mySpordiaMainWindow.Top;
                     mySpordiaConfigurationManager.WindowPositionWidth = mySpordiaMainWindow.Width;

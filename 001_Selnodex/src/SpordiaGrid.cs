@@ -599,8 +599,8 @@ namespace Selnodex
 				if (spordiaGridPartner != null && ParentGrid == null)
 				{
 					SpordiaApplication application = ((SpordiaApplication)Application.Current);
-					SpordiaMainWindow window = application.SpordiaMainWindow;
-					window.TopSpordiaGrid = spordiaGridPartner;
+					SelnodexMainWindow window = application.SpordiaMainWindow;
+					window.TopSelnodexGrid = spordiaGridPartner;
 				}
 			}
 		}
@@ -849,8 +849,8 @@ namespace Selnodex
 				if (parentGrid == null)
 				{
 					SpordiaApplication application = ((SpordiaApplication) Application.Current);
-					SpordiaMainWindow window = application.SpordiaMainWindow;
-					window.TopSpordiaGrid = spordiaGrid;
+					SelnodexMainWindow window = application.SpordiaMainWindow;
+					window.TopSelnodexGrid = spordiaGrid;
 				}
 			}
 		}

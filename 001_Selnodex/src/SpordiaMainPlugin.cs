@@ -91,22 +91,22 @@ namespace Selnodex
         private ImageSource myRoadCyclingFilteredImageSource;
         private ImageSource myMountainBikeFilteredImageSource;
         private ImageSource myRunningFilteredImageSource;
-        private FenviNix.SpordiaButtonHandler myDateHandler;
-        private FenviNix.SpordiaButtonHandler myNameHandler;
-        private FenviNix.SpordiaButtonHandler myDistanceHandler;
-        private FenviNix.SpordiaButtonHandler myTimeHandler;
-        private FenviNix.SpordiaButtonHandler mySpeedHandler;
+        private FenviNix.SelnodexButtonHandler myDateHandler;
+        private FenviNix.SelnodexButtonHandler myNameHandler;
+        private FenviNix.SelnodexButtonHandler myDistanceHandler;
+        private FenviNix.SelnodexButtonHandler myTimeHandler;
+        private FenviNix.SelnodexButtonHandler mySpeedHandler;
         // some members related to bottom grid part
         private SpordiaDBManager.ISpordiaDataBaseManager myDBManager;
         private SpordiaConfiguration.ISpordiaConfigurationManager myConfigManager;
-        private FenviNix.SpordiaButtonHandler myAddHandler;
-        private FenviNix.SpordiaButtonHandler myDeleteHandler;
-        private FenviNix.SpordiaButtonHandler myConfigHandler;
-        private FenviNix.SpordiaButtonHandler myBroomSelectionHandler;
-        private FenviNix.SpordiaButtonHandler myBroomFilterHandler;
-        private FenviNix.SpordiaButtonHandler myPlusFilterHandler;
-        private FenviNix.SpordiaButtonHandler myMinusFilterHandler;
-        private FenviNix.SpordiaButtonHandler myEyeFilterHandler;
+        private FenviNix.SelnodexButtonHandler myAddHandler;
+        private FenviNix.SelnodexButtonHandler myDeleteHandler;
+        private FenviNix.SelnodexButtonHandler myConfigHandler;
+        private FenviNix.SelnodexButtonHandler myBroomSelectionHandler;
+        private FenviNix.SelnodexButtonHandler myBroomFilterHandler;
+        private FenviNix.SelnodexButtonHandler myPlusFilterHandler;
+        private FenviNix.SelnodexButtonHandler myMinusFilterHandler;
+        private FenviNix.SelnodexButtonHandler myEyeFilterHandler;
         private Grid myBottomGrid;
         private SpordiaMainPluginEditPart myEditPart;
         private int myLanguage;
@@ -765,7 +765,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 33);
             Canvas.SetLeft(Area, 10);
             LeftCanvas.Children.Add(Area);
-            myAddHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myAddHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulAddEnabled.png")),
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulAddPressed.png")),
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulAddOver.png")),
@@ -788,7 +788,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 28);
             Canvas.SetLeft(Area, 55);
             LeftCanvas.Children.Add(Area);
-            myDeleteHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myDeleteHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulDeleteEnabled.png")),
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulDeletePressed.png")),
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulDeleteOver.png")),
@@ -812,7 +812,7 @@ namespace Selnodex
             Canvas.SetLeft(Area, 55);
             LeftCanvas.Children.Add(Area);
             // No disabled image: this button is never disabled.
-            myConfigHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myConfigHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulConfigEnabled.png")),
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulConfigPressed.png")),
                                                  PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulConfigOver.png")),
@@ -866,7 +866,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 22);
             Canvas.SetLeft(Area, 8);
             TopMidCanvas.Children.Add(Area);
-            myBroomSelectionHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myBroomSelectionHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulBroomEnabled.png")),
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulBroomPressed.png")),
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulBroomOver.png")),
@@ -914,7 +914,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 22);
             Canvas.SetLeft(Area, 8);
             BottomMidCanvas.Children.Add(Area);
-            myBroomFilterHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myBroomFilterHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulBroomEnabled.png")),
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulBroomPressed.png")),
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulBroomOver.png")),
@@ -937,7 +937,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 26);
             Canvas.SetLeft(Area, 35.0);
             BottomMidCanvas.Children.Add(Area);
-            myPlusFilterHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myPlusFilterHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulPlusEnabled.png")),
                                                          PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulPlusPressed.png")),
                                                          null,
@@ -961,7 +961,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 26);
             Canvas.SetLeft(Area, 55.0);
             BottomMidCanvas.Children.Add(Area);
-            myMinusFilterHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myMinusFilterHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                           PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulMinusEnabled.png")),
                                                           PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulMinusPressed.png")),
                                                           null,
@@ -985,7 +985,7 @@ namespace Selnodex
             Canvas.SetTop(Area, 26);
             Canvas.SetLeft(Area, 78.0);
             BottomMidCanvas.Children.Add(Area);
-            myEyeFilterHandler = new FenviNix.SpordiaButtonHandler(Icon,
+            myEyeFilterHandler = new FenviNix.SelnodexButtonHandler(Icon,
                                                           PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulEyeOpenEnabled.png")),
                                                           PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulEyeOpenPressed.png")),
                                                           null,
@@ -1040,7 +1040,7 @@ namespace Selnodex
         private void OnConfigClicked(Object sender, EventArgs e)
         {
             Window mainWindow = Application.Current.MainWindow;
-            FenviNix.SpordiaModalCover ModalCover = new FenviNix.SpordiaModalCover(mainWindow);
+            FenviNix.SelnodexModalCover ModalCover = new FenviNix.SelnodexModalCover(mainWindow);
             ModalCover.Show();
             // The dialog edits a deep copy of the lists, so cancelling leaves the live
             // configuration untouched.
@@ -1050,7 +1050,7 @@ namespace Selnodex
                 List<string> NewList = new List<string>(Iterator.Value);
                 EditPartConfig.Add(Iterator.Key, NewList);
             }
-            SpordiaConfigDialog ConfigDialog = new SpordiaConfigDialog(EditPartConfig);
+            SelnodexConfigDialog ConfigDialog = new SelnodexConfigDialog(EditPartConfig);
             // Left and Top of a maximized window hold its restored position, so the dialog is
             // centred from the screen origin instead.
             if (mainWindow.WindowState == WindowState.Maximized)
@@ -1088,7 +1088,7 @@ namespace Selnodex
             // neither, nothing happens.
             if (myNumberOfSelectedRecords == 0 && myFocusRecord == -1) return;
             Window mainWindow = Application.Current.MainWindow;
-            FenviNix.SpordiaModalCover ModalCover = new FenviNix.SpordiaModalCover(mainWindow);
+            FenviNix.SelnodexModalCover ModalCover = new FenviNix.SelnodexModalCover(mainWindow);
             ModalCover.Show();
             string QuestionString;
             SpordiaLocalizationManager LocalizationManager = SpordiaLocalizationManager.Instance;
@@ -1102,7 +1102,7 @@ namespace Selnodex
                 // "%" in the localized text is replaced by the number of selected records.
                 QuestionString = QuestionString.Replace("%", myNumberOfSelectedRecords.ToString(CultureInfo.InvariantCulture));
             }
-            FenviNix.SpordiaQuestionBox QuestionBox = new FenviNix.SpordiaQuestionBox(QuestionString, false);
+            FenviNix.SelnodexQuestionBox QuestionBox = new FenviNix.SelnodexQuestionBox(QuestionString, false);
             // The question box is centred on the mouse pointer.
             QuestionBox.Left = PointToScreen(Mouse.GetPosition(this)).X - QuestionBox.Width / 2.0;
             QuestionBox.Top = PointToScreen(Mouse.GetPosition(this)).Y - QuestionBox.Height / 2.0;
@@ -1125,10 +1125,10 @@ namespace Selnodex
                 if (myDBManager.Records.Count > 9)
                 {
                     Window mainWindow = Application.Current.MainWindow;
-                    FenviNix.SpordiaModalCover ModalCover = new FenviNix.SpordiaModalCover(mainWindow);
+                    FenviNix.SelnodexModalCover ModalCover = new FenviNix.SelnodexModalCover(mainWindow);
                     ModalCover.Show();
                     SpordiaLocalizationManager LocalizationManager = SpordiaLocalizationManager.Instance;
-                    FenviNix.SpordiaQuestionBox ErrorBox = new FenviNix.SpordiaQuestionBox(
+                    FenviNix.SelnodexQuestionBox ErrorBox = new FenviNix.SelnodexQuestionBox(
                                                                 LocalizationManager.GetLocalizedString("TRIAL_LIMIT"), true);
                     ErrorBox.Left = PointToScreen(Mouse.GetPosition(this)).X - ErrorBox.Width / 2.0;
                     ErrorBox.Top = PointToScreen(Mouse.GetPosition(this)).Y - ErrorBox.Height / 2.0;
@@ -1148,7 +1148,7 @@ namespace Selnodex
             SpordiaDBManager.SpordiaRecord NewRecord = new SpordiaDBManager.SpordiaRecord();
             NewRecord.TrainingDate = System.DateTime.Today;
             myEditPart.SameDayCheck(NewRecord);
-            FenviNix.SpordiaSportType NewRecordSportType = FenviNix.SpordiaSportType.RoadCycling;
+            FenviNix.SelnodexSportType NewRecordSportType = FenviNix.SelnodexSportType.RoadCycling;
             // The sport type is taken from the record with the latest TrainingDate. On equal dates
             // the earliest one in Records wins, because the comparison is strict. With no records,
             // or only dates of DateTime(0), RoadCycling is kept.
@@ -1506,7 +1506,7 @@ namespace Selnodex
             myListGrid.Children.Add(IconArea2);
             // UserValue 1.0 to 6.0 becomes the sort key in OnSortingClicked and must match the
             // arrow image order.
-            FenviNix.SpordiaButtonHandler ButtonHandler2 = new FenviNix.SpordiaButtonHandler(Rectangle2, EnabledSource, PressedSource, OverSource, null, IconArea2, 1.0);
+            FenviNix.SelnodexButtonHandler ButtonHandler2 = new FenviNix.SelnodexButtonHandler(Rectangle2, EnabledSource, PressedSource, OverSource, null, IconArea2, 1.0);
             ButtonHandler2.Clicked += OnSortingClicked;
             ButtonHandler2.FriendButtonImage = IconImage2;
             ButtonHandler2.FriendEnabledSource = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SpordiaMainModulSportsEnabled.png"));
@@ -1541,7 +1541,7 @@ namespace Selnodex
             IconArea3.HorizontalAlignment = HorizontalAlignment.Stretch;
             IconArea3.VerticalAlignment = VerticalAlignment.Stretch;
             myListGrid.Children.Add(IconArea3);
-            myDateHandler = new FenviNix.SpordiaButtonHandler(Rectangle3, EnabledSource, PressedSource, OverSource, null, IconArea3, 2.0);
+            myDateHandler = new FenviNix.SelnodexButtonHandler(Rectangle3, EnabledSource, PressedSource, OverSource, null, IconArea3, 2.0);
             myDateHandler.Clicked += OnSortingClicked;
             myDateHandler.FriendButtonImage = IconImage3;
             myDateHandler.FriendEnabledSource = GetLocalizedPngImageSource("SpordiaMainModulDateEnabled");
@@ -1575,7 +1575,7 @@ namespace Selnodex
             IconArea4.HorizontalAlignment = HorizontalAlignment.Stretch;
             IconArea4.VerticalAlignment = VerticalAlignment.Stretch;
             myListGrid.Children.Add(IconArea4);
-            myNameHandler = new FenviNix.SpordiaButtonHandler(Rectangle4, EnabledSource, PressedSource, OverSource, null, IconArea4, 3.0);
+            myNameHandler = new FenviNix.SelnodexButtonHandler(Rectangle4, EnabledSource, PressedSource, OverSource, null, IconArea4, 3.0);
             myNameHandler.Clicked += OnSortingClicked;
             myNameHandler.FriendButtonImage = IconImage4;
             myNameHandler.FriendEnabledSource = GetLocalizedPngImageSource("SpordiaMainModulNameEnabled");
@@ -1609,7 +1609,7 @@ namespace Selnodex
             IconArea5.HorizontalAlignment = HorizontalAlignment.Stretch;
             IconArea5.VerticalAlignment = VerticalAlignment.Stretch;
             myListGrid.Children.Add(IconArea5);
-            myDistanceHandler = new FenviNix.SpordiaButtonHandler(Rectangle5, EnabledSource, PressedSource, OverSource, null, IconArea5, 4.0);
+            myDistanceHandler = new FenviNix.SelnodexButtonHandler(Rectangle5, EnabledSource, PressedSource, OverSource, null, IconArea5, 4.0);
             myDistanceHandler.Clicked += OnSortingClicked;
             myDistanceHandler.FriendButtonImage = IconImage5;
             myDistanceHandler.FriendEnabledSource = GetLocalizedPngImageSource("SpordiaMainModulDistanceEnabled");
@@ -1643,7 +1643,7 @@ namespace Selnodex
             IconArea6.HorizontalAlignment = HorizontalAlignment.Stretch;
             IconArea6.VerticalAlignment = VerticalAlignment.Stretch;
             myListGrid.Children.Add(IconArea6);
-            myTimeHandler = new FenviNix.SpordiaButtonHandler(Rectangle6, EnabledSource, PressedSource, OverSource, null, IconArea6, 5.0);
+            myTimeHandler = new FenviNix.SelnodexButtonHandler(Rectangle6, EnabledSource, PressedSource, OverSource, null, IconArea6, 5.0);
             myTimeHandler.Clicked += OnSortingClicked;
             myTimeHandler.FriendButtonImage = IconImage6;
             myTimeHandler.FriendEnabledSource = GetLocalizedPngImageSource("SpordiaMainModulTimeEnabled");
@@ -1677,7 +1677,7 @@ namespace Selnodex
             IconArea7.HorizontalAlignment = HorizontalAlignment.Stretch;
             IconArea7.VerticalAlignment = VerticalAlignment.Stretch;
             myListGrid.Children.Add(IconArea7);
-            mySpeedHandler = new FenviNix.SpordiaButtonHandler(Rectangle7, EnabledSource, PressedSource, OverSource, null, IconArea7, 6.0);
+            mySpeedHandler = new FenviNix.SelnodexButtonHandler(Rectangle7, EnabledSource, PressedSource, OverSource, null, IconArea7, 6.0);
             mySpeedHandler.Clicked += OnSortingClicked;
             mySpeedHandler.FriendButtonImage = IconImage7;
             mySpeedHandler.FriendEnabledSource = GetLocalizedPngImageSource("SpordiaMainModulSpeedEnabled");
@@ -1735,7 +1735,7 @@ namespace Selnodex
             myTopGrid.SizeChanged += OnListGridSizeChanged;
         }
 
-        private void OnSortingClicked(object source, FenviNix.SpordiaButtonEventArgs e)
+        private void OnSortingClicked(object source, FenviNix.SelnodexButtonEventArgs e)
         {
             myShiftSelectionStart = -1;
             for (int i = 0; i < 6; i++)
@@ -1826,13 +1826,13 @@ namespace Selnodex
             {
                 switch (NewRecord.SportType)
                 {
-                    case FenviNix.SpordiaSportType.RoadCycling:
+                    case FenviNix.SelnodexSportType.RoadCycling:
                         SportTypeImage.Source = myRoadCyclingFilteredImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.MountainBike:
+                    case FenviNix.SelnodexSportType.MountainBikeCycling:
                         SportTypeImage.Source = myMountainBikeFilteredImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.Running:
+                    case FenviNix.SelnodexSportType.Running:
                         SportTypeImage.Source = myRunningFilteredImageSource;
                         break;
                 }
@@ -1841,13 +1841,13 @@ namespace Selnodex
             {
                 switch (NewRecord.SportType)
                 {
-                    case FenviNix.SpordiaSportType.RoadCycling:
+                    case FenviNix.SelnodexSportType.RoadCycling:
                         SportTypeImage.Source = myRoadCyclingImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.MountainBike:
+                    case FenviNix.SelnodexSportType.MountainBikeCycling:
                         SportTypeImage.Source = myMountainBikeImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.Running:
+                    case FenviNix.SelnodexSportType.Running:
                         SportTypeImage.Source = myRunningImageSource;
                         break;
                 }
@@ -2106,13 +2106,13 @@ namespace Selnodex
             {
                 switch (RealRecord.SportType)
                 {
-                    case FenviNix.SpordiaSportType.RoadCycling:
+                    case FenviNix.SelnodexSportType.RoadCycling:
                         myVisibleSportTypeImages[index_in].Source = myRoadCyclingFilteredImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.MountainBike:
+                    case FenviNix.SelnodexSportType.MountainBikeCycling:
                         myVisibleSportTypeImages[index_in].Source = myMountainBikeFilteredImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.Running:
+                    case FenviNix.SelnodexSportType.Running:
                         myVisibleSportTypeImages[index_in].Source = myRunningFilteredImageSource;
                         break;
                 }
@@ -2121,13 +2121,13 @@ namespace Selnodex
             {
                 switch (RealRecord.SportType)
                 {
-                    case FenviNix.SpordiaSportType.RoadCycling:
+                    case FenviNix.SelnodexSportType.RoadCycling:
                         myVisibleSportTypeImages[index_in].Source = myRoadCyclingImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.MountainBike:
+                    case FenviNix.SelnodexSportType.MountainBikeCycling:
                         myVisibleSportTypeImages[index_in].Source = myMountainBikeImageSource;
                         break;
-                    case FenviNix.SpordiaSportType.Running:
+                    case FenviNix.SelnodexSportType.Running:
                         myVisibleSportTypeImages[index_in].Source = myRunningImageSource;
                         break;
                 }

@@ -69,7 +69,7 @@ namespace Selnodex
         private Image myTimeImage;
         private TextBlock myTimeTextBlock = new TextBlock();
         private TextBlock mySpeedTextBlock = new TextBlock();
-        private FenviNix.SpordiaButtonHandler myDistanceUnitHandler;
+        private FenviNix.SelnodexButtonHandler myDistanceUnitHandler;
 
         private WrapPanel myOptionalWrapPanel1;
         private WrapPanel myOptionalWrapPanel2;
@@ -88,7 +88,7 @@ namespace Selnodex
         private StackPanel myTemperaturePanel;
         private Image myTemperatureImage;
         private TextBlock myTemperatureTextBlock = new TextBlock();
-        private FenviNix.SpordiaButtonHandler myTemperatureUnitHandler;
+        private FenviNix.SelnodexButtonHandler myTemperatureUnitHandler;
         private Canvas myHeartRateCanvas;
         private Image myHeartRateImage;
         private TextBlock myHeartRateTextBlock = new TextBlock();
@@ -320,11 +320,11 @@ namespace Selnodex
             Canvas.SetTop(myDistanceUnitImagepath, 40);
             myMandatoryCanvas.Children.Add(myDistanceUnitImagepath);
 
-            myDistanceUnitHandler = new FenviNix.SpordiaButtonHandler(myDistanceUnitImage, myDistanceUnitKmEnabledSource, myDistanceUnitKmPressedSource, myDistanceUnitKmOverSource, null, myDistanceUnitImagepath, FenviNix.SpordiaButtonOnOffState.NONE);
+            myDistanceUnitHandler = new FenviNix.SelnodexButtonHandler(myDistanceUnitImage, myDistanceUnitKmEnabledSource, myDistanceUnitKmPressedSource, myDistanceUnitKmOverSource, null, myDistanceUnitImagepath, FenviNix.SpordiaButtonOnOffState.NONE);
             myDistanceUnitHandler.EnabledSource2 = myDistanceUnitMileEnabledSource;
             myDistanceUnitHandler.PressedSource2 = myDistanceUnitMilePressedSource;
             myDistanceUnitHandler.OverSource2 = myDistanceUnitMileOverSource;
-            myDistanceUnitHandler.Clicked += new EventHandler<FenviNix.SpordiaButtonEventArgs>(OnDistanceUnitClicked);
+            myDistanceUnitHandler.Clicked += new EventHandler<FenviNix.SelnodexButtonEventArgs>(OnDistanceUnitClicked);
             myDistanceUnitHandler.ToolTipString = myLocManager.GetLocalizedString("DISTANCE_UNIT_TOOL_TIP");
             // ON is the kilometre state, OFF the mile state.
             if (myDistanceUnit == 0)
@@ -604,11 +604,11 @@ namespace Selnodex
             myTempUnitImagepath.Data = new RectangleGeometry(new Rect(0, 0, 23, 25));
             myTemperaturePanel.Children.Add(myTempUnitImagepath);
 
-            myTemperatureUnitHandler = new FenviNix.SpordiaButtonHandler(myTemperatureUnitImage, myTempUnitCEnabledSource, myTempUnitCPressedSource, myTempUnitCOverSource, null, myTempUnitImagepath, FenviNix.SpordiaButtonOnOffState.NONE);
+            myTemperatureUnitHandler = new FenviNix.SelnodexButtonHandler(myTemperatureUnitImage, myTempUnitCEnabledSource, myTempUnitCPressedSource, myTempUnitCOverSource, null, myTempUnitImagepath, FenviNix.SpordiaButtonOnOffState.NONE);
             myTemperatureUnitHandler.EnabledSource2 = myTempUnitFEnabledSource;
             myTemperatureUnitHandler.PressedSource2 = myTempUnitFPressedSource;
             myTemperatureUnitHandler.OverSource2 = myTempUnitFOverSource;
-            myTemperatureUnitHandler.Clicked += new EventHandler<FenviNix.SpordiaButtonEventArgs>(OnTemperatureUnitClicked);
+            myTemperatureUnitHandler.Clicked += new EventHandler<FenviNix.SelnodexButtonEventArgs>(OnTemperatureUnitClicked);
             myTemperatureUnitHandler.ToolTipString = myLocManager.GetLocalizedString("TEMPERATURE_UNIT_TOOL_TIP");
             if (myTemperatureUnit == 0)
             {
@@ -1063,13 +1063,13 @@ namespace Selnodex
             string type = "";
             switch (myRecord.SportType)
             {
-                case FenviNix.SpordiaSportType.RUNNING:
+                case FenviNix.SelnodexSportType.Running:
                     type = "Running";
                     break;
-                case FenviNix.SpordiaSportType.ROAD_CYCLING:
+                case FenviNix.SelnodexSportType.RoadCycling:
                     type = "RoadCycling";
                     break;
-                case FenviNix.SpordiaSportType.MOUNTAIN_BIKE_CYCLING:
+                case FenviNix.SelnodexSportType.MountainBikeCycling:
                     type = "MountainBikeCycling";
                     break;
             }
@@ -1162,9 +1162,9 @@ namespace Selnodex
             else
                 myNumberOfPeopleCanvas.Visibility = Visibility.Collapsed;
 
-            // The solo and peloton icons follow the sport: running images for RUNNING, bike images
+            // The solo and peloton icons follow the sport: running images for Running, bike images
             // for both cycling types.
-            if (this.myRecord.SportType == FenviNix.SpordiaSportType.RUNNING)
+            if (this.myRecord.SportType == FenviNix.SelnodexSportType.Running)
             {
                 myNumberOfPeopleSoloImage.Source = myNumberOfPeopleSoloRunImageSource;
                 myNumberOfPeoplePelotonImage.Source = myNumberOfPeoplePelotonRunImageSource;
@@ -1328,7 +1328,7 @@ namespace Selnodex
                 pickedDate = DateTime.Today;
             }
 
-            FenviNix.SpordiaDateFormatEdit myDFE = new FenviNix.SpordiaDateFormatEdit(pickedDate, myCultureInfo);
+            FenviNix.SelnodexDateFormatEdit myDFE = new FenviNix.SelnodexDateFormatEdit(pickedDate, myCultureInfo);
 
             Point myPosition = myMandatoryCanvas.PointToScreen(Mouse.GetPosition(myMandatoryCanvas));
 
@@ -1367,7 +1367,7 @@ namespace Selnodex
         /// </summary>
         void aDFE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaDateFormatEdit myDFE = (FenviNix.SpordiaDateFormatEdit)sender;
+            FenviNix.SelnodexDateFormatEdit myDFE = (FenviNix.SelnodexDateFormatEdit)sender;
             if (myDFE.SimulatedDialogResult == true)
             {
                 myIgnoreMouseEnterTimer.Start();
@@ -1835,7 +1835,7 @@ namespace Selnodex
             // Focus leaves the text boxes before any popup opens.
             myFocusParking.Focus();
 
-            FenviNix.SpordiaTimeEdit myTE = new FenviNix.SpordiaTimeEdit();
+            FenviNix.SelnodexTimeEdit myTE = new FenviNix.SelnodexTimeEdit();
 
             Point myPosition = myTimeImage.PointToScreen(new Point(0, 0));
             myTE.MiniLeft = myPosition.X;
@@ -1877,7 +1877,7 @@ namespace Selnodex
         /// </summary>
         void aTE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaTimeEdit myTE = (FenviNix.SpordiaTimeEdit)sender;
+            FenviNix.SelnodexTimeEdit myTE = (FenviNix.SelnodexTimeEdit)sender;
             if (myTE.SimulatedDialogResult == true)
             {
                 myIgnoreMouseEnterTimer.Start();
@@ -1918,7 +1918,7 @@ namespace Selnodex
                 pickedDate = new DateTime(myRecord.TrainingDate.Year, myRecord.TrainingDate.Month, myRecord.TrainingDate.Day);
             }
 
-            FenviNix.SpordiaDateEdit myDE = new FenviNix.SpordiaDateEdit(pickedDate, myCultureInfo, 0);
+            FenviNix.SelnodexDateEdit myDE = new FenviNix.SelnodexDateEdit(pickedDate, myCultureInfo, 0);
 
             Point myPosition = myDateImage.PointToScreen(new Point(0, 0));
             myDE.MiniLeft = myPosition.X;
@@ -1956,7 +1956,7 @@ namespace Selnodex
 
         void aDE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaDateEdit myDE = (FenviNix.SpordiaDateEdit)sender;
+            FenviNix.SelnodexDateEdit myDE = (FenviNix.SelnodexDateEdit)sender;
             if (myDE.SimulatedDialogResult == true)
             {
                 myIgnoreMouseEnterTimer.Start();
@@ -2033,7 +2033,7 @@ namespace Selnodex
 
             myFocusParking.Focus();
 
-            FenviNix.SpordiaSportTypeEdit mySTE = new FenviNix.SpordiaSportTypeEdit();
+            FenviNix.SelnodexSportTypeEdit mySTE = new FenviNix.SelnodexSportTypeEdit();
 
             Point myPosition = mySportTypeImage.PointToScreen(new Point(0, 0));
             mySTE.MiniLeft = myPosition.X;
@@ -2058,7 +2058,7 @@ namespace Selnodex
         /// </summary>
         void aSTE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaSportTypeEdit mySTE = (FenviNix.SpordiaSportTypeEdit)sender;
+            FenviNix.SelnodexSportTypeEdit mySTE = (FenviNix.SelnodexSportTypeEdit)sender;
             if (mySTE.SimulatedDialogResult == true)
             {
                 myIgnoreMouseEnterTimer.Start();
@@ -2069,13 +2069,13 @@ namespace Selnodex
                     myRecord.SportType = mySTE.SelectedSportType;
                     switch (myRecord.SportType)
                     {
-                        case FenviNix.SpordiaSportType.RUNNING:
+                        case FenviNix.SelnodexSportType.Running:
                             mySportTypeImage.Source = mySportTypeImageSources[0];
                             break;
-                        case FenviNix.SpordiaSportType.ROAD_CYCLING:
+                        case FenviNix.SelnodexSportType.RoadCycling:
                             mySportTypeImage.Source = mySportTypeImageSources[1];
                             break;
-                        case FenviNix.SpordiaSportType.MOUNTAIN_BIKE_CYCLING:
+                        case FenviNix.SelnodexSportType.MountainBikeCycling:
                             mySportTypeImage.Source = mySportTypeImageSources[2];
                             break;
                         default:
@@ -2097,7 +2097,7 @@ namespace Selnodex
 
             myFocusParking.Focus();
 
-            FenviNix.SpordiaWindDirectionEdit myWDE = new FenviNix.SpordiaWindDirectionEdit();
+            FenviNix.SelnodexWindDirectionEdit myWDE = new FenviNix.SelnodexWindDirectionEdit();
 
             Point myPosition = myWindDirectionImage.PointToScreen(new Point(0, 0));
             myWDE.MiniLeft = myPosition.X;
@@ -2119,7 +2119,7 @@ namespace Selnodex
 
         void aWDE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaWindDirectionEdit myWDE = (FenviNix.SpordiaWindDirectionEdit)sender;
+            FenviNix.SelnodexWindDirectionEdit myWDE = (FenviNix.SelnodexWindDirectionEdit)sender;
             if (myWDE.SimulatedDialogResult == true)
             {
                 myIgnoreMouseEnterTimer.Start();
@@ -2190,7 +2190,7 @@ namespace Selnodex
 
             myFocusParking.Focus();
 
-            FenviNix.SpordiaFeelingEdit myFE = new FenviNix.SpordiaFeelingEdit();
+            FenviNix.SelnodexFeelingEdit myFE = new FenviNix.SelnodexFeelingEdit();
 
             Point myPosition = myFeelingImage.PointToScreen(new Point(0, 0));
             myFE.MiniLeft = myPosition.X;
@@ -2212,7 +2212,7 @@ namespace Selnodex
 
         void aFE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaFeelingEdit myFE = (FenviNix.SpordiaFeelingEdit)sender;
+            FenviNix.SelnodexFeelingEdit myFE = (FenviNix.SelnodexFeelingEdit)sender;
             if (myFE.SimulatedDialogResult == true)
             {
                 myIgnoreMouseEnterTimer.Start();
@@ -2302,7 +2302,7 @@ namespace Selnodex
                     highEnabled = false;
             }
 
-            FenviNix.SpordiaTemperatureEdit myTempE = new FenviNix.SpordiaTemperatureEdit(myTemperatureUnit, highEnabled, tempLowRounded, tempHighRounded, isOldTemperature);
+            FenviNix.SelnodexTemperatureEdit myTempE = new FenviNix.SelnodexTemperatureEdit(myTemperatureUnit, highEnabled, tempLowRounded, tempHighRounded, isOldTemperature);
 
             Point myPosition = myTemperatureImage.PointToScreen(new Point(0, 0));
             myTempE.MiniLeft = myPosition.X;
@@ -2341,7 +2341,7 @@ namespace Selnodex
 
         void aTempE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaTemperatureEdit myTempE = (FenviNix.SpordiaTemperatureEdit)sender;
+            FenviNix.SelnodexTemperatureEdit myTempE = (FenviNix.SelnodexTemperatureEdit)sender;
             if (myTempE.SimulatedDialogResult == true && myRecord != null)
             {
                 if (myTempE.SelectedRange)
@@ -2428,7 +2428,7 @@ namespace Selnodex
                 isOldHeartRate = false;
 
                 DateTime recordDateTime = new DateTime(0);
-                FenviNix.SpordiaSportType sportType = myRecord.SportType;
+                FenviNix.SelnodexSportType sportType = myRecord.SportType;
                 foreach (SpordiaDBManager.SpordiaRecord aRecord in myDBManager.Records)
                 {
                     if (recordDateTime < aRecord.TrainingDate && sportType == aRecord.SportType && aRecord.TrainingHeartRateStart > 0 && myRecord != aRecord)
@@ -2450,7 +2450,7 @@ namespace Selnodex
                 }
             }
 
-            FenviNix.SpordiaHeartRateEdit myHRE = new FenviNix.SpordiaHeartRateEdit(isRange, heartRateLow, heartRateHigh, isOldHeartRate);
+            FenviNix.SelnodexHeartRateEdit myHRE = new FenviNix.SelnodexHeartRateEdit(isRange, heartRateLow, heartRateHigh, isOldHeartRate);
 
             Point myPosition = myHeartRateImage.PointToScreen(new Point(0, 0));
             myHRE.MiniLeft = myPosition.X;
@@ -2489,7 +2489,7 @@ namespace Selnodex
 
         void aHRE_GoingToBeClosed(object sender, EventArgs e)
         {
-            FenviNix.SpordiaHeartRateEdit myHRE = (FenviNix.SpordiaHeartRateEdit)sender;
+            FenviNix.SelnodexHeartRateEdit myHRE = (FenviNix.SelnodexHeartRateEdit)sender;
             if (myHRE.SimulatedDialogResult == true && myRecord != null)
             {
                 if (myHRE.SelectedRange)
@@ -2681,8 +2681,8 @@ namespace Selnodex
 
             // The layout depends only on sport type and config, so it is redone only when the
             // sport type differs from the previous record's. With no previous record the backup
-            // stays UNDEFINED, so any defined sport type forces a layout pass.
-            FenviNix.SpordiaSportType sportTypeBackup = FenviNix.SpordiaSportType.UNDEFINED;
+            // stays Unknown, so any defined sport type forces a layout pass.
+            FenviNix.SelnodexSportType sportTypeBackup = FenviNix.SelnodexSportType.Unknown;
             if (myRecord == null)
             {
                 // Everything is made visible before RearrangeOptional, which then collapses the
@@ -2706,13 +2706,13 @@ namespace Selnodex
 
             switch (myRecord.SportType)
             {
-                case FenviNix.SpordiaSportType.RUNNING:
+                case FenviNix.SelnodexSportType.Running:
                     mySportTypeImage.Source = mySportTypeImageSources[0];
                     break;
-                case FenviNix.SpordiaSportType.ROAD_CYCLING:
+                case FenviNix.SelnodexSportType.RoadCycling:
                     mySportTypeImage.Source = mySportTypeImageSources[1];
                     break;
-                case FenviNix.SpordiaSportType.MOUNTAIN_BIKE_CYCLING:
+                case FenviNix.SelnodexSportType.MountainBikeCycling:
                     mySportTypeImage.Source = mySportTypeImageSources[2];
                     break;
                 default:

@@ -227,7 +227,7 @@ namespace Selnodex
             // The module leaves its grid temporarily and takes the top grid's cell in the top
             // grid's parent. The top grid is kept whole so Restore can swap it back.
             RemoveSpordiaModul(true);
-			SpordiaGrid		 topGrid	 = ((SpordiaApplication)Application.Current).SpordiaMainWindow.TopSpordiaGrid;
+			SpordiaGrid		 topGrid	 = ((SpordiaApplication)Application.Current).SpordiaMainWindow.TopSelnodexGrid;
 			int				 column		 = Grid.GetColumn(topGrid);
 			int				 row		 = Grid.GetRow(topGrid);
             Grid.SetColumn(this, column);
@@ -244,7 +244,7 @@ namespace Selnodex
 
 		public void Restore() {
             if (!myIsMaximized) return;
-            SpordiaGrid		 topGrid	 = ((SpordiaApplication)Application.Current).SpordiaMainWindow.TopSpordiaGrid;
+            SpordiaGrid		 topGrid	 = ((SpordiaApplication)Application.Current).SpordiaMainWindow.TopSelnodexGrid;
 			int				 column		 = Grid.GetColumn(this);
 			int				 row		 = Grid.GetRow(this);
             Grid.SetColumn(topGrid, column);
@@ -408,7 +408,7 @@ namespace Selnodex
                     // skips the hover updates.
                     if (Math.Abs(point.X - myDragMousePoint.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(point.Y - myDragMousePoint.Y) > SystemParameters.MinimumVerticalDragDistance) {
                         myTopPath.ReleaseMouseCapture();
-                        ((SpordiaApplication)Application.Current).SpordiaMainWindow.StartDragSpordiaModul(this, myDragMousePoint);
+                        ((SpordiaApplication)Application.Current).SpordiaMainWindow.StartDragSelnodexModul(this, myDragMousePoint);
                         return;
                     }
                 }

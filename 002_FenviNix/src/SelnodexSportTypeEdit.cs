@@ -47,7 +47,7 @@ namespace FenviNix
             // **************
 
             ImageSource     l_imagesource   = null;
-            // The PNG is read from the resources of the garriNo assembly. A missing or renamed
+            // The PNG is read from the resources of the eFenviNix assembly. A missing or renamed
             // resource makes the constructor throw rather than showing an empty picker.
             string          l_stringarg     = "pack://application:,,,/eFenviNix;Component/SelnodexSportTypeEditResources/SelnodexSportTypeEditBackground.png";
             Uri             l_urylocal      = new Uri(l_stringarg, UriKind.Absolute);

@@ -44,7 +44,7 @@ namespace FenviNix
             // **************
 
             ImageSource     l_imagesource   = null;
-            // Read from the resources of the garriNo assembly. A missing or renamed resource
+            // Read from the resources of the eFenviNix assembly. A missing or renamed resource
             // makes the constructor throw.
             string          l_stringarg     = "pack://application:,,,/eFenviNix;Component/SelnodexGraphTypeResources/SelnodexTriangleBackground.png";
             Uri             l_urylocal      = new Uri(l_stringarg, UriKind.Absolute);

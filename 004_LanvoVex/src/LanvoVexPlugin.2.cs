@@ -41,7 +41,7 @@ namespace LanvoVex
     private List<Line> myPlanningLines = new List<Line>();
     private List<SpordiaNumericTextBox> myPlanningValueBoxes = new List<SpordiaNumericTextBox>();
     private SolidColorBrush myPlanningLineBrush = new SolidColorBrush(Color.FromRgb(150, 150, 150));
-    private SpordiaSportType myPlanningSportType = SpordiaSportType.RoadCycling;
+    private SelnodexSportType myPlanningSportType = SelnodexSportType.RoadCycling;
     private List<ImageSource> myPlanningSportTypeImageSources = new List<ImageSource>();
     private TextBlock myPlanningSum = new TextBlock();
     #endregion
@@ -157,7 +157,7 @@ namespace LanvoVex
       } else {
         // Without a stored year, the demo database starts in 2010 and any other database starts in
         // the current year.
-        if (myConfigManager.DBPath.EndsWith("demo_data.espordia", StringComparison.InvariantCultureIgnoreCase)) {
+        if (myConfigManager.DBPath.EndsWith("demo_data.ixtezo", StringComparison.InvariantCultureIgnoreCase)) {
           myStartYear = 2010;
         } else {
           myStartYear = DateTime.Today.Year;
@@ -192,21 +192,21 @@ namespace LanvoVex
       if (config.ContainsKey("SSPluginPlanningSportType")) {
         switch (config["SSPluginPlanningSportType"]) {
           case "RoadCycling":
-            myPlanningSportType = SpordiaSportType.RoadCycling;
+            myPlanningSportType = SelnodexSportType.RoadCycling;
             break;
           case "MountainBikeCycling":
-            myPlanningSportType = SpordiaSportType.MountainBikeCycling;
+            myPlanningSportType = SelnodexSportType.MountainBikeCycling;
             break;
           case "Running":
-            myPlanningSportType = SpordiaSportType.Running;
+            myPlanningSportType = SelnodexSportType.Running;
             break;
           // Any name not listed here maps to Running, while a missing key gives RoadCycling.
           default:
-            myPlanningSportType = SpordiaSportType.Running;
+            myPlanningSportType = SelnodexSportType.Running;
             break;
         }
       } else {
-        myPlanningSportType = SpordiaSportType.RoadCycling;
+        myPlanningSportType = SelnodexSportType.RoadCycling;
         config.Add("SSPluginPlanningSportType", "RoadCycling");
       }
 
@@ -217,26 +217,26 @@ namespace LanvoVex
         config.Add("SSPluginWithFilteredFlag", myWithFilteredFlag.ToString(CultureInfo.InvariantCulture));
       }
 
-      mySports = new Dictionary<SpordiaSportType, bool>(3);
+      mySports = new Dictionary<SelnodexSportType, bool>(3);
       if (config.ContainsKey("SSPluginRunningSwitch")) {
-        mySports.Add(SpordiaSportType.Running, Convert.ToBoolean(config["SSPluginRunningSwitch"], CultureInfo.InvariantCulture));
+        mySports.Add(SelnodexSportType.Running, Convert.ToBoolean(config["SSPluginRunningSwitch"], CultureInfo.InvariantCulture));
       } else {
-        mySports.Add(SpordiaSportType.Running, false);
-        config.Add("SSPluginRunningSwitch", mySports[SpordiaSportType.Running].ToString(CultureInfo.InvariantCulture));
+        mySports.Add(SelnodexSportType.Running, false);
+        config.Add("SSPluginRunningSwitch", mySports[SelnodexSportType.Running].ToString(CultureInfo.InvariantCulture));
       }
 
       if (config.ContainsKey("SSPluginRoadCyclingSwitch")) {
-        mySports.Add(SpordiaSportType.RoadCycling, Convert.ToBoolean(config["SSPluginRoadCyclingSwitch"], CultureInfo.InvariantCulture));
+        mySports.Add(SelnodexSportType.RoadCycling, Convert.ToBoolean(config["SSPluginRoadCyclingSwitch"], CultureInfo.InvariantCulture));
       } else {
-        mySports.Add(SpordiaSportType.RoadCycling, true);
-        config.Add("SSPluginRoadCyclingSwitch", mySports[SpordiaSportType.RoadCycling].ToString(CultureInfo.InvariantCulture));
+        mySports.Add(SelnodexSportType.RoadCycling, true);
+        config.Add("SSPluginRoadCyclingSwitch", mySports[SelnodexSportType.RoadCycling].ToString(CultureInfo.InvariantCulture));
       }
 
       if (config.ContainsKey("SSPluginMountainBikeCyclingSwitch")) {
-        mySports.Add(SpordiaSportType.MountainBikeCycling, Convert.ToBoolean(config["SSPluginMountainBikeCyclingSwitch"], CultureInfo.InvariantCulture));
+        mySports.Add(SelnodexSportType.MountainBikeCycling, Convert.ToBoolean(config["SSPluginMountainBikeCyclingSwitch"], CultureInfo.InvariantCulture));
       } else {
-        mySports.Add(SpordiaSportType.MountainBikeCycling, true);
-        config.Add("SSPluginMountainBikeCyclingSwitch", mySports[SpordiaSportType.MountainBikeCycling].ToString(CultureInfo.InvariantCulture));
+        mySports.Add(SelnodexSportType.MountainBikeCycling, true);
+        config.Add("SSPluginMountainBikeCyclingSwitch", mySports[SelnodexSportType.MountainBikeCycling].ToString(CultureInfo.InvariantCulture));
       }
 
       if (config.ContainsKey("SSPluginGraphTimePeriod")) {
@@ -515,7 +515,7 @@ namespace LanvoVex
       planningSwitchPath.Margin = new Thickness(-26,5 , 0, 0);
       switchPanel.Children.Add(planningSwitchPath);
 
-      myPlanningSwitchHandler = new SpordiaButtonHandler(planningSwitchButton
+      myPlanningSwitchHandler = new SelnodexButtonHandler(planningSwitchButton
                                                          , PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulPlanOnEnabled.png"))
                                                          , PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulPlanOnPressed.png"))
                                                          , PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulPlanOnOver.png"))
@@ -525,7 +525,7 @@ namespace LanvoVex
       myPlanningSwitchHandler.EnabledSource2 = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulPlanOffEnabled.png"));
       myPlanningSwitchHandler.PressedSource2 = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulPlanOffPressed.png"));
       myPlanningSwitchHandler.OverSource2 = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulPlanOffOver.png"));
-      myPlanningSwitchHandler.Clicked += new EventHandler<SpordiaButtonEventArgs>(OnPlanningSwitchClicked);
+      myPlanningSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnPlanningSwitchClicked);
       myPlanningSwitchHandler.ToolTipString = slm.GetLocalizedString("PLANNING_SWITCH_TOOL_TIP");
 
       // The saved flag picks the starting image set. Enabled uses the "plan on" images and

@@ -9,19 +9,19 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using SelnodexPlugin;
-using SelnodexDBManager;
+using SpordiaPlugin;
+using SpordiaDBManager;
 using System.IO;
-using SelnodexConfiguration;
+using SpordiaConfiguration;
 using FenviNix;
 
 namespace LanvoVex
 {
-    public partial class LanvoVexPlugin : Grid, ISelnodexPlugin
+    public partial class LanvoVexPlugin : Grid, ISpordiaPlugin
     {
         private void Construction2()
         {
-            SelnodexLocalizationManager anInstance = SelnodexLocalizationManager.Instance;
+            SpordiaLocalizationManager anInstance = SpordiaLocalizationManager.Instance;
             Grid aHelpGrid = new Grid();
             // Row 0 is the fixed 30 px toolbar canvas. Row 1 takes the remaining height for the
             // scrollable planning table.
@@ -108,12 +108,12 @@ namespace LanvoVex
                         myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[0];
                     }
                     break;
-                case SelnodexSportType.Cycling:
+                case SelnodexSportType.RoadCycling:
                     {
                         myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[1];
                     }
                     break;
-                case SelnodexSportType.MTB:
+                case SelnodexSportType.MountainBikeCycling:
                     {
                         myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[2];
                     }
@@ -242,7 +242,7 @@ namespace LanvoVex
                 myPlanningDateBlocks.Add(aPlannedDate);
                 // Planning values text boxes
                 myPlanningTextBoxStyle = (Style) Application.Current.FindResource("PlanningTextBox");
-                SelnodexNumericTextBox aPlannedBox = new SelnodexNumericTextBox(true, aRow);
+                SpordiaNumericTextBox aPlannedBox = new SpordiaNumericTextBox(true, aRow);
                 aPlannedBox.UndoLimit = 2;
                 // Entries are limited to 7 characters, which also bounds the planned values that
                 // can be typed.
@@ -307,19 +307,19 @@ namespace LanvoVex
             // day, then 52 full weeks, then 1 day.
             for (int i = 0; i < 12; ++i)
             {
-                myMonthPlanning.Add(new SelnodexPlanningPeriod());
+                myMonthPlanning.Add(new SpordiaPlanningPeriod());
             }
             for (int i = 0; i < 54; ++i)
             {
-                myWeekPlanning.Add(new SelnodexPlanningPeriod());
+                myWeekPlanning.Add(new SpordiaPlanningPeriod());
             }
             for (int i = 0; i < 366; ++i)
             {
-                myDayPlanning.Add(new SelnodexPlanningPeriod());
+                myDayPlanning.Add(new SpordiaPlanningPeriod());
             }
             // These two calls run only after the 12, 54 and 366 period entries and all row
             // controls exist. Both calls therefore see complete lists.
-            myPlanSumValues = new SelnodexPlanningValues();
+            myPlanSumValues = new SpordiaPlanningValues();
             UpdatePlanningData();
             UpdateDisplayedPlanning();
             ScrollViewer aPlanningScroll = new ScrollViewer();
@@ -376,7 +376,7 @@ namespace LanvoVex
             this.InternalChildren.Add(aPlanningTextPath);
             // This is the only button here whose images are localized, because the strip image
             // contains text.
-            myPlanningTextHandler = new SelnodexButtonHandler(aPlanningTextImage, GetLocalizedPngImageSource("SelnodexSSModulPlanningEnabled"), GetLocalizedPngImageSource("SelnodexSSModulPlanningPressed"), GetLocalizedPngImageSource("SelnodexSSModulPlanningOver"), null, aPlanningTextPath, 0);
+            myPlanningTextHandler = new SelnodexButtonHandler(aPlanningTextImage, GetLocalizedPngImageSource("SpordiaSSModulPlanningEnabled"), GetLocalizedPngImageSource("SpordiaSSModulPlanningPressed"), GetLocalizedPngImageSource("SpordiaSSModulPlanningOver"), null, aPlanningTextPath, 0);
             myPlanningTextHandler.Clicked += OnPlanningTextClicked;
             aPlanningTextImage.Source = myPlanningTextHandler.EnabledSource;
             // This header canvas covers rows 1 and 2 of column 2. The graph canvas below takes
@@ -442,7 +442,7 @@ namespace LanvoVex
             myCyclingSwitchHandler.OverSource2 = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SelnodexSSModulCyclingOffOver.png", UriKind.RelativeOrAbsolute));
             myCyclingSwitchHandler.Clicked += OnSportSwitchClicked;
             myCyclingSwitchHandler.ToolTipString = anInstance.GetLocalizedString("CYCLING_SWITCH_TOOL_TIP");
-            if (mySports[SelnodexSportType.Cycling])
+            if (mySports[SelnodexSportType.RoadCycling])
             {
                 aCyclingSwitchImage.Source = myCyclingSwitchHandler.EnabledSource;
                 myCyclingSwitchHandler.ButtonState = 1;
@@ -472,7 +472,7 @@ namespace LanvoVex
             myMtbSwitchHandler.OverSource2 = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SelnodexSSModulMtbOffOver.png", UriKind.RelativeOrAbsolute));
             myMtbSwitchHandler.Clicked += OnSportSwitchClicked;
             myMtbSwitchHandler.ToolTipString = anInstance.GetLocalizedString("MTB_SWITCH_TOOL_TIP");
-            if (mySports[SelnodexSportType.MTB])
+            if (mySports[SelnodexSportType.MountainBikeCycling])
             {
                 aMtbSwitchImage.Source = myMtbSwitchHandler.EnabledSource;
                 myMtbSwitchHandler.ButtonState = 1;
@@ -739,10 +739,10 @@ namespace LanvoVex
             RenderOptions.SetEdgeMode(myXAxisEndLine, EdgeMode.Aliased);
             myXAxisEndLine.StrokeThickness = 1;
             myXAxisEndLine.SnapsToDevicePixels = true;
-            myMonthsRectangles = new List<SelnodexSSTrainingRectangle>();
-            myWeeksRectangles = new List<SelnodexSSTrainingRectangle>();
-            myDaysLines = new List<SelnodexSSTrainingLine>();
-            myDaysPlanningLines = new List<SelnodexSSPlanningLine>();
+            myMonthsRectangles = new List<SpordiaSSTrainingRectangle>();
+            myWeeksRectangles = new List<SpordiaSSTrainingRectangle>();
+            myDaysLines = new List<SpordiaSSTrainingLine>();
+            myDaysPlanningLines = new List<SpordiaSSPlanningLine>();
             myGraphUIElements = new List<Shape>();
             myXAxisDescriptionElements = new List<UIElement>();
             mySubscribedRectangles = new List<Rectangle>();

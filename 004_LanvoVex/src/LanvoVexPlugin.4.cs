@@ -520,12 +520,12 @@ namespace LanvoVex
         }
 
         // handle the clicked event of the sport buttons
-        private void OnSportSwitchClicked(object sender, SpordiaButtonEventArgs e_in)
+        private void OnSportSwitchClicked(object sender, SelnodexButtonEventArgs e_in)
         {
             myFocusParking.Focus();
             // aSportType is used only when a button is matched below and aSwitchButton is set.
-            SpordiaSportType aSportType = (SpordiaSportType)6;
-            SpordiaButtonHandler aSwitchButton = null;
+            SelnodexSportType aSportType = (SelnodexSportType)6;
+            SelnodexButtonHandler aSwitchButton = null;
             String aPlugConfigStr = null;
 
             int i = ((int)e_in.UserValue);
@@ -533,17 +533,17 @@ namespace LanvoVex
             switch (i)
             {
                 case 1:
-                    aSportType = SpordiaSportType.iRunning;
+                    aSportType = SelnodexSportType.Running;
                     aSwitchButton = myRunningSwitchHandler;
                     aPlugConfigStr = "SSPluginRunningSwitch";
                     break;
                 case 2:
-                    aSportType = SpordiaSportType.iRoadCycling;
+                    aSportType = SelnodexSportType.RoadCycling;
                     aSwitchButton = myCyclingSwitchHandler;
                     aPlugConfigStr = "SSPluginRoadCyclingSwitch";
                     break;
                 case 3:
-                    aSportType = SpordiaSportType.iMountainBikeCycling;
+                    aSportType = SelnodexSportType.MountainBikeCycling;
                     aSwitchButton = myMtbSwitchHandler;
                     aPlugConfigStr = "SSPluginMountainBikeCyclingSwitch";
                     break;
@@ -677,7 +677,7 @@ namespace LanvoVex
             }
             myFocusParking.Focus();
 
-            SpordiaSportTypeEdit aSTE = new SpordiaSportTypeEdit();
+            SelnodexSportTypeEdit aSTE = new SelnodexSportTypeEdit();
 
             Point aPoint = myPlanningSportTypeImage.PointToScreen(new Point(0, 0));
 
@@ -703,7 +703,7 @@ namespace LanvoVex
 
         private void aSTE_GoingToBeClosed(object sender, EventArgs e)
         {
-            SpordiaSportTypeEdit aSTE = ((SpordiaSportTypeEdit)sender);
+            SelnodexSportTypeEdit aSTE = ((SelnodexSportTypeEdit)sender);
             if (aSTE.SimulatedDialogResult == true)
             {
                 // The editor sits centered over the image, so when it closes the pointer may
@@ -719,22 +719,22 @@ namespace LanvoVex
 
                     switch (myPlanningSportType)
                     {
-                        case SpordiaSportType.iRunning:
+                        case SelnodexSportType.Running:
                             myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[0];
                             aSportType = "Running";
                             break;
-                        case SpordiaSportType.iRoadCycling:
+                        case SelnodexSportType.RoadCycling:
                             myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[1];
                             aSportType = "RoadCycling";
                             break;
-                        case SpordiaSportType.iMountainBikeCycling:
+                        case SelnodexSportType.MountainBikeCycling:
                             myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[2];
                             aSportType = "MountainBikeCycling";
                             break;
                         // Any other sport type falls back to running, which keeps the image, the
                         // stored name and the field consistent.
                         default:
-                            myPlanningSportType = SpordiaSportType.iRunning;
+                            myPlanningSportType = SelnodexSportType.Running;
                             myPlanningSportTypeImage.Source = myPlanningSportTypeImageSources[0];
                             aSportType = "Running";
                             break;
@@ -756,7 +756,7 @@ namespace LanvoVex
 
         }
 
-        private void OnPlanningTextClicked(object sender, SpordiaButtonEventArgs e)
+        private void OnPlanningTextClicked(object sender, SelnodexButtonEventArgs e)
         {
             myFocusParking.Focus();
 

@@ -9,17 +9,13 @@ using System.Globalization;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 
-using SelnodexPlugin;
-using SelnodexGuiTools;
-using SelnodexWorkoutGui;
-using SelnodexLanguageDefinition;
-using SelnodexDataConfiguration;
-using SelnodexConfiguration;
+using SpordiaPlugin;
+using SpordiaConfiguration;
 using FenviNix;
 
 namespace LanvoVex
 {
-    public partial class LanvoVexPlugin : Grid, ISelnodexPlugin
+    public partial class LanvoVexPlugin : Grid, ISpordiaPlugin
     {
         /// <summary>
         /// With onlyPositions_in false, the elements added last time are removed and the texts are
@@ -462,7 +458,7 @@ namespace LanvoVex
                 // Takes the last running sum whose myIndex is at or before the cursor day, so
                 // myDaysLines must be sorted by myIndex for the break to be right. With no such
                 // entry the value stays 0.
-                foreach (SelnodexSSTrainingLine lineObject in myDaysLines)
+                foreach (SpordiaSSTrainingLine lineObject in myDaysLines)
                 {
                     if (lineObject.myIndex > myLineGraphVerticalLineDayOffset)
                     {
@@ -492,7 +488,7 @@ namespace LanvoVex
 
                     if (myWithPlanningFlag)
                     {
-                        SelnodexLocalizationManager language = SelnodexLocalizationManager.Instance;
+                        SpordiaLocalizationManager language = SpordiaLocalizationManager.Instance;
                         double planValue = 0;
 
                         // The plan is summed over days 0 to the cursor day inclusive, counting
@@ -500,17 +496,17 @@ namespace LanvoVex
                         // entries.
                         for (int i = 0; i <= myLineGraphVerticalLineDayOffset; i++)
                         {
-                            if (mySports[SelnodexSportType.Bike])
+                            if (mySports[SelnodexSportType.RoadCycling])
                             {
-                                planValue += myDayPlanning[i].GetPlan(SelnodexSportType.Bike);
+                                planValue += myDayPlanning[i].GetPlan(SelnodexSportType.RoadCycling);
                             }
-                            if (mySports[SelnodexSportType.Run])
+                            if (mySports[SelnodexSportType.Running])
                             {
-                                planValue += myDayPlanning[i].GetPlan(SelnodexSportType.Run);
+                                planValue += myDayPlanning[i].GetPlan(SelnodexSportType.Running);
                             }
-                            if (mySports[SelnodexSportType.Swim])
+                            if (mySports[SelnodexSportType.MountainBikeCycling])
                             {
-                                planValue += myDayPlanning[i].GetPlan(SelnodexSportType.Swim);
+                                planValue += myDayPlanning[i].GetPlan(SelnodexSportType.MountainBikeCycling);
                             }
                         }
 
@@ -577,7 +573,7 @@ namespace LanvoVex
                 }
                 else if (myGraphType == (int)eSSStatisticType.Trainings)
                 {
-                    SelnodexLocalizationManager language = SelnodexLocalizationManager.Instance;
+                    SpordiaLocalizationManager language = SpordiaLocalizationManager.Instance;
                     int trainings = (int)value;
 
                     // The word form is chosen by count: one for 1, one for 2 to 4, and one for 0

@@ -110,17 +110,17 @@ namespace LanvoVex
                         dayplan = 0.0;
                         // Only running, road cycling and mountain bike cycling add to the planned
                         // distance; other selected sports add nothing.
-                        if (mySports[SpordiaSportType.SportRunning])
+                        if (mySports[SelnodexSportType.Running])
                         {
-                            dayplan += myDayPlanning[Index].GetPlan(SpordiaSportType.SportRunning);
+                            dayplan += myDayPlanning[Index].GetPlan(SelnodexSportType.Running);
                         }
-                        if (mySports[SpordiaSportType.SportRoadCycling])
+                        if (mySports[SelnodexSportType.RoadCycling])
                         {
-                            dayplan += myDayPlanning[Index].GetPlan(SpordiaSportType.SportRoadCycling);
+                            dayplan += myDayPlanning[Index].GetPlan(SelnodexSportType.RoadCycling);
                         }
-                        if (mySports[SpordiaSportType.SportMountainBikeCycling])
+                        if (mySports[SelnodexSportType.MountainBikeCycling])
                         {
-                            dayplan += myDayPlanning[Index].GetPlan(SpordiaSportType.SportMountainBikeCycling);
+                            dayplan += myDayPlanning[Index].GetPlan(SelnodexSportType.MountainBikeCycling);
                         }
 
                         // -1 means no day has been read yet, so the first day only sets the
@@ -206,17 +206,17 @@ namespace LanvoVex
                     Firstrectangle.myPlanningRectangle.Fill = myPlanningBrush;
                     Firstrectangle.myPlanningRectangle.Stroke = Brushes.Red;
                     double planningvalue = 0;
-                    if (mySports[SpordiaSportType.SportRunning])
+                    if (mySports[SelnodexSportType.Running])
                     {
-                        planningvalue += myWeekPlanning[0].GetPlan(SpordiaSportType.SportRunning);
+                        planningvalue += myWeekPlanning[0].GetPlan(SelnodexSportType.Running);
                     }
-                    if (mySports[SpordiaSportType.SportRoadCycling])
+                    if (mySports[SelnodexSportType.RoadCycling])
                     {
-                        planningvalue += myWeekPlanning[0].GetPlan(SpordiaSportType.SportRoadCycling);
+                        planningvalue += myWeekPlanning[0].GetPlan(SelnodexSportType.RoadCycling);
                     }
-                    if (mySports[SpordiaSportType.SportMountainBikeCycling])
+                    if (mySports[SelnodexSportType.MountainBikeCycling])
                     {
-                        planningvalue += myWeekPlanning[0].GetPlan(SpordiaSportType.SportMountainBikeCycling);
+                        planningvalue += myWeekPlanning[0].GetPlan(SelnodexSportType.MountainBikeCycling);
                     }
                     Firstrectangle.myPlanningValue = planningvalue;
                 }
@@ -258,17 +258,17 @@ namespace LanvoVex
                         rectangle.myPlanningRectangle.Fill = myPlanningBrush;
                         rectangle.myPlanningRectangle.Stroke = Brushes.Red;
                         double planningvalue = 0;
-                        if (mySports[SpordiaSportType.SportRunning])
+                        if (mySports[SelnodexSportType.Running])
                         {
-                            planningvalue += myWeekPlanning[Index].GetPlan(SpordiaSportType.SportRunning);
+                            planningvalue += myWeekPlanning[Index].GetPlan(SelnodexSportType.Running);
                         }
-                        if (mySports[SpordiaSportType.SportRoadCycling])
+                        if (mySports[SelnodexSportType.RoadCycling])
                         {
-                            planningvalue += myWeekPlanning[Index].GetPlan(SpordiaSportType.SportRoadCycling);
+                            planningvalue += myWeekPlanning[Index].GetPlan(SelnodexSportType.RoadCycling);
                         }
-                        if (mySports[SpordiaSportType.SportMountainBikeCycling])
+                        if (mySports[SelnodexSportType.MountainBikeCycling])
                         {
-                            planningvalue += myWeekPlanning[Index].GetPlan(SpordiaSportType.SportMountainBikeCycling);
+                            planningvalue += myWeekPlanning[Index].GetPlan(SelnodexSportType.MountainBikeCycling);
                         }
                         rectangle.myPlanningValue = planningvalue;
                     }
@@ -307,17 +307,17 @@ namespace LanvoVex
                     Lastrectangle.myPlanningRectangle.Fill = myPlanningBrush;
                     Lastrectangle.myPlanningRectangle.Stroke = Brushes.Red;
                     double planningvalue = 0;
-                    if (mySports[SpordiaSportType.SportRunning])
+                    if (mySports[SelnodexSportType.Running])
                     {
-                        planningvalue += myWeekPlanning[myNumberOfWeeks - 1].GetPlan(SpordiaSportType.SportRunning);
+                        planningvalue += myWeekPlanning[myNumberOfWeeks - 1].GetPlan(SelnodexSportType.Running);
                     }
-                    if (mySports[SpordiaSportType.SportRoadCycling])
+                    if (mySports[SelnodexSportType.RoadCycling])
                     {
-                        planningvalue += myWeekPlanning[myNumberOfWeeks - 1].GetPlan(SpordiaSportType.SportRoadCycling);
+                        planningvalue += myWeekPlanning[myNumberOfWeeks - 1].GetPlan(SelnodexSportType.RoadCycling);
                     }
-                    if (mySports[SpordiaSportType.SportMountainBikeCycling])
+                    if (mySports[SelnodexSportType.MountainBikeCycling])
                     {
-                        planningvalue += myWeekPlanning[myNumberOfWeeks - 1].GetPlan(SpordiaSportType.SportMountainBikeCycling);
+                        planningvalue += myWeekPlanning[myNumberOfWeeks - 1].GetPlan(SelnodexSportType.MountainBikeCycling);
                     }
                     Lastrectangle.myPlanningValue = planningvalue;
                 }
@@ -365,17 +365,17 @@ namespace LanvoVex
                         rectangle.myPlanningRectangle.Fill = myPlanningBrush;
                         rectangle.myPlanningRectangle.Stroke = Brushes.Red;
                         double planningvalue = 0;
-                        if (mySports[SpordiaSportType.SportRunning])
+                        if (mySports[SelnodexSportType.Running])
                         {
-                            planningvalue += myMonthPlanning[Index].GetPlan(SpordiaSportType.SportRunning);
+                            planningvalue += myMonthPlanning[Index].GetPlan(SelnodexSportType.Running);
                         }
-                        if (mySports[SpordiaSportType.SportRoadCycling])
+                        if (mySports[SelnodexSportType.RoadCycling])
                         {
-                            planningvalue += myMonthPlanning[Index].GetPlan(SpordiaSportType.SportRoadCycling);
+                            planningvalue += myMonthPlanning[Index].GetPlan(SelnodexSportType.RoadCycling);
                         }
-                        if (mySports[SpordiaSportType.SportMountainBikeCycling])
+                        if (mySports[SelnodexSportType.MountainBikeCycling])
                         {
-                            planningvalue += myMonthPlanning[Index].GetPlan(SpordiaSportType.SportMountainBikeCycling);
+                            planningvalue += myMonthPlanning[Index].GetPlan(SelnodexSportType.MountainBikeCycling);
                         }
                         rectangle.myPlanningValue = planningvalue;
                     }

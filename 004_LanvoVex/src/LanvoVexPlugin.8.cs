@@ -14,9 +14,7 @@ using System.Globalization;
 using SpordiaDBManager;
 using SpordiaConfiguration;
 using FenviNix;
-using SpordiaCommonFunctionality;
 using SpordiaPlugin;
-using SpordiaLocalization;
 
 namespace LanvoVex
 {
@@ -966,17 +964,17 @@ namespace LanvoVex
             myLanguage = myConfigManager.Language;
             switch (myLanguage)
             {
-                case Language.American:
+                case SpordiaLanguage.English:
                     // Passing false ignores the user's regional overrides, so dates and numbers
                     // use the stock data of the chosen culture.
                     myCultureInfo = new CultureInfo("en-US", false);
                     break;
 
-                case Language.British:
+                case SpordiaLanguage.BritishEnglish:
                     myCultureInfo = new CultureInfo("en-GB", false);
                     break;
 
-                case Language.Slovak:
+                case SpordiaLanguage.Slovak:
                     myCultureInfo = new CultureInfo("sk-SK", false);
                     // The culture is newly created and so writable. The AbbreviatedMonthNames
                     // setter requires a 13-element array and throws otherwise.
@@ -1047,11 +1045,11 @@ namespace LanvoVex
         {
             string aSourceString = "pack://application:,,,/eLanvoVex;Component/Resources/" + id_in;
 
-            if (myLanguage == Language.American || myLanguage == Language.British)
+            if (myLanguage == SpordiaLanguage.English || myLanguage == SpordiaLanguage.BritishEnglish)
             {
                 aSourceString += "_EN.png";
             }
-            else if (myLanguage == Language.Slovak)
+            else if (myLanguage == SpordiaLanguage.Slovak)
             {
                 aSourceString += "_SK.png";
             }

@@ -18,54 +18,6 @@ namespace LanvoVex
 {
     public partial class LanvoVexPlugin : Grid, ISpordiaPlugin
     {
-        private ISpordiaConfigurationManager myConfigManager;
-        private CultureInfo myCultureInfo;
-
-        private bool myStartMonthClicked;
-        private bool myStartYearClicked;
-        private int myStartMonth;
-        private int myStopMonth;
-        private int myStartYear;
-        private int myStopYear;
-
-        private int myNumberOfWeeks;
-
-        private Grid myPlanningGrid;
-        private SpordiaButtonHandler myPlanningPeriodHandler;
-        private Style myPlanningTextBoxStyle;
-
-        private Image myGraphTypeImage;
-        private int myGraphType;
-        private ImageSource myGraphDistanceImageSource;
-        private ImageSource myGraphTimeImageSource;
-        private ImageSource myGraphSpeedImageSource;
-        private ImageSource myGraphAmountImageSource;
-
-        private Image myGraphTimePeriodImage;
-        private int myGraphTimePeriod;
-        private ImageSource myGraphDayImageSource;
-        private ImageSource myGraphWeekImageSource;
-        private ImageSource myGraphMonthImageSource;
-
-        private bool myIgnoreMouseEnter;
-
-        private Button myFocusParking;
-        private SolidColorBrush myRangeTextBrush;
-        private TextBlock myStartMonthRangeText;
-        private TextBlock myStartYearRangeText;
-
-        private int myPlanningPeriod;
-
-        private List<TextBlock> myPlanningDateBlocks;
-        private List<Line> myPlanningLines;
-        private List<SpordiaNumericTextBox> myPlanningValueBoxes;
-        private SolidColorBrush myPlanningLineBrush;
-
-        private TextBlock myGraphInfoDateTextBlock;
-        private TextBlock myGraphInfoValueTextBlock;
-        private TextBlock myGraphInfoPlanDiffTextBlock;
-
-        private DispatcherTimer myIgnoreMouseEnterTimer;
 
         #region PLANNING_METHODS
         
@@ -245,7 +197,7 @@ namespace LanvoVex
                 transferList.Add(myCultureInfo.DateTimeFormat.AbbreviatedMonthNames[i]);
             }
 
-            SpordiaStringSelector monthStringSelector = new SpordiaStringSelector(new ReadOnlyCollection<String>(transferList));
+            SelnodexStringSelector monthStringSelector = new SelnodexStringSelector(new ReadOnlyCollection<String>(transferList));
             
             Point displayPosition = theTextBlock.PointToScreen(Mouse.GetPosition(theTextBlock));
             // The selector is centred on the mouse, then clamped into the virtual screen, which
@@ -300,7 +252,7 @@ namespace LanvoVex
 
         private void MonthRangeTextSS_GoingToBeClosed(object sender, EventArgs e)
         {
-            SpordiaStringSelector theSpordiaStringSelector = (SpordiaStringSelector)sender;
+            SelnodexStringSelector theSpordiaStringSelector = (SelnodexStringSelector)sender;
 
             if (theSpordiaStringSelector.SimulatedDialogResult)
             {
@@ -402,7 +354,7 @@ namespace LanvoVex
                 transferList.Add(i.ToString(CultureInfo.InvariantCulture));
             }
 
-            SpordiaStringSelector yearStringSelector = new SpordiaStringSelector(new ReadOnlyCollection<String>(transferList));
+            SelnodexStringSelector yearStringSelector = new SelnodexStringSelector(new ReadOnlyCollection<String>(transferList));
 
             Point displayPosition = theTextBlock.PointToScreen(Mouse.GetPosition(theTextBlock));
             double displayPositionX = displayPosition.X - yearStringSelector.Width / 2.0;
@@ -449,7 +401,7 @@ namespace LanvoVex
 
         private void YearRangeTextSS_GoingToBeClosed(object sender, EventArgs e)
         {
-            SpordiaStringSelector theSpordiaStringSelector = (SpordiaStringSelector)sender;
+            SelnodexStringSelector theSpordiaStringSelector = (SelnodexStringSelector)sender;
 
             if (theSpordiaStringSelector.SimulatedDialogResult)
             {
@@ -527,7 +479,7 @@ namespace LanvoVex
 
             myFocusParking.Focus();
 
-            SpordiaTriangleGraphTimePeriodEdit tgtpe = new SpordiaTriangleGraphTimePeriodEdit();
+            SelnodexTriangleGraphTimePeriodEdit tgtpe = new SelnodexTriangleGraphTimePeriodEdit();
 
             Point topLeft = myGraphTimePeriodImage.PointToScreen(new Point(0.0, 0.0));
             tgtpe.MiniLeft = topLeft.X;
@@ -596,7 +548,7 @@ namespace LanvoVex
 
         private void aTGTPE_GoingToBeClosed(object sender, EventArgs e)
         {
-            SpordiaTriangleGraphTimePeriodEdit theSpordiaTriangleGraphTimePeriodEdit = (SpordiaTriangleGraphTimePeriodEdit)sender;
+            SelnodexTriangleGraphTimePeriodEdit theSpordiaTriangleGraphTimePeriodEdit = (SelnodexTriangleGraphTimePeriodEdit)sender;
 
             if (theSpordiaTriangleGraphTimePeriodEdit.SimulatedDialogResult)
             {

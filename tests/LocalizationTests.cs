@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+
+using SpordiaConfiguration;
+using Xunit;
+
+namespace Spordia.Tests
+{
+    /// <summary>
+    /// The program's texts, read through its localization manager with the language of the
+    /// shared configuration manager.
+    /// </summary>
+    [Collection("SpordiaConfigurationManager")]
+    public class LocalizationTests
+    {
+        [Theory]
+        [InlineData(0, "Registration key is probably invalid")]
+        [InlineData(1, "Registration key is probably invalid")]
+        [InlineData(2, "Registračný kľúč je pravdepodobne neplatný")]
+        public void TextFollowsTheConfiguredLanguage(byte language_in, string expected_in)
+        {
+            SpordiaConfigurationManager.Instance.Language = language_in;
+
+            Assert.Equal(expected_in, Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString("INVALID_KEY"));
+        }
+
+        [Fact]
+        public void TableLineBreaksBecomeNewLines()
+        {
+            SpordiaConfigurationManager.Instance.Language = 0;
+
+            Assert.Equal("Full version.\nWith fully supported all types of exercises and unlimited number of exercises.\nYou have a valid key.\n",
+                         Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString("ABOUT_BOX_INFO2_FULL"));
+        }
+
+        /// <summary>
+        /// A key missing from the table makes the manager throw, so every key the program asks
+        /// for must be there in both languages.
+        /// </summary>
+        [Fact]
+        public void EveryKeyTheProgramAsksForHasEnglishAndSlovakText()
+        {
+            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(root.FullName, "001_Selnodex")))
+            {
+                root = root.Parent;
+            }
+
+            int count = 0;
+            foreach (string file in Directory.GetFiles(Path.Combine(root.FullName, "001_Selnodex", "src"), "*.cs"))
+            {
+                foreach (Match match in Regex.Matches(File.ReadAllText(file), "GetLocalizedString\\(\"([A-Z0-9_]+)\"\\)"))
+                {
+                    foreach (byte language in new byte[] { 0, 2 })
+                    {
+                        SpordiaConfigurationManager.Instance.Language = language;
+                        Assert.False(string.IsNullOrEmpty(Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString(match.Groups[1].Value)));
+                    }
+                    count++;
+                }
+            }
+            Assert.True(count > 0);
+        }
+    }
+}

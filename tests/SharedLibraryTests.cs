@@ -120,7 +120,7 @@ namespace Spordia.Tests
             myConfig.DistanceUnit = 1;
             myConfig.DateFormat = "M / d / yyyy";
             myConfig.DBPath = Path.Combine(myFolder, "diary.ixtezo");
-            myConfig.LastUpdateCheck = new DateTime(2026, 12, 1);
+            myConfig.LastUpdateCheck = new DateTime(2010, 12, 1);
             myConfig.PluginConfig["MainPluginBottomHeight"] = "120.5";
             myConfig.MainPluginEditConfig["Running"] = new List<string> { "Cadence", "Weather" };
 
@@ -151,7 +151,7 @@ namespace Spordia.Tests
             Assert.Equal(1, myConfig.DistanceUnit);
             Assert.Equal("M / d / yyyy", myConfig.DateFormat);
             Assert.Equal(Path.Combine(myFolder, "diary.ixtezo"), myConfig.DBPath);
-            Assert.Equal(new DateTime(2026, 12, 1), myConfig.LastUpdateCheck);
+            Assert.Equal(new DateTime(2010, 12, 1), myConfig.LastUpdateCheck);
             Assert.Equal("120.5", myConfig.PluginConfig["MainPluginBottomHeight"]);
             Assert.Equal(new[] { "Cadence", "Weather" }, myConfig.MainPluginEditConfig["Running"]);
             Assert.Equal(3, myConfig.MainPluginEditConfig.Count);
@@ -225,12 +225,12 @@ namespace Spordia.Tests
             Assert.True(myDB.Trial);
             Assert.False(myDB.InvalidKey);
             SpordiaPlanningValues values = new SpordiaPlanningValues();
-            myDB.GetPlanning(new DateTime(2026, 12, 1), new DateTime(2026, 12, 31), ref values);
+            myDB.GetPlanning(new DateTime(2010, 12, 1), new DateTime(2010, 12, 31), ref values);
             Assert.Equal(124000, values.RunningPlan, 6);
             Assert.Equal(248000, values.RoadCyclingPlan, 6);
             Assert.Equal(93000, values.MountainBikeCyclingPlan, 6);
             // A month plan is spread evenly over its days.
-            myDB.GetPlanning(new DateTime(2026, 12, 24), new DateTime(2026, 12, 24), ref values);
+            myDB.GetPlanning(new DateTime(2010, 12, 24), new DateTime(2010, 12, 24), ref values);
             Assert.Equal(4000, values.RunningPlan, 6);
         }
 
@@ -255,7 +255,7 @@ namespace Spordia.Tests
                 myDB.Records[2].Selected = true;
                 myDB.DeleteSelectedRecords();
                 myDB.SortRecords(2);
-                myDB.SetPlanning(new DateTime(2027, 2, 1), new DateTime(2027, 2, 28), 56000, SelnodexSportType.Running);
+                myDB.SetPlanning(new DateTime(2011, 2, 1), new DateTime(2011, 2, 28), 56000, SelnodexSportType.Running);
             }
             finally
             {
@@ -281,7 +281,7 @@ namespace Spordia.Tests
             try
             {
                 myDB.Records[3].TrainingLength = 5000;
-                myDB.Records[2].TrainingDate = new DateTime(2026, 12, 5, 8, 0, 0);
+                myDB.Records[2].TrainingDate = new DateTime(2010, 12, 5, 8, 0, 0);
                 myDB.Records[4].SetTrainingHeartRate(120, 150);
                 myDB.Records[1].Filtered = true;
                 myDB.Records[5].Selected = true;
@@ -344,13 +344,13 @@ namespace Spordia.Tests
             myDB.Records[0].SetTrainingTemperature(-2.5, 1);
             myDB.Records[0].TrainingTime = new TimeSpan(1, 2, 3);
             myDB.Records[0].Filtered = true;
-            myDB.SetPlanning(new DateTime(2027, 1, 4), new DateTime(2027, 1, 10), 70000, SelnodexSportType.RoadCycling);
+            myDB.SetPlanning(new DateTime(2011, 1, 4), new DateTime(2011, 1, 10), 70000, SelnodexSportType.RoadCycling);
             string path = Path.Combine(myFolder, "saved.ixtezo");
             string message;
 
             Assert.True(myDB.SaveData(path, out message), message);
             myDB.DeleteRecord(0);
-            myDB.SetPlanning(new DateTime(2026, 11, 1), new DateTime(2026, 12, 31), 0, SelnodexSportType.Running);
+            myDB.SetPlanning(new DateTime(2010, 11, 1), new DateTime(2010, 12, 31), 0, SelnodexSportType.Running);
             Assert.True(myDB.LoadData(path, true, out message), message);
 
             Assert.Equal(8, myDB.Records.Count);
@@ -360,14 +360,14 @@ namespace Spordia.Tests
             Assert.Equal(1, record.TrainingTemperatureEnd);
             Assert.Equal(new TimeSpan(1, 2, 3), record.TrainingTime);
             Assert.True(record.Filtered);
-            Assert.Equal(new DateTime(2026, 12, 13, 9, 30, 0), record.TrainingDate);
+            Assert.Equal(new DateTime(2010, 12, 13, 9, 30, 0), record.TrainingDate);
             Assert.Equal(148, record.TrainingHeartRateStart);
             Assert.Equal(-1, record.TrainingHeartRateEnd);
             SpordiaPlanningValues values = new SpordiaPlanningValues();
-            myDB.GetPlanning(new DateTime(2027, 1, 4), new DateTime(2027, 1, 10), ref values);
+            myDB.GetPlanning(new DateTime(2011, 1, 4), new DateTime(2011, 1, 10), ref values);
             Assert.Equal(70000, values.RoadCyclingPlan, 6);
             Assert.Equal(140000.0 * 7 / 31, values.RunningPlan, 6);
-            myDB.GetPlanning(new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), ref values);
+            myDB.GetPlanning(new DateTime(2010, 11, 1), new DateTime(2010, 11, 30), ref values);
             Assert.Equal(120000, values.RunningPlan, 6);
             Assert.Equal(300000, values.RoadCyclingPlan, 6);
         }

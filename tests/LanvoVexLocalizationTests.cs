@@ -1,7 +1,3 @@
-using System;
-using System.IO;
-using System.Text.RegularExpressions;
-
 using SpordiaConfiguration;
 using Xunit;
 
@@ -32,26 +28,7 @@ namespace Spordia.Tests
         [Fact]
         public void EveryKeyThePluginAsksForHasEnglishAndSlovakText()
         {
-            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(root.FullName, "004_LanvoVex")))
-            {
-                root = root.Parent;
-            }
-
-            int count = 0;
-            foreach (string file in Directory.GetFiles(Path.Combine(root.FullName, "004_LanvoVex", "src"), "*.cs"))
-            {
-                foreach (Match match in Regex.Matches(File.ReadAllText(file), "GetLocalizedString\\(\"([A-Z0-9_]+)\"\\)"))
-                {
-                    foreach (byte language in new byte[] { 0, 2 })
-                    {
-                        SpordiaConfigurationManager.Instance.Language = language;
-                        Assert.False(string.IsNullOrEmpty(LanvoVex.SpordiaLocalizationManager.Instance.GetLocalizedString(match.Groups[1].Value)));
-                    }
-                    count++;
-                }
-            }
-            Assert.True(count > 0);
+            LocalizationTests.AssertEveryKeyHasText("004_LanvoVex", LanvoVex.SpordiaLocalizationManager.Instance.GetLocalizedString);
         }
     }
 }

@@ -41,21 +41,29 @@ namespace Spordia.Tests
         [Fact]
         public void EveryKeyTheProgramAsksForHasEnglishAndSlovakText()
         {
+            AssertEveryKeyHasText("001_Selnodex", Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString);
+        }
+
+        /// <summary>
+        /// Asks localize_in, in English and in Slovak, for every key that part_in's sources name.
+        /// </summary>
+        internal static void AssertEveryKeyHasText(string part_in, Func<string, string> localize_in)
+        {
             DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(root.FullName, "001_Selnodex")))
+            while (!Directory.Exists(Path.Combine(root.FullName, part_in)))
             {
                 root = root.Parent;
             }
 
             int count = 0;
-            foreach (string file in Directory.GetFiles(Path.Combine(root.FullName, "001_Selnodex", "src"), "*.cs"))
+            foreach (string file in Directory.GetFiles(Path.Combine(root.FullName, part_in, "src"), "*.cs"))
             {
                 foreach (Match match in Regex.Matches(File.ReadAllText(file), "GetLocalizedString\\(\"([A-Z0-9_]+)\"\\)"))
                 {
                     foreach (byte language in new byte[] { 0, 2 })
                     {
                         SpordiaConfigurationManager.Instance.Language = language;
-                        Assert.False(string.IsNullOrEmpty(Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString(match.Groups[1].Value)));
+                        Assert.False(string.IsNullOrEmpty(localize_in(match.Groups[1].Value)));
                     }
                     count++;
                 }

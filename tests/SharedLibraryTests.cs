@@ -386,6 +386,11 @@ namespace Spordia.Tests
             Assert.Empty(myDB.Records);
 
             LoadDemo();
+            string unwritable = Path.Combine(myFolder, "no-such-folder", "new.ixtezo");
+            Assert.False(myDB.LoadData(unwritable, false, out message));
+            Assert.Contains(unwritable, message);
+            Assert.Equal(8, myDB.Records.Count);
+
             string broken = Path.Combine(myFolder, "broken.ixtezo");
             File.WriteAllText(broken, "<SpordiaData><ActivationKey/><Records><Record Date=\"yesterday\"/></Records><Plans/></SpordiaData>");
             Assert.False(myDB.LoadData(broken, false, out message));

@@ -314,15 +314,12 @@ namespace SpordiaDBManager
             message_out = "";
             if (!File.Exists(path_in))
             {
-                // A name that does not exist gets a new empty data file.
-                myRecords.Clear();
-                myPlanning.Clear();
-                myActivationKey = null;
-                myTrial = true;
-                myInvalidKey = false;
-                OnRecordCountChanged();
-                OnPlanningChanged();
-                return SaveData(path_in, out message_out);
+                // A name that does not exist gets a new empty data file, which is then read as any other;
+                // one that cannot be written leaves the loaded data as it is.
+                if (!new SpordiaDataBaseManager().SaveData(path_in, out message_out))
+                {
+                    return false;
+                }
             }
 
             List<SpordiaRecord> records = new List<SpordiaRecord>();

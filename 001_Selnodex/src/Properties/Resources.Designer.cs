@@ -391,7 +391,7 @@ namespace Selnodex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ste ubezpečení, že chcete vymazať všetkých + 14 vybraných záznamov?.
+        ///   Looks up a localized string similar to Ste ubezpečení, že chcete vymazať všetkých % vybraných záznamov?.
         /// </summary>
         internal static string DELETE_QUESTION_MORE_EN {
             get {
@@ -400,7 +400,7 @@ namespace Selnodex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ste ubezpečení, že chcete vymazať všetkých + 14 vybraných záznamov?.
+        ///   Looks up a localized string similar to Ste ubezpečení, že chcete vymazať všetkých % vybraných záznamov?.
         /// </summary>
         internal static string DELETE_QUESTION_MORE_SK {
             get {

@@ -401,7 +401,7 @@ namespace Spordia.Tests
 
         #region licence
         [Fact]
-        public void EnteredKeyLeavesTrial()
+        public void EnteredKeyIsRefusedSoTrialStays()
         {
             LoadDemo();
             Assert.False(string.IsNullOrEmpty(myDB.PocitacID));

@@ -42,14 +42,17 @@ namespace Selnodex
                 request.MaximumAutomaticRedirections = 1;
                 request.MaximumResponseHeadersLength = 4;
                 request.Credentials = CredentialCache.DefaultCredentials;
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream receiveStream = response.GetResponseStream();
-                StreamReader readStream = new StreamReader(receiveStream);
-                char[] buffer = new char[21];
-                readStream.Read(buffer, 0, 21);
-                string version_string = new string(buffer);
-                response.Close();
-                readStream.Close();
+                string version_string;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    Stream receiveStream = response.GetResponseStream();
+                    StreamReader readStream = new StreamReader(receiveStream);
+                    char[] buffer = new char[21];
+                    readStream.Read(buffer, 0, 21);
+                    version_string = new string(buffer);
+                    response.Close();
+                    readStream.Close();
+                }
 
                 if (version_string.StartsWith("eSporDia version ", StringComparison.Ordinal))
                 {
@@ -95,21 +98,24 @@ namespace Selnodex
                 request.MaximumResponseHeadersLength = 4;
                 request.Credentials = CredentialCache.DefaultCredentials;
 
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream receiveStream = response.GetResponseStream();
-
-                XmlReaderSettings settings = new XmlReaderSettings();
-                settings.ConformanceLevel = ConformanceLevel.Fragment;
-                settings.IgnoreWhitespace = true;
-                settings.IgnoreComments = true;
-                XmlReader reader = XmlReader.Create(receiveStream, settings);
-                reader.Read();
-
                 XmlDocument document = new XmlDocument();
-                document.Load(reader);
-                reader.Close();
-                response.Close();
-                receiveStream.Close();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (Stream receiveStream = response.GetResponseStream())
+                {
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    settings.ConformanceLevel = ConformanceLevel.Fragment;
+                    settings.IgnoreWhitespace = true;
+                    settings.IgnoreComments = true;
+                    using (XmlReader reader = XmlReader.Create(receiveStream, settings))
+                    {
+                        reader.Read();
+
+                        document.Load(reader);
+                        reader.Close();
+                    }
+                    response.Close();
+                    receiveStream.Close();
+                }
 
                 XmlNode file_list = document.GetElementsByTagName("FileList")[0];
                 XmlNodeList list_of_nodes = file_list.ChildNodes;
@@ -198,6 +204,7 @@ namespace Selnodex
             if (myDownloadRunning && myWebClient != null)
             {
                 myWebClient.DownloadFileCompleted -= new AsyncCompletedEventHandler(DownloadFileCompleted);
+                myWebClient.CancelAsync();
                 myWebClient.Dispose();
                 myDownloadRunning = false;
                 myWebClient = null;

@@ -2204,6 +2204,12 @@ namespace Selnodex {
       myConfigManager.LanguageChanged -= OnLanguageChanged;
       // conversion events
       myConfigManager.DistanceUnitChanged -= OnDistanceUnitChanged;
+      // database events
+      ISpordiaDataBaseManager myDBManager = SpordiaDataBaseManager.Instance;
+      myDBManager.DataChanged        -= OnDataChanged;
+      myDBManager.FilterChanged      -= OnFilterChanged;
+      myDBManager.RecordCountChanged -= OnRecordCountChanged;
+      myDBManager.PlanningChanged    -= OnPlanningChanged;
     }
     #endregion
 

@@ -482,7 +482,7 @@ namespace Selnodex
 				if (spordiaGrid != null)
 				{
 					SpordiaModul lresult = spordiaGrid.FindLargestSpordiaModul();
-					if (lresult.ActualWidth * lresult.ActualHeight > max)
+					if (lresult != null && lresult.ActualWidth * lresult.ActualHeight > max)
 					{
 						max = lresult.ActualWidth * lresult.ActualHeight;
 						result = lresult;
@@ -650,6 +650,19 @@ namespace Selnodex
 					// Top with 0.5 gives rows 1*, 6px, 2*, so the new module takes a third of the
 					// height.
 					division = 1/division_in;
+				}
+				// An infinite ratio gives the appended track all space and track 0 gets 0*.
+				if (Double.IsInfinity(division))
+				{
+					if (position_in == SpordiaPosition.Top || position_in == SpordiaPosition.Bottom)
+					{
+						RowDefinitions[0].Height = new GridLength(0, GridUnitType.Star);
+					}
+					else
+					{
+						ColumnDefinitions[0].Width = new GridLength(0, GridUnitType.Star);
+					}
+					division = 1;
 				}
 			
 				GridSplitter splitter = new GridSplitter();

@@ -43,6 +43,8 @@ namespace Selnodex
             }
 
             string resource = myResourceManager.GetString(resource_id);
+            if (resource == null)
+                return id_in;
 
             resource = resource.Replace("~~", "\n");
             

@@ -541,7 +541,8 @@ namespace Selnodex
                 SpordiaDBManager.SpordiaRecord RealRecord = GetNotFilteredRecord(myFirstVisibleRecord + i);
                 // The culture is only used when the format contains month names ("MMM"); all other
                 // formats use the invariant culture.
-                if (myDateFormat.Contains("MMM")) myVisibleDates[i].Text = RealRecord.TrainingDate.ToString(myDateFormat, myCultureInfo);
+                if (RealRecord.TrainingDate.Ticks == 0) myVisibleDates[i].Text = "?";
+                else if (myDateFormat.Contains("MMM")) myVisibleDates[i].Text = RealRecord.TrainingDate.ToString(myDateFormat, myCultureInfo);
                 else myVisibleDates[i].Text = RealRecord.TrainingDate.ToString(myDateFormat, CultureInfo.InvariantCulture);
             }
             // The edit part is notified after the list has been redrawn.
@@ -662,7 +663,8 @@ namespace Selnodex
             for (int i = 0; i < myNumberOfFilledRows; i++)
             {
                 SpordiaDBManager.SpordiaRecord RealRecord = GetNotFilteredRecord(myFirstVisibleRecord + i);
-                if (myDateFormat.Contains("MMM")) myVisibleDates[i].Text = RealRecord.TrainingDate.ToString(myDateFormat, myCultureInfo);
+                if (RealRecord.TrainingDate.Ticks == 0) myVisibleDates[i].Text = "?";
+                else if (myDateFormat.Contains("MMM")) myVisibleDates[i].Text = RealRecord.TrainingDate.ToString(myDateFormat, myCultureInfo);
                 else myVisibleDates[i].Text = RealRecord.TrainingDate.ToString(myDateFormat, CultureInfo.InvariantCulture);
             }
             myEditPart.OnDateFormatChanged(myDateFormat);
@@ -1019,7 +1021,7 @@ namespace Selnodex
             myNumberOfFilteredRecordsText.FontSize = 12;
             // Counted once at start; later changes arrive through OnFilterChanged and UpdateAll.
             foreach (SpordiaDBManager.SpordiaRecord Iterator in myDBManager.Records) if (Iterator.Filtered) myNumberOfFilteredRecords++;
-            if (myNumberOfFilteredRecords == 0) myBroomFilterHandler.Enabled = true;
+            if (myNumberOfFilteredRecords == 0) myBroomFilterHandler.Enabled = false;
             myNumberOfFilteredRecordsText.Text = myNumberOfFilteredRecords.ToString(CultureInfo.InvariantCulture);
             // edit detail grid
             WrapPanel RightDownWrapPanel = new WrapPanel();

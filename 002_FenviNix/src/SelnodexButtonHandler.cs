@@ -448,9 +448,9 @@ namespace FenviNix
             {
                 if (myState != value)
                 {
-                    // A new value is accepted only while the current state is 1 or 2. Once any
-                    // other value has been stored, later assignments are ignored.
-                    if (myState == 1 || myState == 2)
+                    // A new value is accepted while the current state is 1 or 2, and a return
+                    // to 1 or 2 is always accepted.
+                    if (myState == 1 || myState == 2 || value == 1 || value == 2)
                     {
                         myState = value;
                         if (myEnabled == true)

@@ -713,7 +713,7 @@ namespace FenviNix
 
       myFacePath.MouseMove -= myFacePath_MouseMove;
       myFacePath.MouseLeave -= myFacePath_MouseLeave;
-      myFacePath.MouseDown -= myFacePath_MouseLeftButtonDown;
+      myFacePath.MouseLeftButtonDown -= myFacePath_MouseLeftButtonDown;
 
       if (myAcceptHandler != null)
       {

@@ -523,10 +523,10 @@ namespace LanvoVex
 
                         // The plan is shown rounded, but this difference is truncated toward zero.
                         // Plan 12.7 and done 10.2 gives 2, shown as "- 2". A lead of less than one
-                        // unit also truncates to 0 and shows as red "- 0".
+                        // unit also truncates to 0 and shows as green "+ 0".
                         int diff = (int)(planValue - value);
 
-                        if (diff < 0)
+                        if (planValue - value < 0)
                         {
                             diff = -1 * diff;
                             myGraphInfoPlanDiffTextBlock.Foreground = System.Windows.Media.Brushes.Green;

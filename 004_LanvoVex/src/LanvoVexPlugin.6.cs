@@ -98,7 +98,7 @@ namespace LanvoVex
 					{
 						temp.myLine.X1 = x1;
 						temp.myLine.Y1 = y1;
-						x1 = leftSpaceGraph + (temp.myIndex * pointWidth);
+						x1 = leftSpaceGraph + ((temp.myIndex + 1) * pointWidth);
 						y1 = myGraphCanvas.ActualHeight - bottomSpaceGraph - (temp.mySumValue * pointHeight);
 						temp.myLine.X2 = x1;
 						temp.myLine.Y2 = y1;

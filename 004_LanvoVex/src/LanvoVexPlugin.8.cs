@@ -37,7 +37,7 @@ namespace LanvoVex
                 // grid alone.
                 if (myPlanningPeriod == 2)
                 {
-                    if (myNumberOfWeeks == 53)
+                    if (myNumberOfWeeks != 53)
                     {
                         // Only the last row is taken away or added. Grid rows, date blocks, lines
                         // and value boxes stay the same length, one entry per row. Each element is

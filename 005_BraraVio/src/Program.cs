@@ -9,6 +9,11 @@ namespace BraraVio
 {
     class Program
     {
+        private static string QuoteArg(string argument_in)
+        {
+            return "\"" + argument_in + new string('\\', argument_in.Length - argument_in.TrimEnd('\\').Length) + "\"";
+        }
+
         static void Main(string[] args_in)
         {
 
@@ -71,15 +76,15 @@ namespace BraraVio
                 foreach (string fileName in fileEntries)
                 {
                     src_file_list.Add(fileName);
-                    des_file_list.Add(fileName.Replace(source_fld, destination_fld));
-                    bkp_file_list.Add(fileName.Replace(source_fld, backup_fld));
+                    des_file_list.Add(destination_fld + fileName.Substring(source_fld.Length));
+                    bkp_file_list.Add(backup_fld + fileName.Substring(source_fld.Length));
                 }
 
                 string[] subdir_Entries = Directory.GetDirectories(source_fld, "*", SearchOption.AllDirectories);
                 foreach (string folderName in subdir_Entries)
                 {
-                    des_folder_list.Add(folderName.Replace(source_fld, destination_fld));
-                    bkp_folder_list.Add(folderName.Replace(source_fld, backup_fld));
+                    des_folder_list.Add(destination_fld + folderName.Substring(source_fld.Length));
+                    bkp_folder_list.Add(backup_fld + folderName.Substring(source_fld.Length));
                 }
 
             }
@@ -140,7 +145,7 @@ namespace BraraVio
                   startInfo.WorkingDirectory = destination_fld;
 
                   startInfo.FileName = Path.Combine(destination_fld, @"eBraraVio.exe");
-                  startInfo.Arguments = "\"" + source_fld + "\" \"" + destination_fld + "\" \"clean\"";
+                  startInfo.Arguments = QuoteArg(source_fld) + " " + QuoteArg(destination_fld) + " \"clean\"";
                   Process.Start(startInfo);
 
             }

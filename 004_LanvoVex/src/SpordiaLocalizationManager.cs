@@ -49,7 +49,7 @@ namespace LanvoVex
             }
             string returnVal = myResourceManager.GetString(stringname);
             // Resources mark line breaks as "~~", so "A~~B" returns as two lines.
-            returnVal = returnVal.Replace("~~", "\n");
+            returnVal = (returnVal ?? id_in).Replace("~~", "\n");
             return returnVal;
         }
     }

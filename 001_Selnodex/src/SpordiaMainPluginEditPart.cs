@@ -2971,7 +2971,7 @@ namespace Selnodex
                     break;
             }
 
-            if (myRecord != null)
+            if (myRecord != null && myRecord.TrainingDate.Ticks != 0)
             {
                 if (this.myDateFormat.Contains("MMM"))
                 {
@@ -3005,7 +3005,7 @@ namespace Selnodex
                 return;
 
             myDateFormat = dateFormat_in;
-            if (myRecord != null)
+            if (myRecord != null && myRecord.TrainingDate.Ticks != 0)
             {
                 if (this.myDateFormat.Contains("MMM"))
                 {

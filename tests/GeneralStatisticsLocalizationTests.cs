@@ -10,6 +10,7 @@ namespace Spordia.Tests
         [InlineData(0, "Total distance")]
         [InlineData(1, "Total distance")]
         [InlineData(2, "Celková vzdialenosť")]
+        [InlineData(3, "TOTAL_DISTANCE")]
         public void TextFollowsTheConfiguredLanguage(byte language_in, string expected_in)
         {
             SpordiaConfigurationManager.Instance.Language = language_in;

@@ -14,6 +14,7 @@ namespace Spordia.Tests
         [InlineData(0, "Season statistics and planning")]
         [InlineData(1, "Season statistics and planning")]
         [InlineData(2, "Sezónna štatistika a plánovanie")]
+        [InlineData(3, "SS_PLUGIN_TOOL_TIP")]
         public void PluginToolTipFollowsTheConfiguredLanguage(byte language_in, string expected_in)
         {
             SpordiaConfigurationManager.Instance.Language = language_in;
@@ -22,7 +23,7 @@ namespace Spordia.Tests
         }
 
         /// <summary>
-        /// A key missing from the table makes the manager throw, so every key the plug-in's
+        /// A key missing from the table comes back as the key itself, so every key the plug-in's
         /// pieces ask for must be there in both languages.
         /// </summary>
         [Fact]

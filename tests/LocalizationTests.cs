@@ -18,6 +18,7 @@ namespace Spordia.Tests
         [InlineData(0, "Registration key is probably invalid")]
         [InlineData(1, "Registration key is probably invalid")]
         [InlineData(2, "Registračný kľúč je pravdepodobne neplatný")]
+        [InlineData(3, "INVALID_KEY")]
         public void TextFollowsTheConfiguredLanguage(byte language_in, string expected_in)
         {
             SpordiaConfigurationManager.Instance.Language = language_in;
@@ -35,8 +36,8 @@ namespace Spordia.Tests
         }
 
         /// <summary>
-        /// A key missing from the table makes the manager throw, so every key the program asks
-        /// for must be there in both languages.
+        /// A key missing from the table comes back as the key itself, so every key the program
+        /// asks for must be there in both languages.
         /// </summary>
         [Fact]
         public void EveryKeyTheProgramAsksForHasEnglishAndSlovakText()
@@ -63,7 +64,8 @@ namespace Spordia.Tests
                     foreach (byte language in new byte[] { 0, 2 })
                     {
                         SpordiaConfigurationManager.Instance.Language = language;
-                        Assert.False(string.IsNullOrEmpty(localize_in(match.Groups[1].Value)));
+                        string text = localize_in(match.Groups[1].Value);
+                        Assert.False(string.IsNullOrEmpty(text) || text == match.Groups[1].Value);
                     }
                     count++;
                 }

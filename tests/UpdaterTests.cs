@@ -7,9 +7,10 @@ namespace Spordia.Tests
 {
     public class UpdaterTests
     {
-        static Process RunUpdater(params string[] args_in)
+        static Process RunUpdater(string workingDirectory_in, params string[] args_in)
         {
             ProcessStartInfo info = new ProcessStartInfo("dotnet");
+            info.WorkingDirectory = workingDirectory_in;
             info.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "eBraraVio.dll"));
             foreach (string arg in args_in)
             {
@@ -18,8 +19,14 @@ namespace Spordia.Tests
             return Process.Start(info);
         }
 
-        [Fact]
-        public void MovesFilesKeepsReplacedOnesAndCleansUp()
+        /// <summary>
+        /// With relativeSource_in the source is named relative to the working directory, and that
+        /// name shows again inside a file name.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void MovesFilesKeepsReplacedOnesAndCleansUp(bool relativeSource_in)
         {
             string root = Directory.CreateTempSubdirectory().FullName;
             string source = Path.Combine(root, "Temp");
@@ -29,11 +36,13 @@ namespace Spordia.Tests
             File.WriteAllText(Path.Combine(source, "app.dll"), "new app");
             File.WriteAllText(Path.Combine(source, "Resources", "splash.png"), "new splash");
             File.WriteAllText(Path.Combine(destination, "app.dll"), "old app");
+            File.WriteAllText(Path.Combine(source, "Resources", "Temp.png"), "new image");
+            string sourceArgument = relativeSource_in ? "Temp" : source;
 
             byte received;
             using (NamedPipeServerStream server = new NamedPipeServerStream("eSporDiaPipe", PipeDirection.InOut, 1))
             {
-                Process updater = RunUpdater(source, destination);
+                Process updater = RunUpdater(root, sourceArgument, destination);
                 server.WaitForConnection();
                 received = (byte)server.ReadByte();
                 server.WriteByte((byte)'B');
@@ -44,9 +53,10 @@ namespace Spordia.Tests
             Assert.Equal(11, received);
             Assert.Equal("new app", File.ReadAllText(Path.Combine(destination, "app.dll")));
             Assert.Equal("new splash", File.ReadAllText(Path.Combine(destination, "Resources", "splash.png")));
+            Assert.Equal("new image", File.ReadAllText(Path.Combine(destination, "Resources", "Temp.png")));
             Assert.Equal("old app", File.ReadAllText(Path.Combine(destination, "Old", "app.dll")));
 
-            Process clean = RunUpdater(source, destination, "clean");
+            Process clean = RunUpdater(root, sourceArgument, destination, "clean");
             Assert.True(clean.WaitForExit(60000));
             Assert.False(Directory.Exists(Path.Combine(destination, "Old")));
             Assert.False(Directory.Exists(source));

@@ -242,14 +242,14 @@ namespace LanvoVex
       if (config.ContainsKey("SSPluginGraphTimePeriod")) {
         myGraphTimePeriod = Convert.ToInt32(config["SSPluginGraphTimePeriod"], CultureInfo.InvariantCulture);
       } else {
-        myGraphTimePeriod = 1;
+        myGraphTimePeriod = (int)eSSTimePeriods.Annual;
         config.Add("SSPluginGraphTimePeriod", myGraphTimePeriod.ToString(CultureInfo.InvariantCulture));
       }
 
       if (config.ContainsKey("SSPluginGraphType")) {
         myGraphType = Convert.ToInt32(config["SSPluginGraphType"], CultureInfo.InvariantCulture);
       } else {
-        myGraphType = 1;
+        myGraphType = (int)eSSStatisticType.Distance;
         config.Add("SSPluginGraphType", myGraphType.ToString(CultureInfo.InvariantCulture));
       }
 
@@ -550,11 +550,11 @@ namespace LanvoVex
       myGraphWeekImageSource = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulGraphWeeks.png"));
       myGraphMonthImageSource = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SpordiaSSModulGraphMonths.png"));
       // 1 selects days, 2 weeks and 3 months, matching the stored SSPluginGraphTimePeriod value.
-      if (myGraphTimePeriod == 1) {
+      if (myGraphTimePeriod == (int)eSSTimePeriods.Annual) {
         myGraphTimePeriodImage.Source = myGraphDayImageSource;
-      } else if (myGraphTimePeriod == 2) {
+      } else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly) {
         myGraphTimePeriodImage.Source = myGraphWeekImageSource;
-      } else if (myGraphTimePeriod == 3) {
+      } else if (myGraphTimePeriod == (int)eSSTimePeriods.Range) {
         myGraphTimePeriodImage.Source = myGraphMonthImageSource;
       }
 

@@ -82,12 +82,12 @@ namespace LanvoVex
             if (myPlanningPeriod == 1)
             {
                 aPlanningPeriodImage.Source = myPlanningPeriodHandler.EnabledSource;
-                myPlanningPeriodHandler.ButtonState = 1;
+                myPlanningPeriodHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
                 aPlanningPeriodImage.Source = myPlanningPeriodHandler.EnabledSource2;
-                myPlanningPeriodHandler.ButtonState = 2;
+                myPlanningPeriodHandler.ButtonState = ButtonState.Enabled2;
             }
             // The order here fixes the indices used below: 0 is Running, 1 is Cycling, 2 is MTB.
             // Reordering these lines swaps the icons.
@@ -172,12 +172,12 @@ namespace LanvoVex
             if (myDistanceUnit == 0)
             {
                 aDistanceUnitImage.Source = myDistanceUnitHandler.EnabledSource;
-                myDistanceUnitHandler.ButtonState = 1;
+                myDistanceUnitHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
                 aDistanceUnitImage.Source = myDistanceUnitHandler.EnabledSource2;
-                myDistanceUnitHandler.ButtonState = 2;
+                myDistanceUnitHandler.ButtonState = ButtonState.Enabled2;
             }
             // A 0-to-1 segment with Stretch.Fill becomes a full-width horizontal rule. Bottom
             // alignment places it under the 30 px toolbar row. Aliased edges with pixel snapping
@@ -415,12 +415,12 @@ namespace LanvoVex
             if (mySports[SelnodexSportType.Running])
             {
                 aRunningSwitchImage.Source = myRunningSwitchHandler.EnabledSource;
-                myRunningSwitchHandler.ButtonState = 1;
+                myRunningSwitchHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
                 aRunningSwitchImage.Source = myRunningSwitchHandler.EnabledSource2;
-                myRunningSwitchHandler.ButtonState = 2;
+                myRunningSwitchHandler.ButtonState = ButtonState.Enabled2;
             }
             Image aCyclingSwitchImage = new Image();
             aCyclingSwitchImage.SnapsToDevicePixels = true;
@@ -445,12 +445,12 @@ namespace LanvoVex
             if (mySports[SelnodexSportType.RoadCycling])
             {
                 aCyclingSwitchImage.Source = myCyclingSwitchHandler.EnabledSource;
-                myCyclingSwitchHandler.ButtonState = 1;
+                myCyclingSwitchHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
                 aCyclingSwitchImage.Source = myCyclingSwitchHandler.EnabledSource2;
-                myCyclingSwitchHandler.ButtonState = 2;
+                myCyclingSwitchHandler.ButtonState = ButtonState.Enabled2;
             }
             Image aMtbSwitchImage = new Image();
             aMtbSwitchImage.SnapsToDevicePixels = true;
@@ -475,12 +475,12 @@ namespace LanvoVex
             if (mySports[SelnodexSportType.MountainBikeCycling])
             {
                 aMtbSwitchImage.Source = myMtbSwitchHandler.EnabledSource;
-                myMtbSwitchHandler.ButtonState = 1;
+                myMtbSwitchHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
                 aMtbSwitchImage.Source = myMtbSwitchHandler.EnabledSource2;
-                myMtbSwitchHandler.ButtonState = 2;
+                myMtbSwitchHandler.ButtonState = ButtonState.Enabled2;
             }
             Image aFilterSwitchImage = new Image();
             aFilterSwitchImage.SnapsToDevicePixels = true;
@@ -506,12 +506,12 @@ namespace LanvoVex
             if (myWithFilteredFlag)
             {
                 aFilterSwitchImage.Source = myFilterSwitchHandler.EnabledSource;
-                myFilterSwitchHandler.ButtonState = 1;
+                myFilterSwitchHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
                 aFilterSwitchImage.Source = myFilterSwitchHandler.EnabledSource2;
-                myFilterSwitchHandler.ButtonState = 2;
+                myFilterSwitchHandler.ButtonState = ButtonState.Enabled2;
             }
             myFilterSwitchTextBlock.FontSize = 12;
             myFilterSwitchTextBlock.Foreground = new SolidColorBrush(Color.FromRgb(200, 200, 200));
@@ -618,19 +618,19 @@ namespace LanvoVex
             myGraphAmountImageSource = PngUriToImageSource(new Uri("pack://application:,,,/eLanvoVex;Component/Resources/SelnodexSSModulGraphAmount.png", UriKind.RelativeOrAbsolute));
             // Types 1 to 4 map to distance, time, speed and amount. Any other value leaves the
             // icon with no source.
-            if (myGraphType == 1)
+            if (myGraphType == (int)eSSStatisticType.Distance)
             {
                 myGraphTypeImage.Source = myGraphDistanceImageSource;
             }
-            else if (myGraphType == 2)
+            else if (myGraphType == (int)eSSStatisticType.Time)
             {
                 myGraphTypeImage.Source = myGraphTimeImageSource;
             }
-            else if (myGraphType == 3)
+            else if (myGraphType == (int)eSSStatisticType.VAM)
             {
                 myGraphTypeImage.Source = myGraphSpeedImageSource;
             }
-            else if (myGraphType == 4)
+            else if (myGraphType == (int)eSSStatisticType.Trainings)
             {
                 myGraphTypeImage.Source = myGraphAmountImageSource;
             }
@@ -770,7 +770,7 @@ namespace LanvoVex
             // offset of the vertical marker is computed only when myGraphTimePeriod is 1.
             UpdateGraphElements();
             UpdateXAxisDescriptions(false);
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateLineGraphVerticalLineDayOffset();
             }

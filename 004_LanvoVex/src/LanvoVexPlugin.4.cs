@@ -181,7 +181,7 @@ namespace LanvoVex
                         // Planning figures appear only on the distance graph (type 1) with
                         // planning on. In that case the month popup needs a third line for the
                         // plan.
-                        if (myGraphType == 1 && myWithPlanningFlag)
+                        if (myGraphType == (int)eSSStatisticType.Distance && myWithPlanningFlag)
                         {
                             myInfoWindowNumberOfLines = 3;
                             myGraph3LineInfo.IsOpen = true;
@@ -213,7 +213,7 @@ namespace LanvoVex
                             myGraph2LineInfo.IsOpen = true;
                             myInfoWindowNumberOfLines = 2;
                             myGraph2LineInfo.TopText = myCultureInfo.DateTimeFormat.AbbreviatedMonthNames[aSSTrainingRect.myStartDate.Month - 1] + " " + aSSTrainingRect.myStartDate.Year.ToString(CultureInfo.InvariantCulture);
-                            if (myGraphType == 1)
+                            if (myGraphType == (int)eSSStatisticType.Distance)
                             {
                                 double aDouble = aSSTrainingRect.myValue;
 
@@ -228,7 +228,7 @@ namespace LanvoVex
                                     myGraph2LineInfo.BottomText = aDouble.ToString("0.00", CultureInfo.InvariantCulture) + " mi";
                                 }
                             }
-                            else if (myGraphType == 2)
+                            else if (myGraphType == (int)eSSStatisticType.Time)
                             {
                                 // The value is in seconds. Hours include whole days, so totals
                                 // past a day do not wrap: 97500 s shows as 27:05:00.
@@ -237,7 +237,7 @@ namespace LanvoVex
 
                                 myGraph2LineInfo.BottomText = aHours.ToString(CultureInfo.InvariantCulture) + ":" + aTimeSpan.Minutes.ToString("00", CultureInfo.InvariantCulture) + ":" + aTimeSpan.Seconds.ToString("00", CultureInfo.InvariantCulture);
                             }
-                            else if (myGraphType == 3)
+                            else if (myGraphType == (int)eSSStatisticType.VAM)
                             {
                                 double aDouble = aSSTrainingRect.myValue;
 
@@ -254,7 +254,7 @@ namespace LanvoVex
                                     myGraph2LineInfo.BottomText = aDouble.ToString("0.00", CultureInfo.InvariantCulture) + " mph";
                                 }
                             }
-                            else if (myGraphType == 4)
+                            else if (myGraphType == (int)eSSStatisticType.Trainings)
                             {
                                 SpordiaLocalizationManager aLocMan = SpordiaLocalizationManager.Instance;
                                 // Session count, with any fraction dropped by the cast. 1 takes
@@ -290,7 +290,7 @@ namespace LanvoVex
                         if (aSSTrainingRect.myRectangle == aRect || aSSTrainingRect.myPlanningRectangle == aRect)
                         {
                             aFlag = true;
-                            if (myGraphType == 1 && myWithPlanningFlag)
+                            if (myGraphType == (int)eSSStatisticType.Distance && myWithPlanningFlag)
                             {
                                 // A week popup carries both start and end dates, so it has one
                                 // line more than a month popup of the same graph type.
@@ -328,7 +328,7 @@ namespace LanvoVex
                                 myGraph3LineInfo.IsOpen = true;
                                 myGraph3LineInfo.TopText = aSSTrainingRect.myStartDate.ToString(myShortDateFormat, myShortDateFormat.Contains("MMM") ? myCultureInfo : CultureInfo.InvariantCulture);
                                 myGraph3LineInfo.MiddleText = aSSTrainingRect.myEndDate.ToString(myShortDateFormat, myShortDateFormat.Contains("MMM") ? myCultureInfo : CultureInfo.InvariantCulture);
-                                if (myGraphType == 1)
+                                if (myGraphType == (int)eSSStatisticType.Distance)
                                 {
                                     double aDouble = aSSTrainingRect.myValue;
                                     if (myDistanceUnit == 0)
@@ -342,14 +342,14 @@ namespace LanvoVex
                                         myGraph3LineInfo.BottomText = aDouble.ToString("0.00", CultureInfo.InvariantCulture) + " mi";
                                     }
                                 }
-                                else if (myGraphType == 2)
+                                else if (myGraphType == (int)eSSStatisticType.Time)
                                 {
                                     var aTimeSpan = TimeSpan.FromSeconds(aSSTrainingRect.myValue);
                                     var aHours = (aTimeSpan.Days) * 24 + (aTimeSpan.Hours);
 
                                     myGraph3LineInfo.BottomText = aHours.ToString(CultureInfo.InvariantCulture) + ":" + aTimeSpan.Minutes.ToString("00", CultureInfo.InvariantCulture) + ":" + aTimeSpan.Seconds.ToString("00", CultureInfo.InvariantCulture);
                                 }
-                                else if (myGraphType == 3)
+                                else if (myGraphType == (int)eSSStatisticType.VAM)
                                 {
                                     var aDouble = aSSTrainingRect.myValue;
                                     if (myDistanceUnit == 0)
@@ -363,7 +363,7 @@ namespace LanvoVex
                                         myGraph3LineInfo.BottomText = aDouble.ToString("0.00", CultureInfo.InvariantCulture) + " mph";
                                     }
                                 }
-                                else if (myGraphType == 4)
+                                else if (myGraphType == (int)eSSStatisticType.Trainings)
                                 {
                                     SpordiaLocalizationManager aLocMan = SpordiaLocalizationManager.Instance;
                                     var anInt = ((int)aSSTrainingRect.myValue);
@@ -448,13 +448,13 @@ namespace LanvoVex
             // switches.
             if (myWithFilteredFlag)
             {
-                myFilterSwitchHandler.ButtonState = 2;
+                myFilterSwitchHandler.ButtonState = ButtonState.Enabled2;
                 myWithFilteredFlag = false;
                 myFilterSwitchTextBlock.Text = aLocMan.GetLocalizedString("EXCLUDING_FILTER_TEXT");
             }
             else
             {
-                myFilterSwitchHandler.ButtonState = 1;
+                myFilterSwitchHandler.ButtonState = ButtonState.Enabled;
                 myWithFilteredFlag = true;
                 myFilterSwitchTextBlock.Text = aLocMan.GetLocalizedString("INCLUDING_FILTER_TEXT");
             }
@@ -474,7 +474,7 @@ namespace LanvoVex
             UpdateGraphElements();
 
             // The day graph's vertical line is repositioned after the elements are rebuilt.
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateDayGraphVerticalLinePosition(-1, false, true);
             }
@@ -487,12 +487,12 @@ namespace LanvoVex
 
             if (myWithPlanningFlag)
             {
-                myPlanningSwitchHandler.ButtonState = 2;
+                myPlanningSwitchHandler.ButtonState = ButtonState.Enabled2;
                 myWithPlanningFlag = false;
             }
             else
             {
-                myPlanningSwitchHandler.ButtonState = 1;
+                myPlanningSwitchHandler.ButtonState = ButtonState.Enabled;
                 myWithPlanningFlag = true;
             }
 
@@ -508,11 +508,11 @@ namespace LanvoVex
                 aMap.Add("SSPluginWithPlanningFlag", myWithPlanningFlag.ToString(CultureInfo.InvariantCulture));
             }
             // update graph elements
-            if (myGraphType == 1)
+            if (myGraphType == (int)eSSStatisticType.Distance)
             {
                 UpdateGraphElements();
 
-                if (myGraphTimePeriod == 1)
+                if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                 {
                     UpdateDayGraphVerticalLinePosition(-1, false, true);
                 }
@@ -524,7 +524,7 @@ namespace LanvoVex
         {
             myFocusParking.Focus();
             // aSportType is used only when a button is matched below and aSwitchButton is set.
-            SelnodexSportType aSportType = (SelnodexSportType)6;
+            SelnodexSportType aSportType = SelnodexSportType.Unknown;
             SelnodexButtonHandler aSwitchButton = null;
             String aPlugConfigStr = null;
 
@@ -555,15 +555,15 @@ namespace LanvoVex
 
             if (aSwitchButton != null)
             {
-                if (aSwitchButton.ButtonState == 1)
+                if (aSwitchButton.ButtonState == ButtonState.Enabled)
                 {
                     mySports[aSportType] = false;
-                    aSwitchButton.ButtonState = 2;
+                    aSwitchButton.ButtonState = ButtonState.Enabled2;
                 }
                 else
                 {
                     mySports[aSportType] = true;
-                    aSwitchButton.ButtonState = 1;
+                    aSwitchButton.ButtonState = ButtonState.Enabled;
                 }
 
                 // update configuration
@@ -579,7 +579,7 @@ namespace LanvoVex
             }
             UpdateGraphElements();
 
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateDayGraphVerticalLinePosition(-1, false, true);
             }

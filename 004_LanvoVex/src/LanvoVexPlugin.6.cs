@@ -30,7 +30,7 @@ namespace LanvoVex
 
 			DependencyPropertyDescriptor isMouseOverProperty = DependencyPropertyDescriptor.FromProperty(Rectangle.IsMouseOverProperty, typeof(Rectangle));
 
-			if (myGraphTimePeriod == 1)
+			if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
 			{
 				// Example: a 435 px canvas with 365 days gives 1 px per day. Day i is drawn at x =
 				// 60 + (i + 1).
@@ -61,7 +61,7 @@ namespace LanvoVex
 				graphPoints.Add(new Point(leftSpaceGraph, myGraphCanvas.ActualHeight - bottomSpaceGraph));
 				// Graph type 3 starts the outline at the first day's value, so myDaysLines needs
 				// at least one entry there.
-				if (myGraphType == 3)
+				if (myGraphType == (int)eSSStatisticType.VAM)
 				{
 					graphPoints.Add(new Point(leftSpaceGraph, myGraphCanvas.ActualHeight - bottomSpaceGraph - (myDaysLines[0].mySumValue * pointHeight)));
 					graphLinePoints.Add(new Point(leftSpaceGraph, myGraphCanvas.ActualHeight - bottomSpaceGraph - (myDaysLines[0].mySumValue * pointHeight)));
@@ -88,7 +88,7 @@ namespace LanvoVex
 					myGraphUIElements.Add(myDaysGraphPolyline);
 				}
 
-				if ((myGraphType == 1) && myWithPlanningFlag)
+				if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
 				{
 					double x1 = leftSpaceGraph;
 					double y1 = myGraphCanvas.ActualHeight - bottomSpaceGraph;
@@ -136,7 +136,7 @@ namespace LanvoVex
 					myGraphUIElements.Add(myLineGraphPath);
 				}
 			}
-			else if (myGraphTimePeriod == 2)
+			else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly)
 			{
 				double barWidth = (myGraphCanvas.ActualWidth - leftSpaceRectangles) / myNumberOfWeeks;
 				if (barWidth < 0)
@@ -209,7 +209,7 @@ namespace LanvoVex
 						Canvas.SetTop(temp.myRectangle, (myGraphCanvas.ActualHeight - bottomSpaceGraph - temp.myRectangle.Height));
 
 						bool addRectangle = false;
-						if ((myGraphType == 1) && myWithPlanningFlag)
+						if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
 						{
 							temp.myPlanningRectangle.Width = temp.myRectangle.Width;
 
@@ -270,7 +270,7 @@ namespace LanvoVex
 					}
 				}
 			}
-			else if (myGraphTimePeriod == 3)
+			else if (myGraphTimePeriod == (int)eSSTimePeriods.Range)
 			{
 				// Months always split the width into 12 bars. The sizing and stacking rules match
 				// the weekly bars.
@@ -335,7 +335,7 @@ namespace LanvoVex
 						Canvas.SetTop(temp.myRectangle, (myGraphCanvas.ActualHeight - bottomSpaceGraph - temp.myRectangle.Height));
 
 						bool addRectangle = false;
-						if ((myGraphType == 1) && myWithPlanningFlag)
+						if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
 						{
 							temp.myPlanningRectangle.Width = temp.myRectangle.Width;
 

@@ -40,7 +40,7 @@ namespace LanvoVex
             // stop compute startDayOffset for weeks period
 
             // update graph
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 int Index;
                 double SumValue;
@@ -51,36 +51,36 @@ namespace LanvoVex
                 myDaysPlanningLines.Clear();
 
                 // change graph aspect based on chosen graphtype
-                if (myGraphType == 1)
+                if (myGraphType == (int)eSSStatisticType.Distance)
                 {
                     myDaysGraphPolygon.Fill = myDistancePolygonBrush;
                 }
-                else if (myGraphType == 2)
+                else if (myGraphType == (int)eSSStatisticType.Time)
                 {
                     myDaysGraphPolygon.Fill = myTimePolygonBrush;
                 }
-                else if (myGraphType == 3)
+                else if (myGraphType == (int)eSSStatisticType.VAM)
                 {
                     myDaysGraphPolygon.Fill = mySpeedPolygonBrush;
                 }
-                else if (myGraphType == 4)
+                else if (myGraphType == (int)eSSStatisticType.Trainings)
                 {
                     myDaysGraphPolygon.Fill = myCountPolygonBrush;
                 }
 
-                if (myGraphType == 1)
+                if (myGraphType == (int)eSSStatisticType.Distance)
                 {
                     myDaysGraphPolyline.Stroke = myLineDistanceBrush;
                 }
-                else if (myGraphType == 2)
+                else if (myGraphType == (int)eSSStatisticType.Time)
                 {
                     myDaysGraphPolyline.Stroke = myLineTimeBrush;
                 }
-                else if (myGraphType == 3)
+                else if (myGraphType == (int)eSSStatisticType.VAM)
                 {
                     myDaysGraphPolyline.Stroke = myLineSpeedBrush;
                 }
-                else if (myGraphType == 4)
+                else if (myGraphType == (int)eSSStatisticType.Trainings)
                 {
                     myDaysGraphPolyline.Stroke = myLineCountBrush;
                 }
@@ -97,7 +97,7 @@ namespace LanvoVex
                 }
 
                 // partial update of planning display
-                if ((myGraphType == 1) && myWithPlanningFlag)
+                if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                 {
                     SumValue = 0;
                     TotalDistance = 0;
@@ -166,7 +166,7 @@ namespace LanvoVex
                     myDaysPlanningLines.Add(lastPlanningLine);
                 }
             }
-            else if (myGraphTimePeriod == 2)
+            else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly)
             {
                 DateTime StartDate;
 
@@ -182,24 +182,24 @@ namespace LanvoVex
                 Firstrectangle.myEndDate = new DateTime(StartDate.Ticks - TimeSpan.TicksPerDay);
                 Firstrectangle.myRectangle = new Rectangle();
                 Firstrectangle.myRectangle.SnapsToDevicePixels = true;
-                if (myGraphType == 1)
+                if (myGraphType == (int)eSSStatisticType.Distance)
                 {
                     Firstrectangle.myRectangle.Fill = myDistanceBrush;
                 }
-                else if (myGraphType == 2)
+                else if (myGraphType == (int)eSSStatisticType.Time)
                 {
                     Firstrectangle.myRectangle.Fill = myTimeBrush;
                 }
-                else if (myGraphType == 3)
+                else if (myGraphType == (int)eSSStatisticType.VAM)
                 {
                     Firstrectangle.myRectangle.Fill = mySpeedBrush;
                 }
-                else if (myGraphType == 4)
+                else if (myGraphType == (int)eSSStatisticType.Trainings)
                 {
                     Firstrectangle.myRectangle.Fill = myCountBrush;
                 }
 
-                if ((myGraphType == 1) && myWithPlanningFlag)
+                if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                 {
                     Firstrectangle.myPlanningRectangle = new Rectangle();
                     Firstrectangle.myPlanningRectangle.SnapsToDevicePixels = true;
@@ -234,24 +234,24 @@ namespace LanvoVex
                     StartDate = StartDate.AddDays(1);
                     rectangle.myRectangle = new Rectangle();
                     rectangle.myRectangle.SnapsToDevicePixels = true;
-                    if (myGraphType == 1)
+                    if (myGraphType == (int)eSSStatisticType.Distance)
                     {
                         rectangle.myRectangle.Fill = myDistanceBrush;
                     }
-                    else if (myGraphType == 2)
+                    else if (myGraphType == (int)eSSStatisticType.Time)
                     {
                         rectangle.myRectangle.Fill = myTimeBrush;
                     }
-                    else if (myGraphType == 3)
+                    else if (myGraphType == (int)eSSStatisticType.VAM)
                     {
                         rectangle.myRectangle.Fill = mySpeedBrush;
                     }
-                    else if (myGraphType == 4)
+                    else if (myGraphType == (int)eSSStatisticType.Trainings)
                     {
                         rectangle.myRectangle.Fill = myCountBrush;
                     }
 
-                    if ((myGraphType == 1) && myWithPlanningFlag)
+                    if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                     {
                         rectangle.myPlanningRectangle = new Rectangle();
                         rectangle.myPlanningRectangle.SnapsToDevicePixels = true;
@@ -283,24 +283,24 @@ namespace LanvoVex
                 Lastrectangle.myEndDate = new DateTime(myStopYear, myStopMonth, DateTime.DaysInMonth(myStopYear, myStopMonth));
                 Lastrectangle.myRectangle = new Rectangle();
                 Lastrectangle.myRectangle.SnapsToDevicePixels = true;
-                if (myGraphType == 1)
+                if (myGraphType == (int)eSSStatisticType.Distance)
                 {
                     Lastrectangle.myRectangle.Fill = myDistanceBrush;
                 }
-                else if (myGraphType == 2)
+                else if (myGraphType == (int)eSSStatisticType.Time)
                 {
                     Lastrectangle.myRectangle.Fill = myTimeBrush;
                 }
-                else if (myGraphType == 3)
+                else if (myGraphType == (int)eSSStatisticType.VAM)
                 {
                     Lastrectangle.myRectangle.Fill = mySpeedBrush;
                 }
-                else if (myGraphType == 4)
+                else if (myGraphType == (int)eSSStatisticType.Trainings)
                 {
                     Lastrectangle.myRectangle.Fill = myCountBrush;
                 }
 
-                if ((myGraphType == 1) && myWithPlanningFlag)
+                if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                 {
                     Lastrectangle.myPlanningRectangle = new Rectangle();
                     Lastrectangle.myPlanningRectangle.SnapsToDevicePixels = true;
@@ -325,7 +325,7 @@ namespace LanvoVex
                 Lastrectangle.myIndex = myNumberOfWeeks - 1;
                 myWeeksRectangles.Add(Lastrectangle);
             }
-            else if (myGraphTimePeriod == 3)
+            else if (myGraphTimePeriod == (int)eSSTimePeriods.Range)
             {
                 int Index;
                 DateTime StartDate;
@@ -341,24 +341,24 @@ namespace LanvoVex
                     rectangle.myStartDate = StartDate.AddMonths(Index);
                     rectangle.myRectangle = new Rectangle();
                     rectangle.myRectangle.SnapsToDevicePixels = true;
-                    if (myGraphType == 1)
+                    if (myGraphType == (int)eSSStatisticType.Distance)
                     {
                         rectangle.myRectangle.Fill = myDistanceBrush;
                     }
-                    else if (myGraphType == 2)
+                    else if (myGraphType == (int)eSSStatisticType.Time)
                     {
                         rectangle.myRectangle.Fill = myTimeBrush;
                     }
-                    else if (myGraphType == 3)
+                    else if (myGraphType == (int)eSSStatisticType.VAM)
                     {
                         rectangle.myRectangle.Fill = mySpeedBrush;
                     }
-                    else if (myGraphType == 4)
+                    else if (myGraphType == (int)eSSStatisticType.Trainings)
                     {
                         rectangle.myRectangle.Fill = myCountBrush;
                     }
 
-                    if ((myGraphType == 1) && myWithPlanningFlag)
+                    if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                     {
                         rectangle.myPlanningRectangle = new Rectangle();
                         rectangle.myPlanningRectangle.SnapsToDevicePixels = true;
@@ -398,7 +398,7 @@ namespace LanvoVex
                     // Filtered records count only when myWithFilteredFlag is set.
                     if ((!LoopRecord.Filtered) || (myWithFilteredFlag))
                     {
-                        if (myGraphType == 1)
+                        if (myGraphType == (int)eSSStatisticType.Distance)
                         {
                             // Records without a usable value for the chosen graph type are
                             // skipped, and speed needs both distance and time. Counting (type 4)
@@ -408,14 +408,14 @@ namespace LanvoVex
                                 continue;
                             }
                         }
-                        else if (myGraphType == 2)
+                        else if (myGraphType == (int)eSSStatisticType.Time)
                         {
                             if (LoopRecord.TrainingTime.TotalSeconds <= 0)
                             {
                                 continue;
                             }
                         }
-                        else if (myGraphType == 3)
+                        else if (myGraphType == (int)eSSStatisticType.VAM)
                         {
                             if ((LoopRecord.TrainingLength <= 0) || (LoopRecord.TrainingTime.TotalSeconds <= 0))
                             {
@@ -423,32 +423,32 @@ namespace LanvoVex
                             }
                         }
 
-                        if (myGraphTimePeriod == 1)
+                        if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                         {
                             // Whole days since the start. The time of day is dropped, so every
                             // record on a given day maps to that day's line.
                             TimeSpan ts = LoopRecord.TrainingDate - TempStartDate;
                             int index = ts.Days;
                             SpordiaSSTrainingLine line = myDaysLines[index];
-                            if (myGraphType == 1)
+                            if (myGraphType == (int)eSSStatisticType.Distance)
                             {
                                 line.myValue += LoopRecord.TrainingLength;
                             }
-                            else if (myGraphType == 2)
+                            else if (myGraphType == (int)eSSStatisticType.Time)
                             {
                                 line.myValue += LoopRecord.TrainingTime.TotalSeconds;
                             }
-                            else if (myGraphType == 3)
+                            else if (myGraphType == (int)eSSStatisticType.VAM)
                             {
                                 line.myTotalDistance += LoopRecord.TrainingLength;
                                 line.myTotalTime += LoopRecord.TrainingTime.TotalSeconds;
                             }
-                            else if (myGraphType == 4)
+                            else if (myGraphType == (int)eSSStatisticType.Trainings)
                             {
                                 line.myValue++;
                             }
                         }
-                        else if (myGraphTimePeriod == 2)
+                        else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly)
                         {
                             TimeSpan test = LoopRecord.TrainingDate - TempStartDate;
                             // Week index from the days since the 1st of the start month. Days
@@ -458,15 +458,15 @@ namespace LanvoVex
                             // 12 gives 2. This has to match the rectangle dates built above.
                             int index = (test.Days + 7 - FirstDayOfWeekOffset) / 7;
                             SpordiaSSTrainingRectangle rectangle = myWeeksRectangles[index];
-                            if (myGraphType == 1)
+                            if (myGraphType == (int)eSSStatisticType.Distance)
                             {
                                 rectangle.myValue += LoopRecord.TrainingLength;
                             }
-                            else if (myGraphType == 2)
+                            else if (myGraphType == (int)eSSStatisticType.Time)
                             {
                                 rectangle.myValue += LoopRecord.TrainingTime.TotalSeconds;
                             }
-                            else if (myGraphType == 3)
+                            else if (myGraphType == (int)eSSStatisticType.VAM)
                             {
                                 rectangle.myTotalDistance += LoopRecord.TrainingLength;
                                 rectangle.myTotalTime += LoopRecord.TrainingTime.TotalSeconds;
@@ -483,12 +483,12 @@ namespace LanvoVex
                                     rectangle.myValue = 0;
                                 }
                             }
-                            else if (myGraphType == 4)
+                            else if (myGraphType == (int)eSSStatisticType.Trainings)
                             {
                                 rectangle.myValue++;
                             }
                         }
-                        else if (myGraphTimePeriod == 3)
+                        else if (myGraphTimePeriod == (int)eSSTimePeriods.Range)
                         {
                             // Month index relative to the start month, wrapped into 0 to 11.
                             // Example: start month 10 and a record in February give 2 - 10 = -8,
@@ -500,15 +500,15 @@ namespace LanvoVex
                                 index += 12;
                             }
                             SpordiaSSTrainingRectangle rectangle = myMonthsRectangles[index];
-                            if (myGraphType == 1)
+                            if (myGraphType == (int)eSSStatisticType.Distance)
                             {
                                 rectangle.myValue += LoopRecord.TrainingLength;
                             }
-                            else if (myGraphType == 2)
+                            else if (myGraphType == (int)eSSStatisticType.Time)
                             {
                                 rectangle.myValue += LoopRecord.TrainingTime.TotalSeconds;
                             }
-                            else if (myGraphType == 3)
+                            else if (myGraphType == (int)eSSStatisticType.VAM)
                             {
                                 rectangle.myTotalDistance += LoopRecord.TrainingLength;
                                 rectangle.myTotalTime += LoopRecord.TrainingTime.TotalSeconds;
@@ -521,7 +521,7 @@ namespace LanvoVex
                                     rectangle.myValue = 0;
                                 }
                             }
-                            else if (myGraphType == 4)
+                            else if (myGraphType == (int)eSSStatisticType.Trainings)
                             {
                                 rectangle.myValue++;
                             }
@@ -533,11 +533,11 @@ namespace LanvoVex
 
             // get max current value
             double maxvalue = 0;
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 double tempdistance = 0;
                 double temptime = 0;
-                if (myGraphType == 3)
+                if (myGraphType == (int)eSSStatisticType.VAM)
                 {
                     // Daily speed becomes the average speed since the start of the period. Each
                     // line's totals are made cumulative by adding the previous line's totals
@@ -574,7 +574,7 @@ namespace LanvoVex
                         maxvalue += trainingLoopLine.myValue;
                         trainingLoopLine.mySumValue = maxvalue;
                     }
-                    if ((myGraphType == 1) && myWithPlanningFlag)
+                    if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                     {
                         // The last planning point holds the total planned sum. Raising the maximum
                         // to it keeps the plan inside the value scale when more was planned than
@@ -587,7 +587,7 @@ namespace LanvoVex
                     }
                 }
             }
-            else if (myGraphTimePeriod == 2)
+            else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly)
             {
                 foreach (SpordiaSSTrainingRectangle trainingLoopRectangle in myWeeksRectangles)
                 {
@@ -595,7 +595,7 @@ namespace LanvoVex
                     {
                         maxvalue = trainingLoopRectangle.myValue;
                     }
-                    if ((myGraphType == 1) && myWithPlanningFlag)
+                    if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                     {
                         if (maxvalue < trainingLoopRectangle.myPlanningValue)
                         {
@@ -604,7 +604,7 @@ namespace LanvoVex
                     }
                 }
             }
-            else if (myGraphTimePeriod == 3)
+            else if (myGraphTimePeriod == (int)eSSTimePeriods.Range)
             {
                 foreach (SpordiaSSTrainingRectangle trainingLoopRectangle in myMonthsRectangles)
                 {
@@ -612,7 +612,7 @@ namespace LanvoVex
                     {
                         maxvalue = trainingLoopRectangle.myValue;
                     }
-                    if ((myGraphType == 1) && myWithPlanningFlag)
+                    if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                     {
                         if (maxvalue < trainingLoopRectangle.myPlanningValue)
                         {
@@ -878,7 +878,7 @@ namespace LanvoVex
         /// </summary>
         private void UpdateValueAxisDescription()
         {
-            if (myGraphType == 1)
+            if (myGraphType == (int)eSSStatisticType.Distance)
             {
                 double displaypart = myCurrentMaxValue;
                 if (myDistanceUnit == 0)
@@ -894,7 +894,7 @@ namespace LanvoVex
                     myValueGraphSecondText.Text = "mi";
                 }
             }
-            else if (myGraphType == 2)
+            else if (myGraphType == (int)eSSStatisticType.Time)
             {
                 // Hours include whole days, so totals of 24 hours or more do not wrap. Example:
                 // 108300 s is 1 day 6 h 5 min and shows as "30:05".
@@ -902,7 +902,7 @@ namespace LanvoVex
                 myValueGraphFirstText.Text = (ts.Days * 24 + ts.Hours).ToString(CultureInfo.InvariantCulture) + ":" + ts.Minutes.ToString("00", CultureInfo.InvariantCulture);
                 myValueGraphSecondText.Text = "";
             }
-            else if (myGraphType == 3)
+            else if (myGraphType == (int)eSSStatisticType.VAM)
             {
                 double displaypart = myCurrentMaxValue;
                 if (myDistanceUnit == 0)
@@ -920,7 +920,7 @@ namespace LanvoVex
                     myValueGraphSecondText.Text = "mph";
                 }
             }
-            else if (myGraphType == 4)
+            else if (myGraphType == (int)eSSStatisticType.Trainings)
             {
                 myValueGraphFirstText.Text = myCurrentMaxValue.ToString(CultureInfo.InvariantCulture);
                 myValueGraphSecondText.Text = "";

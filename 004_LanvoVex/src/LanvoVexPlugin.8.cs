@@ -120,7 +120,7 @@ namespace LanvoVex
             UpdateConfigDateRange();
 
             UpdateGraphElements();
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateLineGraphVerticalLineDayOffset();
             }
@@ -173,7 +173,7 @@ namespace LanvoVex
                 // allowed line count. For example, with 5 lines and max 1000 s: 6*60 and 6*120 are
                 // too small, and 6*180 = 1080 > 1000. That gives a unit of 180 s and lines at 180,
                 // 360, 540, 720 and 900.
-                if (myGraphType == 2)
+                if (myGraphType == (int)eSSStatisticType.Time)
                 {
                     double tmpGridUnit = 0;
                     // Below two minutes the whole maximum is used as the unit, so exactly one line
@@ -474,7 +474,7 @@ namespace LanvoVex
                     // metres, shown as km (/ 1000) or miles (/ 1609.344 m). Speed is in m/s, shown
                     // as km/h (* 3.6) or mph (* 3600 / 1609.344). Counts are used as they are.
                     double tmpValueInUnit = 0;
-                    if (myGraphType == 1)
+                    if (myGraphType == (int)eSSStatisticType.Distance)
                     {
                         if (myDistanceUnit == 0)
                         {
@@ -485,7 +485,7 @@ namespace LanvoVex
                             tmpValueInUnit = myCurrentMaxValue / 1609.344;
                         }
                     }
-                    else if (myGraphType == 3)
+                    else if (myGraphType == (int)eSSStatisticType.VAM)
                     {
                         if (myDistanceUnit == 0)
                         {
@@ -496,7 +496,7 @@ namespace LanvoVex
                             tmpValueInUnit = myCurrentMaxValue * 3600 / 1609.344;
                         }
                     }
-                    else if (myGraphType == 4)
+                    else if (myGraphType == (int)eSSStatisticType.Trainings)
                     {
                         tmpValueInUnit = myCurrentMaxValue;
                     }
@@ -833,7 +833,7 @@ namespace LanvoVex
                 e.DataEntry == SpordiaDataEntryEnum.SE_TRAINING_SEANCE_DISTANCES)
             {
                 UpdateGraphElements();
-                if (myGraphTimePeriod == 1)
+                if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                 {
                     UpdateDayGraphVerticalLinePosition(-1, false, true);
                 }
@@ -849,7 +849,7 @@ namespace LanvoVex
             }
 
             UpdateGraphElements();
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateDayGraphVerticalLinePosition(-1, false, true);
             }
@@ -858,7 +858,7 @@ namespace LanvoVex
         private void OnRecordCountChanged(Object sender, EventArgs e)
         {
             UpdateGraphElements();
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateDayGraphVerticalLinePosition(-1, false, true);
             }
@@ -884,12 +884,12 @@ namespace LanvoVex
                 UpdateDisplayedPlanning();
             }
 
-            if(myGraphTimePeriod != 3)
+            if(myGraphTimePeriod != (int)eSSTimePeriods.Range)
             {
                 UpdateXAxisDescriptions(false);
             }
 
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateDayGraphVerticalLinePosition(-1, false, true);
             }
@@ -938,21 +938,21 @@ namespace LanvoVex
             // Button state 1 stands for unit 0 and state 2 for any other unit.
             if (myDistanceUnit == 0)
             {
-                myDistanceUnitHandler.ButtonState = 1;
+                myDistanceUnitHandler.ButtonState = ButtonState.Enabled;
             }
             else
             {
-                myDistanceUnitHandler.ButtonState = 2;
+                myDistanceUnitHandler.ButtonState = ButtonState.Enabled2;
             }
 
             UpdateDisplayedPlanning();
 
             // Only distance and speed graphs depend on the distance unit; time and count axes are
             // unchanged.
-            if (myGraphType == 1 || myGraphType == 3)
+            if (myGraphType == (int)eSSStatisticType.Distance || myGraphType == (int)eSSStatisticType.VAM)
             {
                 UpdateValueAxisDescription();
-                if (myGraphTimePeriod == 1)
+                if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                 {
                     UpdateDayGraphVerticalLinePosition(-1, false, true);
                 }
@@ -1030,7 +1030,7 @@ namespace LanvoVex
             UpdateDisplayedPlanning();
 
             UpdateXAxisDescriptions(false);
-            if (myGraphTimePeriod == 1)
+            if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
             {
                 UpdateDayGraphVerticalLinePosition(-1, false, true);
             }

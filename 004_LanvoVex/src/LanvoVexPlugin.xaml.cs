@@ -30,12 +30,12 @@ namespace LanvoVex
             // The period only toggles between 1 and 2: month and week planning, as built below.
             if (myPlanningPeriod == 1)
             {
-                myPlanningPeriodHandler.ButtonState = 2.0;
+                myPlanningPeriodHandler.ButtonState = ButtonState.Enabled2;
                 myPlanningPeriod = 2;
             }
             else
             {
-                myPlanningPeriodHandler.ButtonState = 1.0;
+                myPlanningPeriodHandler.ButtonState = ButtonState.Enabled;
                 myPlanningPeriod = 1;
             }
             Dictionary<string, string> theInfo = myConfigManager.PluginConfig;
@@ -143,11 +143,11 @@ namespace LanvoVex
 
             // A planning change redraws the graph only when myGraphType is 1. Other graph types
             // are left as they are.
-            if (myGraphType == 1)
+            if (myGraphType == (int)eSSStatisticType.Distance)
             {
                 UpdateGraphElements();
 
-                if (myGraphTimePeriod == 1)
+                if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                 {
                     // In day view the vertical marker is placed again with -1.0, so it matches the
                     // redrawn graph.
@@ -572,15 +572,15 @@ namespace LanvoVex
 
                     // Period 1, 2 and 3 select the day, week and month icons. Any other value
                     // leaves the icon unchanged.
-                    if (myGraphTimePeriod == 1)
+                    if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                     {
                         myGraphTimePeriodImage.Source = myGraphDayImageSource;
                     }
-                    else if (myGraphTimePeriod == 2)
+                    else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly)
                     {
                         myGraphTimePeriodImage.Source = myGraphWeekImageSource;
                     }
-                    else if (myGraphTimePeriod == 3)
+                    else if (myGraphTimePeriod == (int)eSSTimePeriods.Range)
                     {
                         myGraphTimePeriodImage.Source = myGraphMonthImageSource;
                     }
@@ -592,7 +592,7 @@ namespace LanvoVex
 
                     // The info texts are filled only in day view. For week and month they are
                     // cleared, so they show no stale day values.
-                    if (myGraphTimePeriod == 1)
+                    if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                     {
                         UpdateLineGraphVerticalLineDayOffset();
                     }
@@ -704,19 +704,19 @@ namespace LanvoVex
 
                     // Types 1 to 4 map to the distance, time, speed and amount icons. Other values
                     // keep the current icon.
-                    if (myGraphType == 1)
+                    if (myGraphType == (int)eSSStatisticType.Distance)
                     {
                         myGraphTypeImage.Source = myGraphDistanceImageSource;
                     }
-                    else if (myGraphType == 2)
+                    else if (myGraphType == (int)eSSStatisticType.Time)
                     {
                         myGraphTypeImage.Source = myGraphTimeImageSource;
                     }
-                    else if (myGraphType == 3)
+                    else if (myGraphType == (int)eSSStatisticType.VAM)
                     {
                         myGraphTypeImage.Source = myGraphSpeedImageSource;
                     }
-                    else if (myGraphType == 4)
+                    else if (myGraphType == (int)eSSStatisticType.Trainings)
                     {
                         myGraphTypeImage.Source = myGraphAmountImageSource;
                     }
@@ -724,7 +724,7 @@ namespace LanvoVex
                     UpdateGraphElements();
 
                     // In day view the vertical marker is repositioned with -1.0 after the redraw.
-                    if (myGraphTimePeriod == 1)
+                    if (myGraphTimePeriod == (int)eSSTimePeriods.Annual)
                     {
                         UpdateDayGraphVerticalLinePosition(-1.0, false, true);
                     }

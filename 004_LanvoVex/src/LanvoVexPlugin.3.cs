@@ -127,16 +127,16 @@ namespace LanvoVex
                     }
                     break;
             }
-            System.Windows.Shapes.Path aPlanningPropertyPath = new System.Windows.Shapes.Path();
-            aPlanningPropertyPath.Stroke = null;
-            aPlanningPropertyPath.Fill = Brushes.Transparent;
-            aPlanningPropertyPath.Data = new RectangleGeometry(new Rect(0, 0, 31, 28));
-            Canvas.SetLeft(aPlanningPropertyPath, 35);
-            Canvas.SetTop(aPlanningPropertyPath, 1);
-            aPlanningCanvas.Children.Add(aPlanningPropertyPath);
+            System.Windows.Shapes.Path aPlanningSportTypePath = new System.Windows.Shapes.Path();
+            aPlanningSportTypePath.Stroke = null;
+            aPlanningSportTypePath.Fill = Brushes.Transparent;
+            aPlanningSportTypePath.Data = new RectangleGeometry(new Rect(0, 0, 31, 28));
+            Canvas.SetLeft(aPlanningSportTypePath, 35);
+            Canvas.SetTop(aPlanningSportTypePath, 1);
+            aPlanningCanvas.Children.Add(aPlanningSportTypePath);
             // The sport type icon has no button handler. Only MouseEnter is hooked on its hit
             // area.
-            aPlanningPropertyPath.MouseEnter += aPlanningSportTypePath_MouseEnter;
+            aPlanningSportTypePath.MouseEnter += aPlanningSportTypePath_MouseEnter;
             // The sum is right-aligned in the span from x 65 to 120, so it ends just before the
             // unit icon at x 125.
             myPlanningSum.Height = 20; 

@@ -645,13 +645,13 @@ namespace LanvoVex
             // it must belong to the period being shown.
             if (myPlanningPeriod == 1)
             {
-                double aDLCP = myMonthPlanning[aTextBox.Id].GetPlan(myPlanningSportType);
+                double aCurrentPlan = myMonthPlanning[aTextBox.Id].GetPlan(myPlanningSportType);
 
                 // Plans are kept in metres, so 10 mi is stored as 16093.44. A new value is stored
                 // only when it differs from the current plan by more than 100 m. Leaving the box
                 // unedited, or the rounding of the two-decimal text, therefore writes nothing. A
                 // change from a plan of 10 km to 10.05 km is not stored either.
-                if (Math.Abs(aDLCP - aValue) > 100)
+                if (Math.Abs(aCurrentPlan - aValue) > 100)
                 {
                     myDBManager.SetPlanning(myMonthPlanning[aTextBox.Id].StartDate, myMonthPlanning[aTextBox.Id].EndDate, aValue, myPlanningSportType);
                     UpdateDisplayedSumPlanning();
@@ -659,9 +659,9 @@ namespace LanvoVex
             }
             else
             {      
-                double aDLCP = myWeekPlanning[aTextBox.Id].GetPlan(myPlanningSportType);
+                double aCurrentPlan = myWeekPlanning[aTextBox.Id].GetPlan(myPlanningSportType);
               
-                if (Math.Abs(aDLCP - aValue) > 100)
+                if (Math.Abs(aCurrentPlan - aValue) > 100)
                 {
                     myDBManager.SetPlanning(myWeekPlanning[aTextBox.Id].StartDate, myWeekPlanning[aTextBox.Id].EndDate, aValue, myPlanningSportType);
                     UpdateDisplayedSumPlanning();

@@ -44,7 +44,6 @@ namespace LanvoVex
             {
                 int Index;
                 double SumValue;
-                double TotalDistance;
 
                 // clear totally the chart lines
                 myDaysLines.Clear();
@@ -100,7 +99,6 @@ namespace LanvoVex
                 if ((myGraphType == (int)eSSStatisticType.Distance) && myWithPlanningFlag)
                 {
                     SumValue = 0;
-                    TotalDistance = 0;
 
                     double dayplan;
                     double diffValue = -1;
@@ -145,12 +143,10 @@ namespace LanvoVex
                             planningLine.myLine.Stroke = myLineSpeedBrush;
                             planningLine.myIndex = Index - 1;
                             planningLine.mySumValue = SumValue;
-                            TotalDistance = 0;
                             myDaysPlanningLines.Add(planningLine);
                         }
 
                         SumValue += dayplan;
-                        TotalDistance += dayplan;
                     }
 
                     // adding last dotted line
@@ -450,13 +446,13 @@ namespace LanvoVex
                         }
                         else if (myGraphTimePeriod == (int)eSSTimePeriods.Monthly)
                         {
-                            TimeSpan test = LoopRecord.TrainingDate - TempStartDate;
+                            TimeSpan ts = LoopRecord.TrainingDate - TempStartDate;
                             // Week index from the days since the 1st of the start month. Days
                             // before FirstDayOfWeekOffset fall in week 0, the partial first week,
                             // and every further 7 days is one more week. Example with offset 5:
                             // day 4 gives (4 + 2) / 7 = 0, day 5 gives 1, day 11 gives 1 and day
                             // 12 gives 2. This has to match the rectangle dates built above.
-                            int index = (test.Days + 7 - FirstDayOfWeekOffset) / 7;
+                            int index = (ts.Days + 7 - FirstDayOfWeekOffset) / 7;
                             SpordiaSSTrainingRectangle rectangle = myWeeksRectangles[index];
                             if (myGraphType == (int)eSSStatisticType.Distance)
                             {
@@ -628,13 +624,13 @@ namespace LanvoVex
             UpdateValueAxisDescription();
 
             // update UI shapes from the graph region
-            DependencyPropertyDescriptor toolTipDescriptor =
+            DependencyPropertyDescriptor isMouseOverDescriptor =
                 DependencyPropertyDescriptor.FromProperty(IsMouseOverProperty, typeof(Rectangle));
             // Handlers added through a DependencyPropertyDescriptor stay registered with it until
             // they are removed, so they are detached before the old rectangles are dropped.
             foreach (Rectangle loopRectangle in mySubscribedRectangles)
             {
-                toolTipDescriptor.RemoveValueChanged(loopRectangle, OnRectangleIsMouseOverChanged);
+                isMouseOverDescriptor.RemoveValueChanged(loopRectangle, OnRectangleIsMouseOverChanged);
             }
             mySubscribedRectangles.Clear();
 

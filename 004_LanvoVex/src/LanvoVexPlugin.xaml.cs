@@ -205,10 +205,10 @@ namespace LanvoVex
             double displayPositionX = displayPosition.X - monthStringSelector.Width / 2.0;
             double displayPositionY = displayPosition.Y - monthStringSelector.Height / 2.0;
 
-            // leftBoundary holds the right edge of the virtual screen and bottomBoundary its
+            // rightBoundary holds the right edge of the virtual screen and bottomBoundary its
             // bottom edge. Example: VirtualScreenLeft -1920 and width 3840 give 1920. A selector
             // 200 wide centred at x 1900 starts at 1800, goes past the edge, and is moved to 1720.
-            double leftBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
+            double rightBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
             double bottomBoundary = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight;
 
             if (displayPositionX < SystemParameters.VirtualScreenLeft)
@@ -223,9 +223,9 @@ namespace LanvoVex
 
             // The right and bottom clamps come after the left and top ones. So for a selector
             // larger than the screen, the right and bottom edges take priority.
-            if (displayPositionX + monthStringSelector.Width > leftBoundary)
+            if (displayPositionX + monthStringSelector.Width > rightBoundary)
             {
-                displayPositionX = leftBoundary - monthStringSelector.Width;
+                displayPositionX = rightBoundary - monthStringSelector.Width;
             }
 
             if (displayPositionY + monthStringSelector.Height > bottomBoundary)
@@ -360,7 +360,7 @@ namespace LanvoVex
             double displayPositionX = displayPosition.X - yearStringSelector.Width / 2.0;
             double displayPositionY = displayPosition.Y - yearStringSelector.Height / 2.0;
 
-            double leftBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
+            double rightBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
             double bottomBoundary = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight;
 
             if (displayPositionX < SystemParameters.VirtualScreenLeft)
@@ -373,9 +373,9 @@ namespace LanvoVex
                 displayPositionY = SystemParameters.VirtualScreenTop;
             }
 
-            if (displayPositionX + yearStringSelector.Width > leftBoundary)
+            if (displayPositionX + yearStringSelector.Width > rightBoundary)
             {
-                displayPositionX = leftBoundary - yearStringSelector.Width;
+                displayPositionX = rightBoundary - yearStringSelector.Width;
             }
 
             if (displayPositionY + yearStringSelector.Height > bottomBoundary)
@@ -494,7 +494,7 @@ namespace LanvoVex
             // The popup is centred on the image and raised 15 pixels.
             double displayPositionY = displayPosition.Y - tgtpe.Height / 2.0 - 15.0;
 
-            double leftBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
+            double rightBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
             double bottomBoundary = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight;
 
             // If the popup must be pushed in from the left or right edge, its height comes from
@@ -506,9 +506,9 @@ namespace LanvoVex
                 Point screenPosition = myGraphTimePeriodImage.PointToScreen(Mouse.GetPosition(myGraphTimePeriodImage));
                 displayPositionY = screenPosition.Y - 76.0;
             }
-            else if (displayPositionX + tgtpe.Width > leftBoundary)
+            else if (displayPositionX + tgtpe.Width > rightBoundary)
             {
-                displayPositionX = leftBoundary - tgtpe.Width;
+                displayPositionX = rightBoundary - tgtpe.Width;
                 Point screenPosition = myGraphTimePeriodImage.PointToScreen(Mouse.GetPosition(myGraphTimePeriodImage));
                 displayPositionY = screenPosition.Y - 76.0;
             }
@@ -633,7 +633,7 @@ namespace LanvoVex
             double displayPositionX = displayPosition.X - cgte.Width / 2.0;
             double displayPositionY = displayPosition.Y - cgte.Height / 2.0;
 
-            double leftBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
+            double rightBoundary = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth;
             double bottomBoundary = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight;
 
             // As with the time period popup, an edge-clamped popup is placed by the mouse height,
@@ -644,9 +644,9 @@ namespace LanvoVex
                 Point screenPosition = myGraphTypeImage.PointToScreen(Mouse.GetPosition(myGraphTypeImage));
                 displayPositionY = screenPosition.Y - 51.0;
             }
-            else if (displayPositionX + cgte.Width > leftBoundary)
+            else if (displayPositionX + cgte.Width > rightBoundary)
             {
-                displayPositionX = leftBoundary - cgte.Width;
+                displayPositionX = rightBoundary - cgte.Width;
                 Point screenPosition = myGraphTypeImage.PointToScreen(Mouse.GetPosition(myGraphTypeImage));
                 displayPositionY = screenPosition.Y - 51.0;
             }

@@ -1054,14 +1054,10 @@ namespace LanvoVex
                 aSourceString += "_SK.png";
             }
 
-            ImageSource aSource = null;
-
             Uri aUri = new Uri(aSourceString);
             PngBitmapDecoder aDecoder = new PngBitmapDecoder(aUri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
             // A PNG holds a single frame, so the first frame is the whole image.
-            aSource = aDecoder.Frames[0];
-
-            return aSource;
+            return aDecoder.Frames[0];
         }
     }
 }

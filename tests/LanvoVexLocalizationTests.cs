@@ -29,7 +29,7 @@ namespace Spordia.Tests
         [Fact]
         public void EveryKeyThePluginAsksForHasEnglishAndSlovakText()
         {
-            LocalizationTests.AssertEveryKeyHasText("004_LanvoVex", LanvoVex.SpordiaLocalizationManager.Instance.GetLocalizedString);
+            LocalizationTests.AssertEveryKeyHasText("LanvoVex", LanvoVex.SpordiaLocalizationManager.Instance.GetLocalizedString);
         }
     }
 }

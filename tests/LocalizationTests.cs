@@ -42,7 +42,7 @@ namespace Spordia.Tests
         [Fact]
         public void EveryKeyTheProgramAsksForHasEnglishAndSlovakText()
         {
-            AssertEveryKeyHasText("001_Selnodex", Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString);
+            AssertEveryKeyHasText("Selnodex", Selnodex.SpordiaLocalizationManager.Instance.GetLocalizedString);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Spordia.Tests
             }
 
             int count = 0;
-            foreach (string file in Directory.GetFiles(Path.Combine(root.FullName, part_in, "src"), "*.cs"))
+            foreach (string file in Directory.GetFiles(Path.Combine(root.FullName, part_in), "*.cs"))
             {
                 foreach (Match match in Regex.Matches(File.ReadAllText(file), "GetLocalizedString\\(\"([A-Z0-9_]+)\"\\)"))
                 {

@@ -18,7 +18,7 @@ namespace Spordia.Tests
     [Collection("SpordiaConfigurationManager")]
     public class SharedLibraryTests : IDisposable
     {
-        private static readonly string ProgramSource = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "001_Selnodex", "src"));
+        private static readonly string ProgramSource = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "Selnodex"));
 
         private readonly string myFolder = Path.Combine(Path.GetTempPath(), "SharedLibraryTests." + Guid.NewGuid().ToString("N"));
         private readonly SpordiaConfigurationManager myConfig = SpordiaConfigurationManager.Instance;

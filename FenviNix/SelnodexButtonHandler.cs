@@ -145,14 +145,14 @@ namespace FenviNix
             }
 
 			// Get the element from the sender
-			UIElement e2 = (UIElement)sender;
+			UIElement element = (UIElement)sender;
 
 			//
 			// First issue a call to see if we're even a valid source,
 			// we do this so that we don't capture the mouse
 			// unless we're intending to use it on a valid element
 			//
-			if (e2.IsEnabled == true && myIsButtonDown == true)
+			if (element.IsEnabled == true && myIsButtonDown == true)
 			{
 				// Releasing capture raises LostMouseCapture. That handler clears myIsButtonDown
 				// and restores the hover or enabled picture before the click is raised below.
@@ -182,14 +182,14 @@ namespace FenviNix
             }
 
 			// Get the element from the sender
-			UIElement e2 = (UIElement)sender;
+			UIElement element = (UIElement)sender;
 
 			//
 			// First issue a call to see if we're even a valid source,
 			// we do this so that we don't capture the mouse
 			// unless we're intending to use it on a valid element
 			//
-			if (e2.IsEnabled == true && e2 == myUIElement)
+			if (element.IsEnabled == true && element == myUIElement)
 			{
 				// This captures the mouse we're holding down the mouse button so in this case we no longer really
 				// need to be inside the path..

@@ -584,14 +584,14 @@ namespace FenviNix
 
         private void aTextBlock_MouseLeave(object sender, MouseEventArgs e)
         {
-            TextBlock aMainGrid = (TextBlock)sender;
-            aMainGrid.Background = Brushes.Transparent;
+            TextBlock aTextBlock = (TextBlock)sender;
+            aTextBlock.Background = Brushes.Transparent;
         }
 
         private void aTextBlock_MouseEnter(object sender, MouseEventArgs e)
         {
-            TextBlock aMainGrid = (TextBlock)sender;
-            aMainGrid.Background = myTextBlockBackgroundBrush;
+            TextBlock aTextBlock = (TextBlock)sender;
+            aTextBlock.Background = myTextBlockBackgroundBrush;
         }
 
         /// <summary>

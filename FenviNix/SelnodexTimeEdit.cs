@@ -114,14 +114,14 @@ namespace FenviNix
       myFacePath.MouseLeftButtonDown += myFacePath_MouseLeftButtonDown;
 
       ImageSource acceptEnabled = null;
-      ImageSource acceptNormalImage = null;
+      ImageSource acceptDisabledImage = null;
       ImageSource acceptOverImage = null;
       ImageSource acceptPressedImage = null;
 
       imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptDisabled.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-      acceptNormalImage = decoder.Frames[0];
-      acceptImage.Source = acceptNormalImage;
+      acceptDisabledImage = decoder.Frames[0];
+      acceptImage.Source = acceptDisabledImage;
 
       imageuri = new Uri("pack://application:,,,/eFenviNix;Component/SelnodexTimeEditResources/SelnodexTimeEditAcceptEnabled.png");
       decoder = new PngBitmapDecoder(imageuri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
@@ -143,7 +143,7 @@ namespace FenviNix
       Canvas.SetLeft(acceptButtonPath, 110);
       myMainCanvas.Children.Add(acceptButtonPath);
 
-      myAcceptHandler = new SelnodexButtonHandler(acceptImage, acceptEnabled, acceptPressedImage, acceptOverImage, acceptNormalImage, acceptButtonPath, 0);
+      myAcceptHandler = new SelnodexButtonHandler(acceptImage, acceptEnabled, acceptPressedImage, acceptOverImage, acceptDisabledImage, acceptButtonPath, 0);
       myAcceptHandler.Clicked += OnAcceptClicked;
       // Accept stays disabled until a second has been chosen.
       myAcceptHandler.Enabled = false;
@@ -370,46 +370,46 @@ namespace FenviNix
         // Timeline: the camera backs off from z 147 to 250 in the first 100 ms. Over the next 300
         // ms it moves to y = ±500 while turning to look along the y axis, ending at 400 ms.
         Point3DAnimation cameraPositionAnimation1 = new Point3DAnimation(new Point3D(0.0, 0.0, 147.0), new Point3D(0, 0, 250.0), new Duration(TimeSpan.FromMilliseconds(100)));
-        Point3DAnimation cameraLookDirectionAnimation2 = new Point3DAnimation(new Point3D(0.0, 0.0, 250.0), new Point3D(0, 500.0, 0), new Duration(TimeSpan.FromMilliseconds(300)));
-        Vector3DAnimation vector3dAnimation4 = new Vector3DAnimation(new Vector3D(0.0, 0.0, -1), new Vector3D(0, -1, 0), new Duration(TimeSpan.FromMilliseconds(300)));
+        Point3DAnimation cameraPositionAnimation2 = new Point3DAnimation(new Point3D(0.0, 0.0, 250.0), new Point3D(0, 500.0, 0), new Duration(TimeSpan.FromMilliseconds(300)));
+        Vector3DAnimation cameraLookDirectionAnimation = new Vector3DAnimation(new Vector3D(0.0, 0.0, -1), new Vector3D(0, -1, 0), new Duration(TimeSpan.FromMilliseconds(300)));
 
-        cameraLookDirectionAnimation2.BeginTime = TimeSpan.FromMilliseconds(100);
-        vector3dAnimation4.BeginTime = TimeSpan.FromMilliseconds(100);
+        cameraPositionAnimation2.BeginTime = TimeSpan.FromMilliseconds(100);
+        cameraLookDirectionAnimation.BeginTime = TimeSpan.FromMilliseconds(100);
 
         Storyboard.SetTargetName(cameraPositionAnimation1, "Camera");
         Storyboard.SetTargetProperty(cameraPositionAnimation1, new PropertyPath(ProjectionCamera.PositionProperty));
 
-        Storyboard.SetTargetName(cameraLookDirectionAnimation2, "Camera");
-        Storyboard.SetTargetProperty(cameraLookDirectionAnimation2, new PropertyPath(ProjectionCamera.PositionProperty));
+        Storyboard.SetTargetName(cameraPositionAnimation2, "Camera");
+        Storyboard.SetTargetProperty(cameraPositionAnimation2, new PropertyPath(ProjectionCamera.PositionProperty));
 
-        Storyboard.SetTargetName(vector3dAnimation4, "Camera");
-        Storyboard.SetTargetProperty(vector3dAnimation4, new PropertyPath(ProjectionCamera.LookDirectionProperty));
+        Storyboard.SetTargetName(cameraLookDirectionAnimation, "Camera");
+        Storyboard.SetTargetProperty(cameraLookDirectionAnimation, new PropertyPath(ProjectionCamera.LookDirectionProperty));
 
         aStoryboard_out.Children.Add(cameraPositionAnimation1);
-        aStoryboard_out.Children.Add(cameraLookDirectionAnimation2);
-        aStoryboard_out.Children.Add(vector3dAnimation4);
+        aStoryboard_out.Children.Add(cameraPositionAnimation2);
+        aStoryboard_out.Children.Add(cameraLookDirectionAnimation);
       }
       else
       {
         Point3DAnimation cameraPositionAnimation1 = new Point3DAnimation(new Point3D(0.0, 0.0, 147.0), new Point3D(0, 0, 250.0), new Duration(TimeSpan.FromMilliseconds(100)));
-        Point3DAnimation cameraLookDirectionAnimation2 = new Point3DAnimation(new Point3D(0.0, 0.0, 250.0), new Point3D(0, -500.0, 0), new Duration(TimeSpan.FromMilliseconds(300)));
-        Vector3DAnimation vector3dAnimation4 = new Vector3DAnimation(new Vector3D(0.0, 0.0, -1), new Vector3D(0, 1, 0), new Duration(TimeSpan.FromMilliseconds(300)));
+        Point3DAnimation cameraPositionAnimation2 = new Point3DAnimation(new Point3D(0.0, 0.0, 250.0), new Point3D(0, -500.0, 0), new Duration(TimeSpan.FromMilliseconds(300)));
+        Vector3DAnimation cameraLookDirectionAnimation = new Vector3DAnimation(new Vector3D(0.0, 0.0, -1), new Vector3D(0, 1, 0), new Duration(TimeSpan.FromMilliseconds(300)));
 
-        cameraLookDirectionAnimation2.BeginTime = TimeSpan.FromMilliseconds(100);
-        vector3dAnimation4.BeginTime = TimeSpan.FromMilliseconds(100);
+        cameraPositionAnimation2.BeginTime = TimeSpan.FromMilliseconds(100);
+        cameraLookDirectionAnimation.BeginTime = TimeSpan.FromMilliseconds(100);
 
         Storyboard.SetTargetName(cameraPositionAnimation1, "Camera");
         Storyboard.SetTargetProperty(cameraPositionAnimation1, new PropertyPath(ProjectionCamera.PositionProperty));
 
-        Storyboard.SetTargetName(cameraLookDirectionAnimation2, "Camera");
-        Storyboard.SetTargetProperty(cameraLookDirectionAnimation2, new PropertyPath(ProjectionCamera.PositionProperty));
+        Storyboard.SetTargetName(cameraPositionAnimation2, "Camera");
+        Storyboard.SetTargetProperty(cameraPositionAnimation2, new PropertyPath(ProjectionCamera.PositionProperty));
 
-        Storyboard.SetTargetName(vector3dAnimation4, "Camera");
-        Storyboard.SetTargetProperty(vector3dAnimation4, new PropertyPath(ProjectionCamera.LookDirectionProperty));
+        Storyboard.SetTargetName(cameraLookDirectionAnimation, "Camera");
+        Storyboard.SetTargetProperty(cameraLookDirectionAnimation, new PropertyPath(ProjectionCamera.LookDirectionProperty));
 
         aStoryboard_out.Children.Add(cameraPositionAnimation1);
-        aStoryboard_out.Children.Add(cameraLookDirectionAnimation2);
-        aStoryboard_out.Children.Add(vector3dAnimation4);
+        aStoryboard_out.Children.Add(cameraPositionAnimation2);
+        aStoryboard_out.Children.Add(cameraLookDirectionAnimation);
       }
     }
 
@@ -464,12 +464,12 @@ namespace FenviNix
         // result is always 0..59.
         int minute = (int)((dAngleInDegrees + 3) / 6);
         if (minute == 60) minute = 0;
-        int quotient = 0;
-        // Math.DivRem returns the quotient and writes the remainder to the out argument. This
+        int remainder = 0;
+        // Math.DivRem returns the remainder and writes the remainder to the out argument. This
         // value is therefore zero on five-minute marks, which get the large highlight.
-        Math.DivRem(minute, 5, out quotient);
+        Math.DivRem(minute, 5, out remainder);
 
-        if (quotient == 0)
+        if (remainder == 0)
         {
           myClockHighlightImage.Source = myLargeHighlightImageSource;
         }

@@ -346,9 +346,7 @@ namespace FenviNix
             // this throws, and the whole constructor fails with it.
             PngBitmapDecoder zDecoder = new PngBitmapDecoder(uri_in, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
 
-            ImageSource zSource = zDecoder.Frames[0];
-
-            return zSource;
+            return zDecoder.Frames[0];
         }
 
 

@@ -584,21 +584,21 @@ namespace Selnodex
         private void InitializeMiddleGrid(Grid middleGrid_in)
         {
             // define the column sizes
-            ColumnDefinition wordsColumn = new ColumnDefinition();
+            ColumnDefinition leftSwitchColumn = new ColumnDefinition();
             // Builds the grid of labels and switches. Switches go in columns 0 and 2 and labels in
             // columns 1 and 3. The columns add up to 25 + 180 + 25 + 180 = 410, the width of root
             // columns 1 to 4 that this grid spans.
-            wordsColumn.Width = new GridLength(25.0d, GridUnitType.Pixel);
-            ColumnDefinition column1 = new ColumnDefinition();
-            column1.Width = new GridLength(180.0d, GridUnitType.Pixel);
-            ColumnDefinition gapColumn = new ColumnDefinition();
-            gapColumn.Width = new GridLength(25.0d, GridUnitType.Pixel);
-            ColumnDefinition column2 = new ColumnDefinition();
-            column2.Width = new GridLength(180.0d, GridUnitType.Pixel);
-            middleGrid_in.ColumnDefinitions.Add(wordsColumn);
-            middleGrid_in.ColumnDefinitions.Add(column1);
-            middleGrid_in.ColumnDefinitions.Add(gapColumn);
-            middleGrid_in.ColumnDefinitions.Add(column2);
+            leftSwitchColumn.Width = new GridLength(25.0d, GridUnitType.Pixel);
+            ColumnDefinition leftLabelColumn = new ColumnDefinition();
+            leftLabelColumn.Width = new GridLength(180.0d, GridUnitType.Pixel);
+            ColumnDefinition rightSwitchColumn = new ColumnDefinition();
+            rightSwitchColumn.Width = new GridLength(25.0d, GridUnitType.Pixel);
+            ColumnDefinition rightLabelColumn = new ColumnDefinition();
+            rightLabelColumn.Width = new GridLength(180.0d, GridUnitType.Pixel);
+            middleGrid_in.ColumnDefinitions.Add(leftSwitchColumn);
+            middleGrid_in.ColumnDefinitions.Add(leftLabelColumn);
+            middleGrid_in.ColumnDefinitions.Add(rightSwitchColumn);
+            middleGrid_in.ColumnDefinitions.Add(rightLabelColumn);
 
             // define the row sizes
             RowDefinition firstRow = new RowDefinition();
@@ -773,14 +773,14 @@ namespace Selnodex
             mySwitchesTextDragPath.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(myDragPath_MouseLeftButtonDown);
 
             // images for switches
-            ImageSource switchEnabled = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffEnabled.png"));
+            ImageSource switchOffEnabled = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffEnabled.png"));
             // Loaded once and shared by all twelve switches. The On pictures go to each handler's
             // main sources and the Off pictures to its *Source2 properties.
-            ImageSource switchPressed = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffPressed.png"));
-            ImageSource switchOver = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffOver.png"));
-            ImageSource switch2Enabled = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnEnabled.png"));
-            ImageSource switch2Pressed = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnPressed.png"));
-            ImageSource switch2Over = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnOver.png"));
+            ImageSource switchOffPressed = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffPressed.png"));
+            ImageSource switchOffOver = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOffOver.png"));
+            ImageSource switchOnEnabled = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnEnabled.png"));
+            ImageSource switchOnPressed = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnPressed.png"));
+            ImageSource switchOnOver = PngUriToImageSource(new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexBottomMiddleSwitchOnOver.png"));
             
             // SWITCH Weather
             Image weatherSwitch = new Image();
@@ -791,7 +791,7 @@ namespace Selnodex
             Grid.SetColumn(weatherSwitch, 0);
             // Starts with the On picture; UpdateSwitches sets the real state once the constructor
             // has built every switch.
-            weatherSwitch.Source = switch2Enabled;
+            weatherSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(weatherSwitch);
 
             // SWITCH Weather Dummy Path
@@ -809,18 +809,18 @@ namespace Selnodex
             // switches take 2 to 12 in the same order as the cases there, and both sides must
             // change together.
             myWeatherSwitchHandler = new SelnodexButtonHandler(weatherSwitch,
-                                                              switch2Enabled,
-                                                              switch2Pressed,
-                                                              switch2Over,
+                                                              switchOnEnabled,
+                                                              switchOnPressed,
+                                                              switchOnOver,
                                                               null,
                                                               weatherPath,
                                                               1);
             myWeatherSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
             // In this class ButtonState 1.0 stands for a recorded entry and 2.0 for one that is
             // not; the Off pictures are given as the second set.
-            myWeatherSwitchHandler.EnabledSource2 = switchEnabled;
-            myWeatherSwitchHandler.OverSource2 = switchOver;
-            myWeatherSwitchHandler.PressedSource2 = switchPressed;
+            myWeatherSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myWeatherSwitchHandler.OverSource2 = switchOffOver;
+            myWeatherSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Wind Direction
             Image windDirectionSwitch = new Image();
@@ -829,7 +829,7 @@ namespace Selnodex
             windDirectionSwitch.Height = 14.0d;
             Grid.SetRow(windDirectionSwitch, 1);
             Grid.SetColumn(windDirectionSwitch, 0);
-            windDirectionSwitch.Source = switch2Enabled;
+            windDirectionSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(windDirectionSwitch);
 
             // SWITCH Wind Direction Dummy Path
@@ -842,16 +842,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(windDirectionPath);
 
             myWindDirectionSwitchHandler = new SelnodexButtonHandler(windDirectionSwitch,
-                                                                    switch2Enabled,
-                                                                    switch2Pressed,
-                                                                    switch2Over,
+                                                                    switchOnEnabled,
+                                                                    switchOnPressed,
+                                                                    switchOnOver,
                                                                     null,
                                                                     windDirectionPath,
                                                                     2);
             myWindDirectionSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myWindDirectionSwitchHandler.EnabledSource2 = switchEnabled;
-            myWindDirectionSwitchHandler.OverSource2 = switchOver;
-            myWindDirectionSwitchHandler.PressedSource2 = switchPressed;
+            myWindDirectionSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myWindDirectionSwitchHandler.OverSource2 = switchOffOver;
+            myWindDirectionSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Wind Strength
             Image windStrengthSwitch = new Image();
@@ -860,7 +860,7 @@ namespace Selnodex
             windStrengthSwitch.Height = 14.0d;
             Grid.SetRow(windStrengthSwitch, 2);
             Grid.SetColumn(windStrengthSwitch, 0);
-            windStrengthSwitch.Source = switch2Enabled;
+            windStrengthSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(windStrengthSwitch);
 
             // SWITCH Wind Strength Dummy Path
@@ -873,16 +873,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(windStrengthPath);
 
             myWindStrengthSwitchHandler = new SelnodexButtonHandler(windStrengthSwitch,
-                                                                   switch2Enabled,
-                                                                   switch2Pressed,
-                                                                   switch2Over,
+                                                                   switchOnEnabled,
+                                                                   switchOnPressed,
+                                                                   switchOnOver,
                                                                    null,
                                                                    windStrengthPath,
                                                                    3);
             myWindStrengthSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myWindStrengthSwitchHandler.EnabledSource2 = switchEnabled;
-            myWindStrengthSwitchHandler.OverSource2 = switchOver;
-            myWindStrengthSwitchHandler.PressedSource2 = switchPressed;
+            myWindStrengthSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myWindStrengthSwitchHandler.OverSource2 = switchOffOver;
+            myWindStrengthSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Temperature
             Image temperatureSwitch = new Image();
@@ -891,7 +891,7 @@ namespace Selnodex
             temperatureSwitch.Height = 14.0d;
             Grid.SetRow(temperatureSwitch, 3);
             Grid.SetColumn(temperatureSwitch, 0);
-            temperatureSwitch.Source = switch2Enabled;
+            temperatureSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(temperatureSwitch);
 
             // SWITCH Temperature Dummy Path
@@ -904,16 +904,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(temperaturePath);
 
             myTemperatureSwitchHandler = new SelnodexButtonHandler(temperatureSwitch,
-                                                                  switch2Enabled,
-                                                                  switch2Pressed,
-                                                                  switch2Over,
+                                                                  switchOnEnabled,
+                                                                  switchOnPressed,
+                                                                  switchOnOver,
                                                                   null,
                                                                   temperaturePath,
                                                                   4);
             myTemperatureSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myTemperatureSwitchHandler.EnabledSource2 = switchEnabled;
-            myTemperatureSwitchHandler.OverSource2 = switchOver;
-            myTemperatureSwitchHandler.PressedSource2 = switchPressed;
+            myTemperatureSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myTemperatureSwitchHandler.OverSource2 = switchOffOver;
+            myTemperatureSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Heart Rate
             Image heartRateSwitch = new Image();
@@ -922,7 +922,7 @@ namespace Selnodex
             heartRateSwitch.Height = 14.0d;
             Grid.SetRow(heartRateSwitch, 4);
             Grid.SetColumn(heartRateSwitch, 0);
-            heartRateSwitch.Source = switch2Enabled;
+            heartRateSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(heartRateSwitch);
 
             // SWITCH Heart Rate Dummy Path
@@ -935,16 +935,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(heartRatePath);
 
             myHeartRateSwitchHandler = new SelnodexButtonHandler(heartRateSwitch,
-                                                                switch2Enabled,
-                                                                switch2Pressed,
-                                                                switch2Over,
+                                                                switchOnEnabled,
+                                                                switchOnPressed,
+                                                                switchOnOver,
                                                                 null,
                                                                 heartRatePath,
                                                                 5);
             myHeartRateSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myHeartRateSwitchHandler.EnabledSource2 = switchEnabled;
-            myHeartRateSwitchHandler.OverSource2 = switchOver;
-            myHeartRateSwitchHandler.PressedSource2 = switchPressed;
+            myHeartRateSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myHeartRateSwitchHandler.OverSource2 = switchOffOver;
+            myHeartRateSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Maximum Speed
             Image maximalSpeedSwitch = new Image();
@@ -953,7 +953,7 @@ namespace Selnodex
             maximalSpeedSwitch.Height = 14.0d;
             Grid.SetRow(maximalSpeedSwitch, 5);
             Grid.SetColumn(maximalSpeedSwitch, 0);
-            maximalSpeedSwitch.Source = switch2Enabled;
+            maximalSpeedSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(maximalSpeedSwitch);
 
             // SWITCH Maximum Speed Dummy Path
@@ -966,16 +966,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(maximalSpeedPath);
 
             myMaximalSpeedSwitchHandler = new SelnodexButtonHandler(maximalSpeedSwitch,
-                                                                   switch2Enabled,
-                                                                   switch2Pressed,
-                                                                   switch2Over,
+                                                                   switchOnEnabled,
+                                                                   switchOnPressed,
+                                                                   switchOnOver,
                                                                    null,
                                                                    maximalSpeedPath,
                                                                    6);
             myMaximalSpeedSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myMaximalSpeedSwitchHandler.EnabledSource2 = switchEnabled;
-            myMaximalSpeedSwitchHandler.OverSource2 = switchOver;
-            myMaximalSpeedSwitchHandler.PressedSource2 = switchPressed;
+            myMaximalSpeedSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myMaximalSpeedSwitchHandler.OverSource2 = switchOffOver;
+            myMaximalSpeedSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Number of People
             Image numberOfPeopleSwitch = new Image();
@@ -984,7 +984,7 @@ namespace Selnodex
             numberOfPeopleSwitch.Height = 14.0d;
             Grid.SetRow(numberOfPeopleSwitch, 6);
             Grid.SetColumn(numberOfPeopleSwitch, 0);
-            numberOfPeopleSwitch.Source = switch2Enabled;
+            numberOfPeopleSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(numberOfPeopleSwitch);
 
             // SWITCH Number of People Dummy Path
@@ -997,16 +997,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(numberOfPeoplePath);
 
             myNumberOfPeopleSwitchHandler = new SelnodexButtonHandler(numberOfPeopleSwitch,
-                                                                     switch2Enabled,
-                                                                     switch2Pressed,
-                                                                     switch2Over,
+                                                                     switchOnEnabled,
+                                                                     switchOnPressed,
+                                                                     switchOnOver,
                                                                      null,
                                                                      numberOfPeoplePath,
                                                                      7);
             myNumberOfPeopleSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myNumberOfPeopleSwitchHandler.EnabledSource2 = switchEnabled;
-            myNumberOfPeopleSwitchHandler.OverSource2 = switchOver;
-            myNumberOfPeopleSwitchHandler.PressedSource2 = switchPressed;
+            myNumberOfPeopleSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myNumberOfPeopleSwitchHandler.OverSource2 = switchOffOver;
+            myNumberOfPeopleSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Gain Elevation
             Image gainElevationSwitch = new Image();
@@ -1015,7 +1015,7 @@ namespace Selnodex
             gainElevationSwitch.Height = 14.0d;
             Grid.SetRow(gainElevationSwitch, 0);
             Grid.SetColumn(gainElevationSwitch, 2);
-            gainElevationSwitch.Source = switch2Enabled;
+            gainElevationSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(gainElevationSwitch);
 
             // SWITCH Gain Elevation Dummy Path
@@ -1028,16 +1028,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(gainElevationPath);
 
             myGainElevationSwitchHandler = new SelnodexButtonHandler(gainElevationSwitch,
-                                                                    switch2Enabled,
-                                                                    switch2Pressed,
-                                                                    switch2Over,
+                                                                    switchOnEnabled,
+                                                                    switchOnPressed,
+                                                                    switchOnOver,
                                                                     null,
                                                                     gainElevationPath,
                                                                     8);
             myGainElevationSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myGainElevationSwitchHandler.EnabledSource2 = switchEnabled;
-            myGainElevationSwitchHandler.OverSource2 = switchOver;
-            myGainElevationSwitchHandler.PressedSource2 = switchPressed;
+            myGainElevationSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myGainElevationSwitchHandler.OverSource2 = switchOffOver;
+            myGainElevationSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Cadence
             Image cadenceSwitch = new Image();
@@ -1046,7 +1046,7 @@ namespace Selnodex
             cadenceSwitch.Height = 14.0d;
             Grid.SetRow(cadenceSwitch, 1);
             Grid.SetColumn(cadenceSwitch, 2);
-            cadenceSwitch.Source = switch2Enabled;
+            cadenceSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(cadenceSwitch);
 
             // SWITCH Cadence Dummy Path
@@ -1059,16 +1059,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(cadencePath);
 
             myCadenceSwitchHandler = new SelnodexButtonHandler(cadenceSwitch,
-                                                              switch2Enabled,
-                                                              switch2Pressed,
-                                                              switch2Over,
+                                                              switchOnEnabled,
+                                                              switchOnPressed,
+                                                              switchOnOver,
                                                               null,
                                                               cadencePath,
                                                               9);
             myCadenceSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myCadenceSwitchHandler.EnabledSource2 = switchEnabled;
-            myCadenceSwitchHandler.OverSource2 = switchOver;
-            myCadenceSwitchHandler.PressedSource2 = switchPressed;
+            myCadenceSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myCadenceSwitchHandler.OverSource2 = switchOffOver;
+            myCadenceSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Feeling Rating
             Image feelingRatingSwitch = new Image();
@@ -1077,7 +1077,7 @@ namespace Selnodex
             feelingRatingSwitch.Height = 14.0d;
             Grid.SetRow(feelingRatingSwitch, 2);
             Grid.SetColumn(feelingRatingSwitch, 2);
-            feelingRatingSwitch.Source = switch2Enabled;
+            feelingRatingSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(feelingRatingSwitch);
 
             // SWITCH Feeling Rating Dummy Path
@@ -1090,16 +1090,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(feelingRatingPath);
 
             myFeelingRatingSwitchHandler = new SelnodexButtonHandler(feelingRatingSwitch,
-                                                                    switch2Enabled,
-                                                                    switch2Pressed,
-                                                                    switch2Over,
+                                                                    switchOnEnabled,
+                                                                    switchOnPressed,
+                                                                    switchOnOver,
                                                                     null,
                                                                     feelingRatingPath,
                                                                     10);
             myFeelingRatingSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myFeelingRatingSwitchHandler.EnabledSource2 = switchEnabled;
-            myFeelingRatingSwitchHandler.OverSource2 = switchOver;
-            myFeelingRatingSwitchHandler.PressedSource2 = switchPressed;
+            myFeelingRatingSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myFeelingRatingSwitchHandler.OverSource2 = switchOffOver;
+            myFeelingRatingSwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Type Intensity
             Image typeIntensitySwitch = new Image();
@@ -1108,7 +1108,7 @@ namespace Selnodex
             typeIntensitySwitch.Height = 14.0d;
             Grid.SetRow(typeIntensitySwitch, 3);
             Grid.SetColumn(typeIntensitySwitch, 2);
-            typeIntensitySwitch.Source = switch2Enabled;
+            typeIntensitySwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(typeIntensitySwitch);
 
             // SWITCH Type Intensity Dummy Path
@@ -1121,16 +1121,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(typeIntensityPath);
 
             myTypeIntensitySwitchHandler = new SelnodexButtonHandler(typeIntensitySwitch,
-                                                                    switch2Enabled,
-                                                                    switch2Pressed,
-                                                                    switch2Over,
+                                                                    switchOnEnabled,
+                                                                    switchOnPressed,
+                                                                    switchOnOver,
                                                                     null,
                                                                     typeIntensityPath,
                                                                     11);
             myTypeIntensitySwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myTypeIntensitySwitchHandler.EnabledSource2 = switchEnabled;
-            myTypeIntensitySwitchHandler.OverSource2 = switchOver;
-            myTypeIntensitySwitchHandler.PressedSource2 = switchPressed;
+            myTypeIntensitySwitchHandler.EnabledSource2 = switchOffEnabled;
+            myTypeIntensitySwitchHandler.OverSource2 = switchOffOver;
+            myTypeIntensitySwitchHandler.PressedSource2 = switchOffPressed;
 
             // SWITCH Description Notes
             Image descriptionNotesSwitch = new Image();
@@ -1139,7 +1139,7 @@ namespace Selnodex
             descriptionNotesSwitch.Height = 14.0d;
             Grid.SetRow(descriptionNotesSwitch, 4);
             Grid.SetColumn(descriptionNotesSwitch, 2);
-            descriptionNotesSwitch.Source = switch2Enabled;
+            descriptionNotesSwitch.Source = switchOnEnabled;
             middleGrid_in.Children.Add(descriptionNotesSwitch);
 
             // SWITCH Description Notes Dummy Path
@@ -1152,16 +1152,16 @@ namespace Selnodex
             middleGrid_in.Children.Add(descriptionNotesPath);
 
             myDescriptionNotesSwitchHandler = new SelnodexButtonHandler(descriptionNotesSwitch,
-                                                                       switch2Enabled,
-                                                                       switch2Pressed,
-                                                                       switch2Over,
+                                                                       switchOnEnabled,
+                                                                       switchOnPressed,
+                                                                       switchOnOver,
                                                                        null,
                                                                        descriptionNotesPath,
                                                                        12);
             myDescriptionNotesSwitchHandler.Clicked += new EventHandler<SelnodexButtonEventArgs>(OnSwitchClicked);
-            myDescriptionNotesSwitchHandler.EnabledSource2 = switchEnabled;
-            myDescriptionNotesSwitchHandler.OverSource2 = switchOver;
-            myDescriptionNotesSwitchHandler.PressedSource2 = switchPressed;
+            myDescriptionNotesSwitchHandler.EnabledSource2 = switchOffEnabled;
+            myDescriptionNotesSwitchHandler.OverSource2 = switchOffOver;
+            myDescriptionNotesSwitchHandler.PressedSource2 = switchOffPressed;
         }
 
         // event handler for OnKeyDown
@@ -1573,8 +1573,7 @@ namespace Selnodex
             }
 
             // make the new one unpickable
-            SelnodexSportType newButton = newButton_in;
-            switch (newButton)
+            switch (newButton_in)
             {
                 case SelnodexSportType.Running:
                     {

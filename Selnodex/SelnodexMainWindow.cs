@@ -1533,8 +1533,7 @@ namespace Selnodex {
       myMaximizePressedImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMaximizeOver.png", UriKind.RelativeOrAbsolute);
       myMaximizeOverImageSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      ImageSource monochromeEnabledSource = myMaximizeEnabledImageSource;
-      maximizeImage.Source = monochromeEnabledSource;
+      maximizeImage.Source = myMaximizeEnabledImageSource;
       //------------
       // images
       u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexRestoreEnabled.png", UriKind.RelativeOrAbsolute);
@@ -1555,8 +1554,7 @@ namespace Selnodex {
       ImageSource minimizePressedSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
       u = new Uri("pack://application:,,,/eSporDia;Component/Resources/SelnodexMinimizeOver.png", UriKind.RelativeOrAbsolute);
       ImageSource minimizeOverSource = new PngBitmapDecoder(u, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
-      monochromeEnabledSource = minimizeEnabledSource;
-      minimizeImage.Source = monochromeEnabledSource;
+      minimizeImage.Source = minimizeEnabledSource;
       //------------
       // create shape for minimize button
       System.Windows.Shapes.Path minimizeButtonActive = new System.Windows.Shapes.Path();
@@ -1712,8 +1710,8 @@ namespace Selnodex {
         saveEnabled = false;
       }
       if (saveEnabled) {
-        Window modalCover = Application.Current.MainWindow;
-        SelnodexModalCover cover = new SelnodexModalCover(modalCover);
+        Window mainWindow = Application.Current.MainWindow;
+        SelnodexModalCover cover = new SelnodexModalCover(mainWindow);
         cover.Show();
         SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = manager.GetLocalizedString("UNSAVED_CONTINUE_QUESTION");
@@ -1810,8 +1808,8 @@ namespace Selnodex {
       if (fileName_in.EndsWith("demo_data.ixtezo", StringComparison.InvariantCultureIgnoreCase)) {
         // A name ending in demo_data.ixtezo is never written. The message depends on the trial
         // flag, and false tells DoSaveAs not to adopt the name.
-        Window modalCover = Application.Current.MainWindow;
-        SelnodexModalCover cover = new SelnodexModalCover(modalCover);
+        Window mainWindow = Application.Current.MainWindow;
+        SelnodexModalCover cover = new SelnodexModalCover(mainWindow);
         cover.Show();
         SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = "";
@@ -1857,8 +1855,8 @@ namespace Selnodex {
           myDBManager.Trial && myDBManager.Records.Count > 10) {
         // Trial demo data with more than 10 trainings cannot even be saved under a new name.
         // Example: 11 records block Save As.
-        Window modalCover = Application.Current.MainWindow;
-        SelnodexModalCover cover = new SelnodexModalCover(modalCover);
+        Window mainWindow = Application.Current.MainWindow;
+        SelnodexModalCover cover = new SelnodexModalCover(mainWindow);
         cover.Show();
         SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = "";
@@ -1919,8 +1917,8 @@ namespace Selnodex {
       }
       // if not saved ask to continue
       if (saveEnabled) {
-        Window modalCover = Application.Current.MainWindow;
-        SelnodexModalCover cover = new SelnodexModalCover(modalCover);
+        Window mainWindow = Application.Current.MainWindow;
+        SelnodexModalCover cover = new SelnodexModalCover(mainWindow);
         cover.Show();
         SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         string question = manager.GetLocalizedString("UNSAVED_CONTINUE_QUESTION");
@@ -1993,7 +1991,6 @@ namespace Selnodex {
     /// </summary>
     private delegate void NoArgDelegate();
 
-    private static NoArgDelegate g;
     /// <summary>
     /// Refresh the display
     /// </summary>

@@ -37,9 +37,9 @@ namespace Selnodex
             SpordiaApplication myApp = new SpordiaApplication();
             // Merged before Run so the resources are available to every window created in
             // OnStartup.
-            ResourceDictionary ico = new ResourceDictionary();
-            ico.Source = new Uri("ResourceDictionary.xaml", UriKind.Relative);
-            myApp.Resources.MergedDictionaries.Add(ico);
+            ResourceDictionary resources = new ResourceDictionary();
+            resources.Source = new Uri("ResourceDictionary.xaml", UriKind.Relative);
+            myApp.Resources.MergedDictionaries.Add(resources);
 
             // Init the ConfigurationManager
             if (args_in.Length > 0)
@@ -110,21 +110,21 @@ namespace Selnodex
                 else
                 {
                     // use the demo file
-                    string myExecutableDirectory = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                    string demoDataPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
                     // The demo file is looked up next to the executable, not in the working
                     // directory. Its path is stored in the configuration only if it loads.
-                    myExecutableDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(myExecutableDirectory), "demo_data.ixtezo");
+                    demoDataPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(demoDataPath), "demo_data.ixtezo");
 
                     // ak ho nenajde, vytvori predvoleny prazdny subor
                     // ak found, tak naparsuje DB
-                    if (!mySpordiaDataBaseManager.LoadData(myExecutableDirectory, false, out myMessageOut))
+                    if (!mySpordiaDataBaseManager.LoadData(demoDataPath, false, out myMessageOut))
                     {
                         myMessageOutFlag = true;
                     }
                     else
                     {
                         // save path
-                        mySpordiaConfigurationManager.DBPath = myExecutableDirectory;
+                        mySpordiaConfigurationManager.DBPath = demoDataPath;
                     }
                 }
 

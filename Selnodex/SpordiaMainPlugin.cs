@@ -1775,11 +1775,11 @@ namespace Selnodex
             // row plus the old first position minus the new one, clamped to the filled rows.
             // Example: focus row 2 with first position 10, scrolled to 12, gives 0. Scrolled to 5
             // it gives 7, and 7 is cut back to the last filled row if fewer rows are filled.
-            int NewFirstVisibleRecord = myFocusRow + myFirstVisibleRecord - (int)e.NewValue;
-            if (NewFirstVisibleRecord < 0) NewFirstVisibleRecord = 0;
-            if (NewFirstVisibleRecord > myNumberOfFilledRows - 1) NewFirstVisibleRecord = myNumberOfFilledRows - 1;
+            int NewFocusRow = myFocusRow + myFirstVisibleRecord - (int)e.NewValue;
+            if (NewFocusRow < 0) NewFocusRow = 0;
+            if (NewFocusRow > myNumberOfFilledRows - 1) NewFocusRow = myNumberOfFilledRows - 1;
             myFirstVisibleRecord = (int)e.NewValue;
-            UpdateFocusRow(NewFirstVisibleRecord);
+            UpdateFocusRow(NewFocusRow);
             UpdateFilledRows();
         }
 
@@ -2282,9 +2282,9 @@ namespace Selnodex
                 }
                 if (FirstVisibleRecord != myFirstVisibleRecord)
                 {
-                    int NumberDiff = myFirstVisibleRecord;
+                    int OldFirstVisibleRecord = myFirstVisibleRecord;
                     myFirstVisibleRecord = FirstVisibleRecord;
-                    UpdateFocusRow(myFocusRow + NumberDiff - FirstVisibleRecord);
+                    UpdateFocusRow(myFocusRow + OldFirstVisibleRecord - FirstVisibleRecord);
                     UpdateFilledRows();
                 }
                 if (RealNumberOfVisibleRows != myNumberOfFilledRows)
@@ -2459,11 +2459,9 @@ namespace Selnodex
             // Languages 0 and 1 use the _EN images and language 2 uses the _SK images.
             if (myLanguage == 0 || myLanguage == 1) PathString += "_EN.png";
             else if (myLanguage == 2) PathString += "_SK.png";
-            ImageSource ReturnedImageSource = null;
             Uri ImageUri = new Uri(PathString);
             var Decoder = new PngBitmapDecoder(ImageUri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-            ReturnedImageSource = Decoder.Frames[0];
-            return ReturnedImageSource;
+            return Decoder.Frames[0];
         }
 
         // key press overriden methods

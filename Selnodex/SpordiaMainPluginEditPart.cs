@@ -209,9 +209,8 @@ namespace Selnodex
             myIgnoreMouseEnterTimer.Interval = TimeSpan.FromMilliseconds(200);
             myIgnoreMouseEnterTimer.Tick += new EventHandler(OnIgnoreMouseEnterTimer);
 
-            // Despite its name the brush is light grey. OnDateIsMouseOverChanged restores the same
-            // colour.
-            SolidColorBrush whiteBrush = new SolidColorBrush(Color.FromRgb(220, 220, 220));
+            // OnDateIsMouseOverChanged restores the same colour.
+            SolidColorBrush lightGreyBrush = new SolidColorBrush(Color.FromRgb(220, 220, 220));
 
             //  mandatory
 
@@ -349,7 +348,7 @@ namespace Selnodex
             myDateTextBlock.Height = 20;
             Canvas.SetLeft(myDateTextBlock, 78);
             Canvas.SetTop(myDateTextBlock, 13);
-            myDateTextBlock.Foreground = whiteBrush;
+            myDateTextBlock.Foreground = lightGreyBrush;
             myDateTextBlock.FontSize = 12;
             myDateTextBlock.TextAlignment = TextAlignment.Left;
             myMandatoryCanvas.Children.Add(myDateTextBlock);
@@ -371,7 +370,7 @@ namespace Selnodex
             myTimeTextBlock.Height = 20;
             Canvas.SetLeft(myTimeTextBlock, 31);
             Canvas.SetTop(myTimeTextBlock, 81);
-            myTimeTextBlock.Foreground = whiteBrush;
+            myTimeTextBlock.Foreground = lightGreyBrush;
             myTimeTextBlock.FontSize = 12;
             myTimeTextBlock.TextAlignment = TextAlignment.Left;
             myMandatoryCanvas.Children.Add(myTimeTextBlock);
@@ -388,7 +387,7 @@ namespace Selnodex
             mySpeedTextBlock.Height = 22;
             Canvas.SetLeft(mySpeedTextBlock, 119);
             Canvas.SetTop(mySpeedTextBlock, 81);
-            mySpeedTextBlock.Foreground = whiteBrush;
+            mySpeedTextBlock.Foreground = lightGreyBrush;
             mySpeedTextBlock.FontSize = 12;
             mySpeedTextBlock.TextAlignment = TextAlignment.Left;
             myMandatoryCanvas.Children.Add(mySpeedTextBlock);
@@ -429,7 +428,7 @@ namespace Selnodex
             myWeatherText = new TextBlock();
             myWeatherText.Width = 50;
             myWeatherText.Height = 20;
-            myWeatherText.Foreground = whiteBrush;
+            myWeatherText.Foreground = lightGreyBrush;
             myWeatherText.FontSize = 12;
             myWeatherText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myWeatherText, 10);
@@ -481,7 +480,7 @@ namespace Selnodex
             myWindText = new TextBlock();
             myWindText.Width = 35;
             myWindText.Height = 20;
-            myWindText.Foreground = whiteBrush;
+            myWindText.Foreground = lightGreyBrush;
             myWindText.FontSize = 12;
             myWindText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myWindText, 10);
@@ -566,7 +565,7 @@ namespace Selnodex
 
             myTemperatureTextBlock.MaxWidth = 60;
             myTemperatureTextBlock.Height = 20;
-            myTemperatureTextBlock.Foreground = whiteBrush;
+            myTemperatureTextBlock.Foreground = lightGreyBrush;
             myTemperatureTextBlock.FontSize = 12;
             myTemperatureTextBlock.TextAlignment = TextAlignment.Left;
             myTemperatureTextBlock.Margin = new Thickness(10, 11, 0, 0);
@@ -652,7 +651,7 @@ namespace Selnodex
 
             myHeartRateTextBlock.Width = 90;
             myHeartRateTextBlock.Height = 20;
-            myHeartRateTextBlock.Foreground = whiteBrush;
+            myHeartRateTextBlock.Foreground = lightGreyBrush;
             myHeartRateTextBlock.FontSize = 12;
             myHeartRateTextBlock.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myHeartRateTextBlock, 49);
@@ -674,7 +673,7 @@ namespace Selnodex
             myMaxSpeedCanvas.Children.Add(myMaxSpeedLine);
 
             myMaxText.Height = 15;
-            myMaxText.Foreground = whiteBrush;
+            myMaxText.Foreground = lightGreyBrush;
             myMaxText.FontSize = 12;
             myMaxText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myMaxText, 10);
@@ -683,7 +682,7 @@ namespace Selnodex
             myMaxText.Text = myLocManager.GetLocalizedString("MAX_EDIT");
 
             mySpeedText.Height = 15;
-            mySpeedText.Foreground = whiteBrush;
+            mySpeedText.Foreground = lightGreyBrush;
             mySpeedText.FontSize = 12;
             mySpeedText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(mySpeedText, 10);
@@ -705,7 +704,7 @@ namespace Selnodex
             myMaxSpeedTextBox.KeyDown += new KeyEventHandler(handler_KeyDown);
 
             myMaxSpeedUnitTextBlock.Height = 20;
-            myMaxSpeedUnitTextBlock.Foreground = whiteBrush;
+            myMaxSpeedUnitTextBlock.Foreground = lightGreyBrush;
             myMaxSpeedUnitTextBlock.FontSize = 12;
             myMaxSpeedUnitTextBlock.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myMaxSpeedUnitTextBlock, 106);
@@ -770,7 +769,7 @@ namespace Selnodex
 
             myNumberOfPeopleTextBlock.Width = 45;
             myNumberOfPeopleTextBlock.Height = 20;
-            myNumberOfPeopleTextBlock.Foreground = whiteBrush;
+            myNumberOfPeopleTextBlock.Foreground = lightGreyBrush;
             myNumberOfPeopleTextBlock.FontSize = 12;
             myNumberOfPeopleTextBlock.TextAlignment = TextAlignment.Center;
             Canvas.SetLeft(myNumberOfPeopleTextBlock, 95);
@@ -810,7 +809,7 @@ namespace Selnodex
             myGainElevationCanvas.Children.Add(myGainElevationLine);
 
             myElevationFirstText.Height = 15;
-            myElevationFirstText.Foreground = whiteBrush;
+            myElevationFirstText.Foreground = lightGreyBrush;
             myElevationFirstText.FontSize = 12;
             myElevationFirstText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myElevationFirstText, 10);
@@ -819,7 +818,7 @@ namespace Selnodex
             myElevationFirstText.Text = myLocManager.GetLocalizedString("ELEVATION1_EDIT");
 
             myElevationSecondText.Height = 15;
-            myElevationSecondText.Foreground = whiteBrush;
+            myElevationSecondText.Foreground = lightGreyBrush;
             myElevationSecondText.FontSize = 12;
             myElevationSecondText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myElevationSecondText, 10);
@@ -841,7 +840,7 @@ namespace Selnodex
             myElevationTextBox.KeyDown += new KeyEventHandler(handler_KeyDown);
 
             myElevationUnitText.Height = 20;
-            myElevationUnitText.Foreground = whiteBrush;
+            myElevationUnitText.Foreground = lightGreyBrush;
             myElevationUnitText.FontSize = 12;
             myElevationUnitText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myElevationUnitText, 115);
@@ -872,7 +871,7 @@ namespace Selnodex
 
             myCadenceText.Width = 60;
             myCadenceText.Height = 20;
-            myCadenceText.Foreground = whiteBrush;
+            myCadenceText.Foreground = lightGreyBrush;
             myCadenceText.FontSize = 12;
             myCadenceText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myCadenceText, 10);
@@ -895,7 +894,7 @@ namespace Selnodex
 
             TextBlock myCadenceUnitText = new TextBlock();
             myCadenceUnitText.Height = 20;
-            myCadenceUnitText.Foreground = whiteBrush;
+            myCadenceUnitText.Foreground = lightGreyBrush;
             myCadenceUnitText.FontSize = 12;
             myCadenceUnitText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myCadenceUnitText, 105);
@@ -919,7 +918,7 @@ namespace Selnodex
 
             myFeelingText.Width = 50;
             myFeelingText.Height = 20;
-            myFeelingText.Foreground = whiteBrush;
+            myFeelingText.Foreground = lightGreyBrush;
             myFeelingText.FontSize = 12;
             myFeelingText.TextAlignment = TextAlignment.Left;
             Canvas.SetLeft(myFeelingText, 10);
@@ -2012,10 +2011,10 @@ namespace Selnodex
                 sameDayRecords.Sort(cmp);
                 for (int i = 0; i < sameDayRecords.Count; i++)
                 {
-                    DateTime backup = sameDayDateTime.AddMinutes(i);
-                    if (sameDayRecords[i].TrainingDate != backup)
+                    DateTime newDateTime = sameDayDateTime.AddMinutes(i);
+                    if (sameDayRecords[i].TrainingDate != newDateTime)
                     {
-                        sameDayRecords[i].TrainingDate = backup;
+                        sameDayRecords[i].TrainingDate = newDateTime;
                     }
                 }
                 // record_in always lands after every other record of its day, whatever time it had
@@ -2580,7 +2579,7 @@ namespace Selnodex
             // whole hours cut off.
             if (distance > 0 && time > 0 && distance / time < 999990 && distance / time > 1609.344)
             {
-                double paceMinutes = myRecord.TrainingTime.TotalMinutes;
+                double totalMinutes = myRecord.TrainingTime.TotalMinutes;
                 string speedUnit = "";
                 string paceUnit = "";
                 double speed;
@@ -2591,7 +2590,7 @@ namespace Selnodex
                     // min, shown as "4:30 /km".
                     speed = distance / (1000 * time);
                     speedUnit = " km/h";
-                    pace = paceMinutes * 1000 / distance;
+                    pace = totalMinutes * 1000 / distance;
                     paceUnit = " /km";
                 }
                 else
@@ -2600,7 +2599,7 @@ namespace Selnodex
                     // 16093.44 = 9 min, shown as "9:00 /mi".
                     speed = distance / (1609.344 * time);
                     speedUnit = " mph";
-                    pace = paceMinutes * 1609.344 / distance;
+                    pace = totalMinutes * 1609.344 / distance;
                     paceUnit = " /mi";
                 }
 

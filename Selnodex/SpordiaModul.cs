@@ -834,7 +834,7 @@ namespace Selnodex
 		}
 		
         public UIElement GetPartner() {
-            return (UIElement)ParentGrid.GetPartner(this);
+            return ParentGrid.GetPartner(this);
         }
         
 		/// <summary>

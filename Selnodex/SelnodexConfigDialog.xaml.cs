@@ -1223,110 +1223,110 @@ namespace Selnodex
             {
                 // In this class 1.0 marks a recorded entry and 2.0 one that is not recorded;
                 // OnSwitchClicked uses the same two values.
-                myWeatherSwitchHandler.ButtonState = 1.0d;
+                myWeatherSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myWeatherSwitchHandler.ButtonState = 2.0d;
+                myWeatherSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("WindDirection"))
             {
-                myWindDirectionSwitchHandler.ButtonState = 1.0d;
+                myWindDirectionSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myWindDirectionSwitchHandler.ButtonState = 2.0d;
+                myWindDirectionSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("WindStrength"))
             {
-                myWindStrengthSwitchHandler.ButtonState = 1.0d;
+                myWindStrengthSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myWindStrengthSwitchHandler.ButtonState = 2.0d;
+                myWindStrengthSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("Temperature"))
             {
-                myTemperatureSwitchHandler.ButtonState = 1.0d;
+                myTemperatureSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myTemperatureSwitchHandler.ButtonState = 2.0d;
+                myTemperatureSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("HeartRate"))
             {
-                myHeartRateSwitchHandler.ButtonState = 1.0d;
+                myHeartRateSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myHeartRateSwitchHandler.ButtonState = 2.0d;
+                myHeartRateSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("MaximalSpeed"))
             {
-                myMaximalSpeedSwitchHandler.ButtonState = 1.0d;
+                myMaximalSpeedSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myMaximalSpeedSwitchHandler.ButtonState = 2.0d;
+                myMaximalSpeedSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("NumberOfPeople"))
             {
-                myNumberOfPeopleSwitchHandler.ButtonState = 1.0d;
+                myNumberOfPeopleSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myNumberOfPeopleSwitchHandler.ButtonState = 2.0d;
+                myNumberOfPeopleSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("GainElevation"))
             {
-                myGainElevationSwitchHandler.ButtonState = 1.0d;
+                myGainElevationSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myGainElevationSwitchHandler.ButtonState = 2.0d;
+                myGainElevationSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("Cadence"))
             {
-                myCadenceSwitchHandler.ButtonState = 1.0d;
+                myCadenceSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myCadenceSwitchHandler.ButtonState = 2.0d;
+                myCadenceSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("FeelingRating"))
             {
-                myFeelingRatingSwitchHandler.ButtonState = 1.0d;
+                myFeelingRatingSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myFeelingRatingSwitchHandler.ButtonState = 2.0d;
+                myFeelingRatingSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("TypeIntensity"))
             {
-                myTypeIntensitySwitchHandler.ButtonState = 1.0d;
+                myTypeIntensitySwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myTypeIntensitySwitchHandler.ButtonState = 2.0d;
+                myTypeIntensitySwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
 
             if (activeConfiguration.Contains("DescriptionNotes"))
             {
-                myDescriptionNotesSwitchHandler.ButtonState = 1.0d;
+                myDescriptionNotesSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
             }
             else
             {
-                myDescriptionNotesSwitchHandler.ButtonState = 2.0d;
+                myDescriptionNotesSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
             }
         }
 
@@ -1365,10 +1365,10 @@ namespace Selnodex
                     // The decision uses the switch's ButtonState, not the list. The two agree only
                     // because UpdateSwitches sets every state from the list at construction and
                     // after each sport change.
-                    if (myWeatherSwitchHandler.ButtonState == 1.0d)
+                    if (myWeatherSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myWeatherSwitchHandler.ButtonState = 2.0d;
+                        myWeatherSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         // List.Remove takes out only the first occurrence, and Add never checks
                         // for an existing one. If the caller's list holds an entry twice, turning
                         // it off leaves one copy, and UpdateSwitches shows the switch on again
@@ -1378,163 +1378,163 @@ namespace Selnodex
                     else
                     {
                         // turn the button on
-                        myWeatherSwitchHandler.ButtonState = 1.0d;
+                        myWeatherSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         // Add appends at the end, so the order of names in the list follows the
                         // order of clicks, not the order of the switches.
                         activeConfiguration.Add("Weather");
                     }
                     break;
                 case 2:
-                    if (myWindDirectionSwitchHandler.ButtonState == 1.0d)
+                    if (myWindDirectionSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myWindDirectionSwitchHandler.ButtonState = 2.0d;
+                        myWindDirectionSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("WindDirection");
                     }
                     else
                     {
                         // turn the button on
-                        myWindDirectionSwitchHandler.ButtonState = 1.0d;
+                        myWindDirectionSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("WindDirection");
                     }
                     break;
                 case 3:
-                    if (myWindStrengthSwitchHandler.ButtonState == 1.0d)
+                    if (myWindStrengthSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myWindStrengthSwitchHandler.ButtonState = 2.0d;
+                        myWindStrengthSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("WindStrength");
                     }
                     else
                     {
                         // turn the button on
-                        myWindStrengthSwitchHandler.ButtonState = 1.0d;
+                        myWindStrengthSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("WindStrength");
                     }
                     break;
                 case 4:
-                    if (myTemperatureSwitchHandler.ButtonState == 1.0d)
+                    if (myTemperatureSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myTemperatureSwitchHandler.ButtonState = 2.0d;
+                        myTemperatureSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("Temperature");
                     }
                     else
                     {
                         // turn the button on
-                        myTemperatureSwitchHandler.ButtonState = 1.0d;
+                        myTemperatureSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("Temperature");
                     }
                     break;
                 case 5:
-                    if (myHeartRateSwitchHandler.ButtonState == 1.0d)
+                    if (myHeartRateSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myHeartRateSwitchHandler.ButtonState = 2.0d;
+                        myHeartRateSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("HeartRate");
                     }
                     else
                     {
                         // turn the button on
-                        myHeartRateSwitchHandler.ButtonState = 1.0d;
+                        myHeartRateSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("HeartRate");
                     }
                     break;
                 case 6:
-                    if (myMaximalSpeedSwitchHandler.ButtonState == 1.0d)
+                    if (myMaximalSpeedSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myMaximalSpeedSwitchHandler.ButtonState = 2.0d;
+                        myMaximalSpeedSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("MaximalSpeed");
                     }
                     else
                     {
                         // turn the button on
-                        myMaximalSpeedSwitchHandler.ButtonState = 1.0d;
+                        myMaximalSpeedSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("MaximalSpeed");
                     }
                     break;
                 case 7:
-                    if (myNumberOfPeopleSwitchHandler.ButtonState == 1.0d)
+                    if (myNumberOfPeopleSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myNumberOfPeopleSwitchHandler.ButtonState = 2.0d;
+                        myNumberOfPeopleSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("NumberOfPeople");
                     }
                     else
                     {
                         // turn the button on
-                        myNumberOfPeopleSwitchHandler.ButtonState = 1.0d;
+                        myNumberOfPeopleSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("NumberOfPeople");
                     }
                     break;
                 case 8:
-                    if (myGainElevationSwitchHandler.ButtonState == 1.0d)
+                    if (myGainElevationSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myGainElevationSwitchHandler.ButtonState = 2.0d;
+                        myGainElevationSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("GainElevation");
                     }
                     else
                     {
                         // turn the button on
-                        myGainElevationSwitchHandler.ButtonState = 1.0d;
+                        myGainElevationSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("GainElevation");
                     }
                     break;
                 case 9:
-                    if (myCadenceSwitchHandler.ButtonState == 1.0d)
+                    if (myCadenceSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myCadenceSwitchHandler.ButtonState = 2.0d;
+                        myCadenceSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("Cadence");
                     }
                     else
                     {
                         // turn the button on
-                        myCadenceSwitchHandler.ButtonState = 1.0d;
+                        myCadenceSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("Cadence");
                     }
                     break;
                 case 10:
-                    if (myFeelingRatingSwitchHandler.ButtonState == 1.0d)
+                    if (myFeelingRatingSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myFeelingRatingSwitchHandler.ButtonState = 2.0d;
+                        myFeelingRatingSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("FeelingRating");
                     }
                     else
                     {
                         // turn the button on
-                        myFeelingRatingSwitchHandler.ButtonState = 1.0d;
+                        myFeelingRatingSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("FeelingRating");
                     }
                     break;
                 case 11:
-                    if (myTypeIntensitySwitchHandler.ButtonState == 1.0d)
+                    if (myTypeIntensitySwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myTypeIntensitySwitchHandler.ButtonState = 2.0d;
+                        myTypeIntensitySwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("TypeIntensity");
                     }
                     else
                     {
                         // turn the button on
-                        myTypeIntensitySwitchHandler.ButtonState = 1.0d;
+                        myTypeIntensitySwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("TypeIntensity");
                     }
                     break;
                 case 12:
-                    if (myDescriptionNotesSwitchHandler.ButtonState == 1.0d)
+                    if (myDescriptionNotesSwitchHandler.ButtonState == SpordiaButtonOnOffState.ON)
                     {
                         // turn the button off
-                        myDescriptionNotesSwitchHandler.ButtonState = 2.0d;
+                        myDescriptionNotesSwitchHandler.ButtonState = SpordiaButtonOnOffState.OFF;
                         activeConfiguration.Remove("DescriptionNotes");
                     }
                     else
                     {
                         // turn the button on
-                        myDescriptionNotesSwitchHandler.ButtonState = 1.0d;
+                        myDescriptionNotesSwitchHandler.ButtonState = SpordiaButtonOnOffState.ON;
                         activeConfiguration.Add("DescriptionNotes");
                     }
                     break;

@@ -1355,7 +1355,7 @@ namespace Selnodex {
         buttonHandler.PressedSource2 = switchOffPressedSource;
         // ButtonState 1.0 shows the switch-on image set given to the constructor. 2.0 shows the
         // switch-off set assigned through the Source2 properties.
-        buttonHandler.ButtonState = 2.0;   // default off as not open yet
+        buttonHandler.ButtonState = SpordiaButtonOnOffState.OFF;   // default off as not open yet
         SpordiaLocalizationManager manager = SpordiaLocalizationManager.Instance;
         buttonHandler.ToolTipString = manager.GetLocalizedString("PLUGIN_TOOL_TIP") + plugin.PluginToolTip;
         BottomPluginElement element = new BottomPluginElement(plugin.PluginName, pluginImage, buttonHandler);
@@ -1681,9 +1681,9 @@ namespace Selnodex {
               myPluginElements.Find(delegate(BottomPluginElement bpElement) { return pluginId_in == bpElement.PluginId; });
           currentElement.PluginState = state_in;
           if (state_in == true) {
-            currentElement.ButtonHandler.ButtonState = 1.0;
+            currentElement.ButtonHandler.ButtonState = SpordiaButtonOnOffState.ON;
           } else {
-            currentElement.ButtonHandler.ButtonState = 2.0;
+            currentElement.ButtonHandler.ButtonState = SpordiaButtonOnOffState.OFF;
           }
           break;
         }
@@ -2057,7 +2057,7 @@ namespace Selnodex {
         }
         // save the plugin state
         myPluginElements[index].PluginState = true;
-        myPluginElements[index].ButtonHandler.ButtonState = 1.0;
+        myPluginElements[index].ButtonHandler.ButtonState = SpordiaButtonOnOffState.ON;
       }
     }
 

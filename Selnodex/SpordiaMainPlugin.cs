@@ -1002,8 +1002,8 @@ namespace Selnodex
             // Read here, before the filtered records are counted, and written back in OnGoingDown.
             if (PluginConfig.ContainsKey("MainPluginFilteredVisibility")) myFilteredVisibilityFlag = Convert.ToBoolean(PluginConfig["MainPluginFilteredVisibility"], System.Globalization.CultureInfo.InvariantCulture);
             else myFilteredVisibilityFlag = false;
-            if (myFilteredVisibilityFlag) myEyeFilterHandler.ButtonState = 1.0;
-            else myEyeFilterHandler.ButtonState = 2.0;
+            if (myFilteredVisibilityFlag) myEyeFilterHandler.ButtonState = FenviNix.SpordiaButtonOnOffState.ON;
+            else myEyeFilterHandler.ButtonState = FenviNix.SpordiaButtonOnOffState.OFF;
             // filter text
             myFilterText = new TextBlock();
             Canvas.SetTop(myFilterText, 5.0);
@@ -1278,7 +1278,7 @@ namespace Selnodex
             // matching the value restored from configuration.
             if (myFilteredVisibilityFlag)
             {
-                myEyeFilterHandler.ButtonState = 2.0;
+                myEyeFilterHandler.ButtonState = FenviNix.SpordiaButtonOnOffState.OFF;
                 myFilteredVisibilityFlag = false;
                 if (myNumberOfFilteredRecords > 0)
                 {
@@ -1292,7 +1292,7 @@ namespace Selnodex
             }
             else
             {
-                myEyeFilterHandler.ButtonState = 1.0;
+                myEyeFilterHandler.ButtonState = FenviNix.SpordiaButtonOnOffState.ON;
                 myFilteredVisibilityFlag = true;
                 // The list only needs rebuilding when some records are filtered.
                 if (myNumberOfFilteredRecords > 0) OnRecordCountChanged(null, null);

@@ -465,7 +465,7 @@ namespace FenviNix
         int minute = (int)((dAngleInDegrees + 3) / 6);
         if (minute == 60) minute = 0;
         int remainder = 0;
-        // Math.DivRem returns the remainder and writes the remainder to the out argument. This
+        // Math.DivRem returns the quotient and writes the remainder to the out argument. This
         // value is therefore zero on five-minute marks, which get the large highlight.
         Math.DivRem(minute, 5, out remainder);
 

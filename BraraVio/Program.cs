@@ -65,6 +65,7 @@ namespace BraraVio
             List<string> bkp_folder_list = new List<string>();
 
             int file_count = 0;
+            bool go_ahead_sent = false;
 
 
             try
@@ -136,6 +137,7 @@ namespace BraraVio
                   }
 
                   pipeClient.WriteByte((byte)11);
+                  go_ahead_sent = true;
 
                   pipeClient.ReadByte();
 
@@ -151,7 +153,28 @@ namespace BraraVio
             }
             catch (Exception)
             {
-
+                // before the go-ahead a failed step puts moved files back: the new ones into the
+                // source folder, the replaced ones from the backup into the destination
+                if (!go_ahead_sent)
+                {
+                    for (int i = 0; i < file_count; i++)
+                    {
+                        try
+                        {
+                            if (!File.Exists(src_file_list[i]) && File.Exists(des_file_list[i]))
+                            {
+                                File.Move(des_file_list[i], src_file_list[i]);
+                            }
+                            if (File.Exists(bkp_file_list[i]))
+                            {
+                                File.Move(bkp_file_list[i], des_file_list[i]);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
             }
 
             pipeClient.Dispose();

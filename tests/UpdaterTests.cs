@@ -62,5 +62,36 @@ namespace Spordia.Tests
             Assert.False(Directory.Exists(source));
             Assert.True(File.Exists(Path.Combine(destination, "app.dll")));
         }
+
+        /// <summary>
+        /// A source file meets a folder of the same name in the destination, so its move fails
+        /// after the replaced file has gone to the backup.
+        /// </summary>
+        [Fact]
+        public void FailedMoveRestoresTheInstall()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            string source = Path.Combine(root, "Temp");
+            string destination = Path.Combine(root, "Install");
+            Directory.CreateDirectory(source);
+            Directory.CreateDirectory(Path.Combine(destination, "data"));
+            File.WriteAllText(Path.Combine(source, "app.dll"), "new app");
+            File.WriteAllText(Path.Combine(source, "data"), "new data");
+            File.WriteAllText(Path.Combine(destination, "app.dll"), "old app");
+
+            int received;
+            using (NamedPipeServerStream server = new NamedPipeServerStream("eSporDiaPipe", PipeDirection.InOut, 1))
+            {
+                Process updater = RunUpdater(root, source, destination);
+                server.WaitForConnection();
+                received = server.ReadByte();
+                Assert.True(updater.WaitForExit(60000));
+            }
+
+            Assert.NotEqual(11, received);
+            Assert.Equal("old app", File.ReadAllText(Path.Combine(destination, "app.dll")));
+            Assert.Equal("new app", File.ReadAllText(Path.Combine(source, "app.dll")));
+            Assert.Equal("new data", File.ReadAllText(Path.Combine(source, "data")));
+        }
     }
 }
